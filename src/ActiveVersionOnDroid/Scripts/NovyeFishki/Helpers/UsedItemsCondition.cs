@@ -1,0 +1,42 @@
+using UnityEngine;
+
+namespace Helper
+{
+	/// <summary>
+	/// Condition class to handle used items by item ID condition.
+	/// </summary>
+	public class UsedItemsCondition : ValueComparisonConditionWithID
+	{
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="owner">Owner helper.</param>
+		/// <param name="type">Type of the condition.</param>
+		public UsedItemsCondition(HelperConditionsGroup owner, ConditionTypes type)
+			: base(owner, type) { }
+
+		/// <summary>
+		/// Get item data identifiers.
+		/// </summary>
+		/// <returns>Item data identifers.</returns>
+		protected override IdentifiersBase GetIdentifiers() => ItemIdentifiers.S;
+
+		/// <summary>
+		/// Evaluate the condition.
+		/// </summary>
+		/// <returns>True if used item is ID from the condition, false otherwise.</returns>
+		protected override bool Evaluate()
+		{
+			if (ID == -1)
+				return GameClient.player.PlayerStatistics.WasAnyItemUsed();
+
+			return base.Evaluate();
+		}
+
+		/// <summary>
+		/// Get current value to compare - count of used items with ID from the condition.
+		/// </summary>
+		/// <returns>Count of used items with ID from the condition.</returns>
+		protected override float GetCurrentValue() => GameClient.player.PlayerStatistics.GetUsedItemsCount(ID);
+	}
+}

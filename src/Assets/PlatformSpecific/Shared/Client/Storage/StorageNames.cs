@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+
+public static class StorageNames
+{
+	public const string HelperAreasIDs = "HelperAreasIDs";
+	public const string HelperData = "HelperData";
+	public const string ChallengeTaskIDs = "ChallengerTaskIDs";
+	public const string ChallengeTasks = "ChallengeTasks";
+	public const string GlobalTaskIDs = "GlobalTaskIDs";
+	public const string GlobalTasks = "GlobalTasks";
+	public const string QuestTaskIDs = "QuestTaskIDs";
+	public const string QuestTasks = "QuestTasks";
+	public const string QuestZoneIDs = "QuestZoneIDs";
+	public const string QuestTemplates = "QuestTemplates";
+	public const string Settings = "Settings";
+	public const string ItemTemplates = "ItemTemplates";
+	public const string Levelup = "Levelup";
+	public const string DayBonuses = "Bonuses";
+	public const string HelpData = "Help";
+	public const string LocationsData = "Locations";
+	public const string LootGroups = "LootGroups";
+	public const string ShopsData = "ShopsData";
+	public const string SkillsData = "Skills";
+	public const string ItemIDs = "ItemIDs";
+	public const string ItemPropertyIDs = "ItemPropertyIDs";
+	public const string BlueprintIDs = "BlueprintIDs";
+	public const string BlueprintsData = "Blueprints";
+	public const string RecipeIDs = "RecipeIDs";
+	public const string RecipesData = "Recipes";
+	public const string MapsData = "MapsData";
+	public const string MobIDs = "MobIDs";
+	public const string MobTypeIDs = "MobTypeIDs";
+	public const string Monsters = "Monsters";
+	public const string NPCIDs = "NPCIDs";
+	public const string NPCs = "NPCs";
+	public const string IAP = "IAP";
+	public const string IAPIDs = "IAPIDs";
+	public const string SpecialOffersData = "SpecialOffers";
+	public const string SpecialOffersIDs = "SpecialOffersIDs";
+	public const string MapIDs = "MapIDs";
+	public const string Maps = "Maps";
+	public const string DayBonusIDs = "DayBonusIDs";
+	public const string LootGroupIDs = "LootGroupIDs";
+	public const string ShopIDs = "ShopIDs";
+	public const string DropListIDs = "DropListIDs";
+	public const string DropLists = "DropLists";
+	public const string ObjectVisibilityTriggerIDs = "ObjectVisibilityTriggerIDs";
+	public const string PrefabGroupIDs = "PrefabGroupIDs";
+	public const string PrefabGroups = "PrefabGroups";
+	public const string MobGroupIDs = "MobGroupIDs";
+	public const string MobGroups = "MobGroups";
+	public const string SpawnZoneIDs = "SpawnZoneIDs";
+	public const string SpawnZones = "SpawnZones";
+	public const string DebuffIDs = "DebuffIDs";
+	public const string Debuffs = "Debuffs";
+	public const string ArtifactStats = "ArtifactStats";
+	public const string Artifacts = "Artifacts";
+	public const string AnomalyIDs = "AnomalyIDs";
+	public const string AnomalyPropertyIDs = "AnomalyPropertyIDs";
+	public const string AnomalyProperties = "AnomalyProperties";
+	public const string AnomalyAggression = "AnomalyAggresion";
+	public const string AnomalyCraftProperties = "AnomalyCraftProperties";
+	public const string AnomalyGraphs = "AnomalyGraphs";
+	public const string Anomalies = "Anomalies";
+	public const string LevelTargetsIDs = "LevelTargetsIDs";
+	public const string TaskGeneratorSet = "TaskGeneratorSet";
+	public const string AnomalyGraphsFolder = "Graphs/";
+	public const string SpawnZonesFolder = "SpawnZones/";
+	public const string LevelTargetsFolder = "LevelTargets/";
+	public const string CharacterIDs = "CharacterIDs";
+	public const string Characters = "Characters";
+	public const string ItemLimits = "ItemLimits";
+	public const string GrassData = "Grass";
+
+	public readonly static Dictionary<string, Action> AllLoaders;
+
+	static StorageNames()
+	{
+		Dictionary<string, Action> lDictionary = new Dictionary<string, Action>()
+		{
+			{ StorageNames.Anomalies, () => AnomaliesDescriptions.Reload() },
+			{ StorageNames.AnomalyCraftProperties, () => global::Anomalies.AnomalyCraftSystemProperties.Reload() },
+			{ StorageNames.AnomalyGraphs, () => global::Anomalies.AnomalyGraphsList.Reload() },
+			{ StorageNames.AnomalyIDs, () => AnomalyIdentifiers.Reload() },
+			{ StorageNames.AnomalyProperties, () => global::Anomalies.PossibleAnomalyProperties.Reload() },
+			{ StorageNames.AnomalyPropertyIDs, () => AnomalyPropertiesIndentirifers.Reload() },
+			{ StorageNames.Artifacts, () => ArtifactsDescriptions.Reload() },
+			{ StorageNames.ArtifactStats, () => AllArtifactsStats.Reload() },
+			{ StorageNames.BlueprintIDs, () => BlueprintIdentifiers.Reload() },
+			{ StorageNames.BlueprintsData, () => BlueprintsManager.Reload() },
+			{ StorageNames.ChallengeTaskIDs, () => ChallengeTaskIdentifiers.Reload() },
+			{ StorageNames.ChallengeTasks, () => ChallengeTasksSettings.Reload() },
+			{ StorageNames.CharacterIDs, () => CharactersIdentifiers.Reload() },
+			{ StorageNames.Characters, () => CharactersDescriptions.Reload() },
+			{ StorageNames.DayBonuses, () => DayBonusesData.Reload() },
+			{ StorageNames.DayBonusIDs, () => DayBonusIdentifiers.Reload() },
+			{ StorageNames.DebuffIDs, () => DebuffIdentifiers.Reload() },
+			{ StorageNames.Debuffs, () => DebuffsDescriptions.Reload() },
+			{ StorageNames.DropListIDs, () => DropListIdentifiers.Reload() },
+			{ StorageNames.DropLists, () => DropListsManager.Reload() },
+			{ StorageNames.GlobalTaskIDs, () => GlobalTaskIdentifiers.Reload() },
+			{ StorageNames.GlobalTasks, () => GlobalTasksSettings.Reload() },
+			{ StorageNames.GrassData, () => GrassManager.Reload() },
+			{ StorageNames.HelpData, () => HelpManager.Reload() },
+			{ StorageNames.HelperAreasIDs, () => HelperAreasIdentifiers.Reload() },
+			{ StorageNames.HelperData, () => HelperSystem.Reload() },
+			{ StorageNames.IAP, () => IAPData.Reload() },
+			{ StorageNames.IAPIDs, () => IAPIdentifiers.Reload() },
+			{ StorageNames.ItemIDs, () => ItemIdentifiers.Reload() },
+			{ StorageNames.ItemLimits, () => ItemLimitDescriptions.Reload() },
+			{ StorageNames.ItemPropertyIDs, () => ItemPropertyIdentifiers.Reload() },
+			{ StorageNames.ItemTemplates, () => ItemTemplatesManager.Reload() },
+			{ StorageNames.LevelTargetsIDs, () => LevelTargetsIdentifiers.Reload() },
+			{ StorageNames.Levelup, () => LevelupData.Reload() },
+			{ StorageNames.LocationsData, () => LocationsManager.Reload() },
+			{ StorageNames.LootGroups, () => LootGroupsManager.Reload() },
+			{ StorageNames.LootGroupIDs, () => LootGroupIdentifiers.Reload() },
+			{ StorageNames.MapsData, () => MapDataManager.Reload() },
+			{ StorageNames.MapIDs, () => MapIdentifiers.Reload() },
+			{ StorageNames.Maps, () => MapsDescriptions.Reload() },
+			{ StorageNames.MobGroupIDs, () => MobGroupIndentifiers.Reload() },
+			{ StorageNames.MobGroups, () => MobGroupsDescriptions.Reload() },
+			{ StorageNames.MobIDs, () => MobIdentifiers.Reload() },
+			{ StorageNames.MobTypeIDs, () => MobTypeIdentifiers.Reload() },
+			{ StorageNames.Monsters, () => MonstersDescriptions.Reload() },
+			{ StorageNames.NPCIDs, () => NPCIdentifiers.Reload() },
+			{ StorageNames.NPCs, () => NPCsManager.Reload() },
+			{ StorageNames.ObjectVisibilityTriggerIDs, () => ObjectVisibilityTriggerIdentifiers.Reload() },
+			{ StorageNames.PrefabGroupIDs, () => PrefabGroupIndentifiers.Reload() },
+			{ StorageNames.PrefabGroups, () => PrefabGroupsDescriptions.Reload() },
+			{ StorageNames.RecipeIDs, () => RecipeIdentifiers.Reload() },
+			{ StorageNames.RecipesData, () => RecipesManager.Reload() },
+			{ StorageNames.QuestTaskIDs, () => QuestTaskIdentifiers.Reload() },
+			{ StorageNames.QuestTasks, () => QuestTasksSettings.Reload() },
+			{ StorageNames.QuestZoneIDs, () => QuestZoneIdentifiers.Reload() },
+			{ StorageNames.Settings, () => GameSettings.Reload() },
+			{ StorageNames.ShopIDs, () => ShopIdentifiers.Reload() },
+			{ StorageNames.ShopsData, () => ShopsManager.Reload() },
+			{ StorageNames.SkillsData, () => PlayerSkills.Reload() },
+			{ StorageNames.SpawnZoneIDs, () => SpawnZoneIdentifiers.Reload() },
+			{ StorageNames.SpawnZones, () => SpawnZonesDescriptions.Reload() },
+			{ StorageNames.SpecialOffersData, () => SpecialOffers.Reload() },
+			{ StorageNames.SpecialOffersIDs, () => SpecialOffersIdentifiers.Reload() },
+			{ StorageNames.TaskGeneratorSet, () => TasksGeneratorSettingsReal.Reload() }
+		};
+		AllLoaders = lDictionary;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIMenuStateButton : UICheckButton
+{
+	public UIGameMenu.States	State;
+	// ustawienie jako -1 oznacza ze item nie ma przypisanej nazwy panelu
+	// >= 0 id itemu z którym jest zwiazany
+	public int					LinkedID = -1;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UISkillButton : UICheckButton 
+{
+	public UISprite InactiveStateOverlay;
+    public Skill CurrentSkill;
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class CollectiblePickup : PickupObject {
+    public AudioClip fullSound;
+
+    [SerializeField]
+    [HideInInspector]
+    private CollectibleItem ItemDescriptor = ItemsFactory.CreateItem<CollectibleItem>();
+
+    protected override void Awake()
+    {
+        base.Awake();
+        ItemDescriptor.Type = Item.Types.COLLECTIBLE;
+        ItemDescriptor.AlwaysStacks = true;
+    }
+
+    public override Item GetItemData()
+    {
+        return ItemDescriptor;
+    }
+
+    public override void SetItemData(Item item)
+    {
+        ItemDescriptor = (CollectibleItem) item;
+    }
+
+    public override void PickUpItem()
+    {
+        ItemsStorage.AdditionStatus additionStatus = onItemPickup(ItemDescriptor.Amount);
+        if (additionStatus == ItemsStorage.AdditionStatus.NOT_ENOUGH_SPACE)
+        {
+            if (fullSound)
+            {
+                AudioSource.PlayClipAtPoint(fullSound, CachedTransform.position, 0.75F);
+            }
+        }
+        else
+        {
+            if (FPSPlayer.Instance != null)
+            {
+                FPSPlayer.Instance.PlayItemPickupSound(CachedTransform.position); 
+            }
+            Dispose();
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.IO;
+using UnityEngine;
+
+[System.Serializable]
+public class PlasmItem : Item
+{
+	byte innerVersion;
+
+	public PlasmItem(){}
+	
+	public PlasmItem(Item.Types type, int typeIndex = 0): base (type, typeIndex)
+	{}
+
+	protected override Item cloneItem()
+	{
+
+		PlasmItem item = new PlasmItem();
+		return item;
+	}
+
+	public override void GetCharacteristics (ref BetterList<ItemCharacteristic> characteristicsList, Item anotherItem = null)
+	{
+		AddWeightCharacterisitc(ref characteristicsList, anotherItem);
+		AddExpirationCharacteristics(ref characteristicsList, anotherItem);
+		AddDescriptionCharacteristic(ref characteristicsList, anotherItem);
+	}
+	
+	public override void Save(System.IO.BinaryWriter writer)
+	{
+		base.Save(writer);
+		writer.Write(innerVersion);
+	}
+	public override void Load(System.IO.BinaryReader reader)
+	{
+		base.Load(reader);
+		
+		byte version = reader.ReadByte();
+	}
+}
