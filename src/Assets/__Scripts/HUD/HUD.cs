@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class HUD : CachedMonoBehaviour, ISupportGamePad {
+public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
     private void Awake() {
         locale = Locale.Instance;
         player = GameClient.player;
