@@ -108,6 +108,48 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
         }
     }
 
+    // Points the arrows around the crosshair at the active quest's zone and at the last placed placeholder.
+    private void updateArrowIndicators() {
+        if (Time.time < nextArrowIndicatorsUpdateTime || FPSPlayer.Instance == null) {
+            return;
+        }
+        nextArrowIndicatorsUpdateTime = Time.time + 0.1f;
+
+        QuestZoneTrigger questZone = null;
+        if (activeTask != null && !activeTask.IsIndicationForbidden) {
+            if (activeTask.CompletionZoneID >= 0 && activeTask.State == BaseTaskData.States.COMPLETED && !activeTask.IsDelivered) {
+                questZone = QuestZoneTrigger.GetZone(activeTask.CompletionZoneID);
+            } else if (activeTask.State == BaseTaskData.States.ACTIVE && activeTask.Type == TaskTypes.REACH_ZONE) {
+                questZone = QuestZoneTrigger.GetZone(activeTask.TargetID);
+            }
+        }
+        if (questZone != null && QuestZoneTrigger.HasPlayerEnteredZone(questZone.ID)) {
+            questZone = null;
+        }
+        showArrowIndicator(QuestIndicator, questZone != null ? questZone.CachedTransform : null, "Info", "QuestIcon_Radar");
+
+        ConstructionPlaceholderTrigger placeholderTrigger = ConstructionPlaceholderTrigger.LastPlacedPlaceholder;
+        Item item = placeholderTrigger != null ? shopManager.GetAnyShopItem(placeholderTrigger.Placeholder.Recipe.ResultingItemID) : null;
+        showArrowIndicator(PlaceholderIndicator, item != null ? placeholderTrigger.CachedTransform : null, "Items", item != null ? item.IconName : null);
+    }
+
+    private void showArrowIndicator(UIIndicator indicator, Transform target, string iconFolder, string iconName) {
+        indicator.Visible = target != null;
+        if (target == null) {
+            return;
+        }
+        if (indicator.DynamicTexture.mainTexture == null || indicator.DynamicTexture.mainTexture.name != iconName) {
+            UI.LoadDynamicTexture(indicator.DynamicTexture, "/" + iconFolder + "/" + iconName);
+            indicator.DynamicTexture.Visible = true;
+        }
+        Vector3 position = target.position;
+        clampObjectPosition(ref position);
+        position.y = FPSPlayer.Instance.CachedTransform.position.y;
+        float angle = Useful.GetAngleBetweenTwoObjects(FPSPlayer.Instance.CachedTransform, position);
+        Useful.SetRotationZ(indicator.ArrowIndicator.cachedTransform, -angle);
+        indicator.Rotate(angle, ArrowIndicatorsRadius);
+    }
+
     private void updateConstructionIndicators() {
         int num = 0;
         if (!player.PlayerData.DisableRadar) {
@@ -388,6 +430,15 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
         }
         BrokenArmorIndicator.Visible = num;
         BrokenArmorPlateIndicator.Visible = flag;
+    }
+
+    // In manual loot mode, shows the pickup button while something can be picked up.
+    private void updatePickupButton() {
+        lastNearestPickupObject = null;
+        lastNearestThrowableObject = null;
+        FPSPlayer instance = FPSPlayer.Instance;
+        LootPickupButton.Visible = instance != null && CraftController.Instance == null && !globalPlayerData.Settings.AutoLootPickup &&
+            instance.CanPickObject(out lastNearestPickupObject, out lastNearestThrowableObject);
     }
 
     private void updateInteractionButton() {

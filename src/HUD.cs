@@ -358,7 +358,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
     {
     }
 
-    public void StartCrafting(RecipeData recipe, ConstructionPlaceholder placeholder)
+    public void StartCrafting(RecipeData recipe, ConstructionPlaceholder placeholder = null)
     {
         AudioClip craftSound = FPSPlayer.Instance.GetRandomCraftSound();
         if (craftSound != null)
@@ -911,7 +911,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
             flashbackStartTime = flashbackType != FlashbackTypes.DEFAULT ? Time.realtimeSinceStartup : Time.time;
             currentFlashbackType = flashbackType;
             this.onFlashbackFinished = onFlashbackFinished;
-            currentFlashbackCurve = currentFlashbackType != FlashbackTypes.DEFAULT ? AnimationCurves.Instance.ResurrectionCurve : AnimationCurves.Instance.FlashbacksCurve;
+            currentFlashbackCurve = currentFlashbackType != FlashbackTypes.DEFAULT ? UIAnimationCurves.Instance.ResurrectionCurve : UIAnimationCurves.Instance.FlashbacksCurve;
             if (currentFlashbackType != FlashbackTypes.DEFAULT)
             {
                 FlashbackMessageLabel.text = currentFlashbackType == FlashbackTypes.TUTORIAL ? string.Empty : locale.Get("Message/ObserverMode", null);

@@ -43,7 +43,7 @@ public class RadiationShelter : MonoBehaviour
 		if (isActive)
 		{
 			var pd = GameClient.player.PlayerData;
-			if ((Useful.GetCurrentMapType()== MapType.PvP) || !GameSettings.S.STORY2IsMoraleHidden)
+			if ((Useful.GetCurrentMapType()== MapTypes.PRIMARY) || !GameSettings.S.STORY2IsMoraleHidden)
 			{
 				pd.ChangeMorale(MoralePerSecond*Time.deltaTime, DeathReason.UNKNOWN);
             }

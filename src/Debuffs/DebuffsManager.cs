@@ -17,7 +17,7 @@ namespace Debuffs {
 
 		public IndependentDebuffsManager realMe = new IndependentDebuffsManager();
 		
-		public AttackType attackType = AttackType.MELEE;
+		public WeaponItem.Types attackType = WeaponItem.Types.MELEE;
 		
 		public List<BaseDebuff> DebuffsList {
 			get { return realMe.DebuffsList; }

@@ -91,6 +91,11 @@ namespace Debuffs
             SetParticles(victim);
         }
 
+        public override void UpgradeDebuff(float amount)
+        {
+            moraleAmount *= amount;
+        }
+
         protected override void OnActivation()
         {
         }
@@ -110,7 +115,7 @@ namespace Debuffs
 
         public override void GetCharacteristics(ref BetterList<ItemCharacteristic> characteristicsList)
         {
-            if (Useful.GetCurrentMapType() == MapType.Standard || !GameSettings.S.STORY2IsMoraleHidden)
+            if (Useful.GetCurrentMapType() == MapTypes.PRIMARY || !GameSettings.S.STORY2IsMoraleHidden)
             {
                 ItemCharacteristic characteristic;
                 characteristic = new ItemCharacteristic();

@@ -92,6 +92,11 @@ namespace Debuffs
             SetParticles(victim);
         }
 
+        public override void UpgradeDebuff(float amount)
+        {
+            satiationAmount *= amount;
+        }
+
         protected override void OnActivation()
         {
         }

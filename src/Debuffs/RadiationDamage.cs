@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using PlayerData = ZombieGirl.PlayerData;
 using Random = UnityEngine.Random;
 
 #endregion

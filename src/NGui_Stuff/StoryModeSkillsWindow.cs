@@ -77,7 +77,7 @@ public class StoryModeSkillsWindow : UIWindow
         NoWeaponSkillsLabel.text = Locale.Instance.Get("UI/Purgatory/NoWeaponSkills");
 
         int maxSkills = 3;
-        if (Useful.GetCurrentMapType() == MapTypes.SURVIVAL)
+        if (Useful.GetCurrentMapType() == MapTypes.PRIMARY)
             maxSkills = 4;
 
         if (maxSkills == 4)

@@ -120,7 +120,7 @@ public class TasksWindow : UIWindow
         for (int i = 0; i < GameClient.player.tasksManager.Tasks.Count; i ++)
         {
             TaskData task = GameClient.player.tasksManager.Tasks[i];
-            if (task.State == TaskState.FREE && task.LocationID == Location.ID)
+            if (task.State == BaseTaskData.States.ACTIVE && task.LocationID == Location.ID)
             {
                 storyTaken = true;
                 break;
@@ -145,7 +145,7 @@ public class TasksWindow : UIWindow
 
     private void addListItem(TaskData task)
     {
-        if (task.State != TaskState.FREE)
+        if (task.State != BaseTaskData.States.ACTIVE)
             return;
 
         TaskItemsListConfigurator configurator = new TaskItemsListConfigurator();
@@ -157,7 +157,7 @@ public class TasksWindow : UIWindow
 
     private void addListItem(QuestTaskData questTask)
     {
-        if (questTask.State != TaskState.FREE || (questTask.IsTaken == true && questTask.TakenLocationID != Location.ID) ||
+        if (questTask.State != BaseTaskData.States.ACTIVE || (questTask.IsTaken == true && questTask.TakenLocationID != Location.ID) ||
             (questTask.LinkedLocations.Count > 0 && questTask.LinkedLocations.Contains(Location.ID) == false))
             return;
 

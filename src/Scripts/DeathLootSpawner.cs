@@ -28,7 +28,7 @@ public class DeathLootSpawner : CachedMonoBehaviour
                     else
                     {
                         prefab = Instantiate(prefab) as GameObject;
-                        if (item.sourceType == ItemSource.ARTIFACT)
+                        if (item.sourceType == LootGroupVariant.SourceTypes.ARTIFACTS)
                         {
                             ArtifactPickup artpickup = prefab.GetComponent<ArtifactPickup>();
                             artpickup.ArtId = item.ID;

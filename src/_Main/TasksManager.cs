@@ -847,7 +847,7 @@ public class TasksManager: ISerializable
                 break;
         }
 
-        if (descriptor.UIHilightedElementType != UIHilight.HilightedElements.None)
+        if (descriptor.UIHilightedElementType != QuestTaskDescriptor.UIHilightedElementTypes.NONE)
         {
             UIHilight.AddToScene(descriptor.UIHilightedElementType, descriptor.UIHilightType, descriptor.TargetID,
                 descriptor.UIHilightTimeout);
@@ -892,15 +892,15 @@ public class TasksManager: ISerializable
                             break;
                         
                         case Item.Types.CAMPFIRE:
-                            itemsCount = Campfire.GetCampfiresCount(item.ID);
+                            itemsCount = Campfire.GetCampfiresCount(item.ID, true);
                             break;
 
                         case Item.Types.FIREPLACE:
-                            itemsCount = Fireplace.GetFireplacesCount(item.ID);
+                            itemsCount = Fireplace.GetFireplacesCount(item.ID, true);
                             break;
 
                         case Item.Types.FUMATORY:
-                            itemsCount = Fumatory.GetFumatoriesCount(item.ID);
+                            itemsCount = Fumatory.GetFumatoriesCount(item.ID, true);
                             break;
                         
                         case Item.Types.LAB_BENCH:
@@ -928,7 +928,7 @@ public class TasksManager: ISerializable
                             break;
                         
                         case Item.Types.STOVE:
-                            itemsCount = Stove.GetStovesCount(item.ID);
+                            itemsCount = Stove.GetStovesCount(item.ID, true);
                             break;
 
                         case Item.Types.TRAP:
@@ -1306,7 +1306,7 @@ public class TasksManager: ISerializable
                 HUD.Instance.ShowMessage(new HUD.MessageData(task, 0f, false));
             }
 
-            if (task.Type == TaskTypes.FETCH)
+            if (task.Type == TaskTypes.FIND_ITEM)
             {
                 List<Item> itemList = player.Inventory.GetItemsByID(task.TargetID);
                 if (itemList != null)
@@ -1376,7 +1376,7 @@ public class TasksManager: ISerializable
             TaskData task = tasksList[index];
             if (task.LocationID == player.LoadedLocationID || player.LoadedLocationID < 0)
             {
-                if (task.State == BaseTaskData.States.ACTIVE && task.Type == TaskTypes.FETCH &&
+                if (task.State == BaseTaskData.States.ACTIVE && task.Type == TaskTypes.FIND_ITEM &&
                     task.TargetID == item.ID)
                 {
                     return true;
@@ -1460,7 +1460,7 @@ public class TasksManager: ISerializable
     /// </summary>
     private bool processItemPickup(BaseTaskData task, Item item, int amount, bool bProcessCompletedTask = false)
     {
-        if (task.Type == TaskTypes.FETCH && task.TargetID == item.ID && 
+        if (task.Type == TaskTypes.FIND_ITEM && task.TargetID == item.ID && 
             (task.State == BaseTaskData.States.ACTIVE || bProcessCompletedTask && 
             task.State == BaseTaskData.States.COMPLETED))
         {
@@ -2423,7 +2423,7 @@ public class TasksManager: ISerializable
     public void OnQuestTaskCompleted(QuestTaskData questTask)
     {
         // Remove quest items that are to be hand-in.
-        if (questTask.CompletionZoneID >= 0 && questTask.Type == TaskTypes.FETCH)
+        if (questTask.CompletionZoneID >= 0 && questTask.Type == TaskTypes.FIND_ITEM)
         {
             player.TakePlayerItems(questTask.TargetID, RecipeData.InteractionTypes.DEFAULT,
                 ref tempItemsList, ref questTask.TargetObjectsCount);

@@ -70,7 +70,7 @@ namespace Anomalies
 		
 		protected bool Randomize (int intGraph, bool isMain, int? startPoint)
 		{
-			AnomalyPropertyType pType = AnomalyPropertyType.Nothing;
+			AnomalyPropertyType pType = AnomalyPropertyType.NONE;
 			PossibleAnomalyProperties posProps = PossibleAnomalyProperties.S;
 			if ( intGraph < 0 || intGraph >= AnomalyGraphsList.S.AnomalyGraphPrefabs.Count )
 			{
@@ -231,7 +231,7 @@ namespace Anomalies
 
 			
 			if (isMain) {
-				pType = AnomalyPropertyType.Nothing;
+				pType = AnomalyPropertyType.NONE;
 	
 				for (int i = 0; i < ApplyProperties.Count; i++) {
 					pType |= posProps.PossibleProperties [ApplyProperties [i]].Type;

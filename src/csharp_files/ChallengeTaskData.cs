@@ -16,7 +16,7 @@ public class ChallengeTaskData : BaseTaskData
     {
         get
         {
-            if (state == States.STARTED && TargetObjectsCount > 0 && CurrentAmount >= TargetObjectsCount && CanBeCompletedPrematurely)
+            if (state == States.ACTIVE && TargetObjectsCount > 0 && CurrentAmount >= TargetObjectsCount && CanBeCompletedPrematurely)
             {
                 state = States.COMPLETED;
                 player.tasksManager.OnChallengeTaskCompleted(this);

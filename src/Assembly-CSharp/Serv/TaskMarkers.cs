@@ -157,7 +157,7 @@ public class TaskMarkers : MonoBehaviour
 		List<RadarItem> list = new List<RadarItem>();
 
 
-		AnomalyDetectorItem	anomalyDetector	= (AnomalyDetectorItem)GameClient.player.InventorySlots.GetItemForSlot(InventorySlots.Slot.INFO);
+		AnomalyDetectorItem	anomalyDetector	= (AnomalyDetectorItem)GameClient.player.InventorySlots.GetItemForSlot(InventorySlots.AnomaliesDetectorSlotID);
 
 		if (anomalyDetector == null || (GameClient.player.PlayerData.DisableRadar && !anomalyDetector.DoesResistInterference))
 		{

@@ -632,7 +632,7 @@ public abstract class EntityController : RespawnableObject, IInteractiveEntity, 
             for (int j = 0; j < item.Amount; j++)
             {
                 GameObject inst = (GameObject)Instantiate(go);
-                if (item.sourceType == ItemsStorage.Types.ARTIFACT)
+                if (item.sourceType == LootGroupVariant.SourceTypes.ARTIFACTS)
                 {
                     ArtifactPickup artPickup = inst.GetComponent<ArtifactPickup>();
                     artPickup.ArtId = item.ID;

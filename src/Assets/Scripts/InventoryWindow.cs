@@ -2264,7 +2264,7 @@ public class InventoryWindow : UIWindow
 		{
 			ItemsStorage.AdditionStatus result = ItemsStorage.AdditionStatus.NOT_ENOUGH_SPACE;
 			GameClient.player.MoveItemToWarehouse(CurrentWarehouse, specificItem, out result);
-			if (result != ItemsStorage.AdditionStatus.SUCCESS)
+			if (result != ItemsStorage.AdditionStatus.ADDED)
 			{
 				showWarehouseOutOfSpaceMessage();
 			}
@@ -2285,7 +2285,7 @@ public class InventoryWindow : UIWindow
 	private void processItemsMovementToWarehouse(int itemID, int amount = 1)
 	{
 		ItemsStorage.AdditionStatus result = GameClient.player.MoveItemToWarehouse(CurrentWarehouse, itemID, amount);
-		if (result != ItemsStorage.AdditionStatus.SUCCESS)
+		if (result != ItemsStorage.AdditionStatus.ADDED)
 		{
 			showWarehouseOutOfSpaceMessage();
 		}
@@ -2318,12 +2318,12 @@ public class InventoryWindow : UIWindow
 			for (int k = 0; k < tempItemsList.size; k++)
 			{
 				GameClient.player.MoveItemToWarehouse(CurrentWarehouse, tempItemsList.buffer[k], out result);
-				if (result != ItemsStorage.AdditionStatus.SUCCESS)
+				if (result != ItemsStorage.AdditionStatus.ADDED)
 				{
 					break;
 				}
 			}
-			if (result == ItemsStorage.AdditionStatus.SUCCESS)
+			if (result == ItemsStorage.AdditionStatus.ADDED)
 			{
 				i--;
 			}

@@ -283,7 +283,7 @@ public class OutburstController : MonoBehaviour
                     {
                         float randDamage = UnityEngine.Random.Range(CurDamage.MinDPT, CurDamage.MaxDPT) * DamageMod;
                         FPSPlayer.Instance.ApplyDamage(null, randDamage, CurDamage.DamType, DeathReason.OUTBURST, false, CharacterDamage.DamageDirection.UNKNOWN_SIDE, false, CurDamage.PainColor);
-                        if (Useful.GetCurrentMapType() == MapType.STORY || !GameSettings.S.STORY2IsMoraleHidden)
+                        if (Useful.GetCurrentMapType() == MapTypes.PRIMARY || !GameSettings.S.STORY2IsMoraleHidden)
                         {
                             float randAwk = UnityEngine.Random.Range(CurDamage.MinMPT, CurDamage.MaxMPT) * DamageMod;
                             GameClient.player.PlayerData.ChangeMorale(-randAwk, DeathReason.OUTBURST);

@@ -340,7 +340,7 @@ public class GameSettings : ISerializable
 
 	public Dictionary<CompletionType, float> MoralePerCompletion = new Dictionary<CompletionType, float>();
 	public Dictionary<int, MoraleAndSatiation> InsanitySeizureBonus = new Dictionary<int, MoraleAndSatiation>();
-	public Dictionary<int, CraftReplacementData> CraftIngredientsReplacementMap = new Dictionary<int, CraftReplacementData>();
+	public Dictionary<int, PlayerItemData> CraftIngredientsReplacementMap = new Dictionary<int, PlayerItemData>();
 	public Dictionary<int, int> TutorialQuestsNeededToUnblockShortcutsMap = new Dictionary<int, int>();
 
 	public Dictionary<int, int> AcidPuddleExchangeMap = new Dictionary<int, int>();
@@ -438,7 +438,7 @@ public class GameSettings : ISerializable
 	{
 		get
 		{
-			if (Useful.GetCurrentMapType() == MapTypes.PrimaryMap)
+			if (Useful.GetCurrentMapType() == MapTypes.PRIMARY)
 			{
 				return PrimaryMapSleepingBagMinSleepDelay;
 			}
@@ -868,7 +868,7 @@ public class GameSettings : ISerializable
 		}
 
 		writer.Write(CraftIngredientsReplacementMap.Count);
-		foreach (KeyValuePair<int, CraftReplacementData> kvp in CraftIngredientsReplacementMap)
+		foreach (KeyValuePair<int, PlayerItemData> kvp in CraftIngredientsReplacementMap)
 		{
 			writer.Write(kvp.Key);
 			writer.Write(kvp.Value.ItemID);
@@ -1335,7 +1335,7 @@ public class GameSettings : ISerializable
 		for (int i = 0; i < count; i++)
 		{
 			int recipeID = reader.ReadInt32();
-			CraftReplacementData replacementData = new CraftReplacementData();
+			PlayerItemData replacementData = new PlayerItemData();
 			replacementData.ItemID = reader.ReadInt32();
 			replacementData.Amount = reader.ReadInt32();
 			CraftIngredientsReplacementMap.Add(recipeID, replacementData);

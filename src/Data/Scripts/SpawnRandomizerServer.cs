@@ -574,7 +574,7 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
         {
             return obj.myObj;
         }
-		else if (obj.SpecObjType != SpecObjectType.NONE)
+		else if (obj.SpecObjType != SpecialObjectType.None)
 		{
 			Transform tr = obj.myObj.transform;
 			tr.position = position;
@@ -1232,7 +1232,7 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
 				break;
 			}
 		}
-		if(qTask != null && qTask.Type == QuestTaskType.Collection && !qTask.IsIndicationForbidden)
+		if(qTask != null && qTask.Type == TaskTypes.FIND_ITEM && !qTask.IsIndicationForbidden)
 		{
 			MarkeredItems = PickupObject.GetAllObjectsByID(qTask.TargetID);
 		}

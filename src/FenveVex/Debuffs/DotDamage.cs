@@ -97,6 +97,11 @@ namespace Debuffs
                 SetParticles(victim);
             }
         }
+        public override void UpgradeDebuff(float amount)
+        {
+            MinDmg *= amount;
+            MaxDmg *= amount;
+        }
         protected override void OnActivation()
         {
         }

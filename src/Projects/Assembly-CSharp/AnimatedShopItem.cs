@@ -1,5 +1,4 @@
 using UnityEngine;
-using ShopLocalizationInfo = GlobalConstants.ShopLocalizationInfo;
 
 public class AnimatedShopItem : CachedMonoBehaviour
 {

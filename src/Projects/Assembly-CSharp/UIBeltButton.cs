@@ -2,6 +2,9 @@ using UnityEngine;
 
 public class UIBeltButton : UICustomButton
 {
+    public enum Phases { Item, Slot }
+    public enum SpritePhases { Cooldown = OverlaySpriteIndex }
+
     public UICustomProgressBar ProgressBar;
     public Item CurrentItem;
 

@@ -4,6 +4,8 @@ using System;
 [ExecuteInEditMode]
 public class UICheckButton : UICustomButton
 {
+    public enum Phases { Normal }
+
     public bool GroupCheckButtons;
 
     public UISprite PressedState;

@@ -72,6 +72,11 @@ namespace Debuffs
             SetParticles(victim);
         }
         
+        public override void UpgradeDebuff(float amount)
+        {
+            HealAmount *= amount;
+        }
+
         protected override void OnActivation()
         { }
         protected override void OnDeactivation()

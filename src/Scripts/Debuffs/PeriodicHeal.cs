@@ -66,6 +66,11 @@ namespace Debuffs
             base.FromCurvyParams(par, t, damageMod);
         }
 
+        public override void UpgradeDebuff(float amount)
+        {
+            HealAmount *= amount;
+        }
+
         protected override void Act(ISupportDebuffs victim)
         {
             victim.ApplyDamage(null, -Mathf.Min(victim.MaxHP - victim.HP, HealAmount), DamageType.NOTYPE, false,

@@ -157,7 +157,7 @@ public class ArtifactItem : Item
 
             IndependentDebuffsManager anotherArt = anotherArtifact.MyEffects;
             var index = 0;
-            var anotherDebuff = (TimeDependentDebuff)anotherArt.FindDebuffByType(Type, Dtype, out index);
+            var anotherDebuff = (TimeDependentDebuff)anotherArt.FindDebuffByType(Type, Dtype, ref index);
             int firstAddedIndex = characteristicsList.size;
             if (anotherDebuff!=null)
             {
@@ -234,7 +234,7 @@ public class ArtifactItem : Item
         DamageType Dtype = debuff.type == DebuffType.RESISTANCE ? ((ResistanceDownDebuff)debuff).ResistType : DamageType.NOTYPE;
 
         int index = 0;
-        var debuff2 = (TimeDependentDebuff)(another.MyEffects.FindDebuffByType(Type, Dtype, out index));
+        var debuff2 = (TimeDependentDebuff)(another.MyEffects.FindDebuffByType(Type, Dtype, ref index));
         if (debuff2!=null)
         { 
             //forumla:baseamount + 0.2*anotheramount//0.1 если anotheramount < 0

@@ -360,7 +360,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 				if (zone != null && !QuestZoneTrigger.HasPlayerEnteredZone(zone.ID)) {
 					showRadarObject(playerTransform, UIRadarObject.Types.TEXTURE, zone.CachedTransform.position, "/Info/QuestIcon_Radar", Color.white);
 				}
-			} else if (activeTask.State == BaseTaskData.States.UNREPORTED) {
+			} else if (activeTask.State == BaseTaskData.States.ACTIVE) {
 				if (activeTask.Type == TaskTypes.REACH_ZONE) {
 					QuestZoneTrigger zone = QuestZoneTrigger.GetZone(activeTask.TargetID);
 					if (zone != null && !QuestZoneTrigger.HasPlayerEnteredZone(zone.ID)) {
@@ -520,7 +520,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 			// Check if a shortcut for such item already exists, do not show another one in that case.
 			for (int i = 0; i < craftShortcutButtons.size; i++) {
 				UICraftShortcutButton shortcut = craftShortcutButtons.buffer[i];
-				if (shortcut.Visible && shortcut.SpecialType == UICraftShortcutButton.SpecialTypes.USUAL_SHORTCUT &&
+				if (shortcut.Visible && shortcut.SpecialType == UICraftShortcutButton.SpecialTypes.NONE &&
 					shortcut.CurrentRecipe.ResultingItemID == recipe.ResultingItemID && shortcut.CurrentRecipe.InteractionType != RecipeData.InteractionTypes.ACTIVATION && shortcut.CurrentRecipe.InteractionType != RecipeData.InteractionTypes.RECHARGE) {
 					return false;
 				}
@@ -646,6 +646,149 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 		}
 	}
 
+	// Shows the shortcuts of the construction the player stands at (or takes them down when he leaves it).
+	private void updateNearbyConstructionShortcuts(RecipeData.Types constructionType, bool bShow) {
+		if (bBlockNearbyConstructionShortcutsUpdate) {
+			return;
+		}
+
+		for (int i = 0; i < craftShortcutButtons.size; i++) {
+			UICraftShortcutButton button = craftShortcutButtons.buffer[i];
+			if (button.Visible && !button.ProgressBar.Visible && (button.SpecialType != UICraftShortcutButton.SpecialTypes.NONE || button.VanishingTime == 0f)) {
+				button.SetData(null, null, 0f);
+			}
+		}
+
+		CraftHeaderLabel.Visible = bShow;
+		if (!bShow) {
+			return;
+		}
+		updateCraftHeaderText();
+
+		switch (constructionType) {
+			case RecipeData.Types.CONSTRUCTION:
+				if (nearestPlaceholderTrigger != null) {
+					showSpecialCraftShortcut(UICraftShortcutButton.SpecialTypes.BUILD_BUTTON, nearestPlaceholderTrigger.Placeholder.Recipe.GetActualCraftTime(1f), null);
+					if (nearestPlaceholderTrigger.ManualPlaceholderRecipeID == -1) {
+						showSpecialCraftShortcut(UICraftShortcutButton.SpecialTypes.BUILD_CANCEL_BUTTON, 0f, null);
+					}
+				}
+				break;
+
+			case RecipeData.Types.PUDDLE:
+				Dictionary<int, int> exchangeMap = FPSPlayer.Instance.PuddleZoneType == WaterFreeZoneTrigger.ZoneTypes.ACID ? settings.AcidPuddleExchangeMap : settings.WaterPuddleExhchangeMap;
+				foreach (KeyValuePair<int, int> pair in exchangeMap) {
+					List<Item> items = player.Inventory.GetItemsByID(pair.Key);
+					if (items != null && items.Count > 0) {
+						showSpecialCraftShortcut(UICraftShortcutButton.SpecialTypes.PUDDLE_SHORTCUT, 0f, items[0]);
+					}
+				}
+				break;
+
+			case RecipeData.Types.CONSTRUCTION_BLOCK_UPGRADE:
+				if (nearestUpgradableConstructionBlock != null) {
+					RecipeData upgradeRecipe = recipesManager[nearestUpgradableConstructionBlock.UpgradeRecipeID];
+					bool bIsExtension;
+					bFenceCanBeUpgraded = player.DoesPlayerHaveEnoughCollectiblesForPurchase(null, upgradeRecipe, out bIsExtension);
+					showSpecialCraftShortcut(UICraftShortcutButton.SpecialTypes.UPGRADE_BUTTON, upgradeRecipe.GetActualCraftTime(1f), null);
+				}
+				break;
+
+			default:
+				HashSet<RecipeData.Types> recipeTypes = new HashSet<RecipeData.Types>();
+				RecipeData.GetCompatibleRecipeTypes(constructionType, ref recipeTypes);
+				foreach (RecipeData.Types recipeType in recipeTypes) {
+					showConstructionShortcuts(recipeType);
+				}
+				break;
+		}
+
+		CraftShortcutsGroup.Reposition();
+	}
+
+	private void showSpecialCraftShortcut(UICraftShortcutButton.SpecialTypes specialType, float craftTime, Item item) {
+		for (int i = 0; i < craftShortcutButtons.size; i++) {
+			if (!craftShortcutButtons.buffer[i].Visible) {
+				craftShortcutButtons.buffer[i].SetCustomData(specialType, craftTime, item);
+				return;
+			}
+		}
+	}
+
+	// Fills the fuel buttons: the ingredients of the nearest placeholder, or the fuel a campfire, fireplace or stove burns.
+	private void updateCampfireFuelButtons() {
+		int index = 0;
+		ConstructionPlaceholderTrigger placeholderTrigger = nearbyConstructionType == RecipeData.Types.CONSTRUCTION ? ConstructionPlaceholderTrigger.NearestPlaceholder : null;
+
+		if (placeholderTrigger != null) {
+			ConstructionPlaceholder placeholder = placeholderTrigger.Placeholder;
+			bConstructionCanBeBuilt = true;
+			foreach (KeyValuePair<int, int> pair in placeholder.Recipe.RequiredIngredientsMap) {
+				Item item = shopManager.GetAnyShopItem(pair.Key) ?? artifactsDescriptions.GetItemByID(pair.Key);
+				if (item == null) {
+					bConstructionCanBeBuilt = false;
+					continue;
+				}
+				int addedAmount = placeholder.GetTotalAmount(pair.Key);
+				int inventoryAmount = player.Inventory.GetTotalAmount(pair.Key);
+				bool bAdded = addedAmount >= pair.Value;
+				CampfireFuelButtonStates state = bAdded ? CampfireFuelButtonStates.INGREDIENTS_ADDED :
+					(inventoryAmount > 0 ? CampfireFuelButtonStates.INGREDIENTS_CAN_BE_ADDED : CampfireFuelButtonStates.NO_INGREDIENTS);
+				RecipeData optimalRecipe = null;
+				if (!bAdded && inventoryAmount == 0) {
+					// Let the player craft a missing ingredient right away.
+					recipesManager.FindRecipes(item.ID, null, ref recipesList);
+					optimalRecipe = recipesManager.SelectOptimalRecipe(ref recipesList);
+				}
+				showCampfireFuelButton(ref index, (int)state, !bAdded, item.IconName,
+					(bAdded ? encodedAllIngredientsAddedColor : encodedInsufficientAmountColor) + addedAmount + " / " + pair.Value + "[-]", string.Empty, new IngredientData(item.ID, optimalRecipe));
+				if (addedAmount + inventoryAmount < pair.Value) {
+					bConstructionCanBeBuilt = false;
+				}
+			}
+		} else if (nearbyConstructionType == RecipeData.Types.CAMPFIRE || nearbyConstructionType == RecipeData.Types.FIREPLACE || nearbyConstructionType == RecipeData.Types.STOVE) {
+			campfireIngredientsMap.Clear();
+			for (int i = 0; i < CampfireFuelTypesOrder.Length; i++) {
+				List<Item> items = player.Inventory.GetItemsByType(CampfireFuelTypesOrder[i]);
+				for (int j = 0; items != null && j < items.Count; j++) {
+					Item item = items[j];
+					float thermalPower = item.Type == Item.Types.FIREWOOD ? ((FirewoodItem)item).ThermalPower : (item.Type == Item.Types.WEAPON ? ((WeaponItem)item).ThermalPower : 0f);
+					if (thermalPower > 0f) {
+						int amount = 0;
+						campfireIngredientsMap.TryGetValue(item.ID, out amount);
+						campfireIngredientsMap[item.ID] = amount + item.Amount;
+					}
+				}
+			}
+			foreach (KeyValuePair<int, int> pair in campfireIngredientsMap) {
+				Item item = shopManager.GetAnyShopItem(pair.Key) ?? artifactsDescriptions.GetItemByID(pair.Key);
+				float realThermalPower = item.Type == Item.Types.FIREWOOD ? ((FirewoodItem)item).RealThermalPower : ((WeaponItem)item).RealThermalPower;
+				showCampfireFuelButton(ref index, (int)CampfireFuelButtonStates.DEFAULT, true, item.IconName, "+" + DayController.GHoursToString(realThermalPower), "1 / " + pair.Value, pair.Key);
+			}
+		}
+
+		for (int i = index; i < campfireFuelButtons.size; i++) {
+			campfireFuelButtons.buffer[i].Visible = false;
+		}
+		ConstructionHeaderLabel.Visible = placeholderTrigger != null;
+		CampfireFuelHeaderLabel.Visible = placeholderTrigger == null && index > 0;
+		CampfireFuelGroup.Reposition();
+	}
+
+	private void showCampfireFuelButton(ref int index, int phase, bool bClickable, string iconName, string text, string overlayText, object userData) {
+		if (index >= campfireFuelButtons.size) {
+			return;
+		}
+		UICustomButton button = campfireFuelButtons.buffer[index++];
+		button.Phase = phase;
+		button.IsClickable = bClickable;
+		button.DynamicIcon = iconName;
+		button.Text = text;
+		button.OverlayText = overlayText;
+		button.UserData = userData;
+		button.Visible = true;
+	}
+
 	public bool ShowCraftShortcutButton(int recipeID, int itemID, float visibilityTime, bool bPreventVanishing = false) {
 		RecipeData recipe = recipesManager[recipeID];
 		Item item = shopManager.GetAnyShopItem(itemID);
@@ -656,7 +799,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 		return ShowCraftShortcutButton(recipe, item, visibilityTime, bPreventVanishing);
 	}
 
-	public bool ShowCraftShortcutButton(RecipeData recipe, Item item, float visibilityTime, bool bPreventVanishing = false) {
+	public bool ShowCraftShortcutButton(RecipeData recipe, Item item, float visibilityTime = 0f, bool bPreventVanishing = false) {
         if (ConstructionHeaderLabel.Visible) {
             return false;
         }
@@ -667,7 +810,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 			UICraftShortcutButton button = craftShortcutButtons.buffer[i];
 			if (button.Visible) {
 				visibleButtonsAmount++;
-				if (button.SpecialType == UICraftShortcutButton.SpecialTypes.USUAL_SHORTCUT &&
+				if (button.SpecialType == UICraftShortcutButton.SpecialTypes.NONE &&
 					button.CurrentRecipe.InteractionType == recipe.InteractionType && (button.CurrentRecipe.ID == recipe.ID || button.CurrentItem.ID == item.ID)) {
 					return true;
 				}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AIHelpers;
+using Pathfinding;
 using UnityEngine;
 
 public class BetterAI : CachedMonoBehaviour

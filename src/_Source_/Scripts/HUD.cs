@@ -175,7 +175,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 						}
 						if (description.Length > 0)
 						{
-								showQuestMessage(description);
+								showQuestMessage(description, false);
 						}
 						
 				}
@@ -266,7 +266,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 
 						public void OpenTasksWindow()
 						{
-								GlobalTasksWindow.RequestedFilter = globalPlayerData.IsSurvivalMode() ? GlobalTasksWindow.Filters.SURVIVAL : GlobalTasksWindow.Filters.QUESTS;
+								GlobalTasksWindow.RequestedFilter = globalPlayerData.IsSurvivalMode() ? GlobalTasksWindow.Filters.GLOBAL_TASKS : GlobalTasksWindow.Filters.QUEST_TASKS;
 								UIWindowsManager.OpenWindow<GlobalTasksWindow>(UIWindow.AnimationTypes.TOP);
 						}
 
@@ -324,7 +324,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 													}
 							  				}
 										
-											player.AutoEquipItem(itemsOfSameKind[0], (Player.ItemUsageTypes) (Player.ItemUsageTypes.SLOT_1 + slotIndex));																		
+											player.AutoEquipItem(itemsOfSameKind[0], InventorySlots.FirstBeltItemSlotID + slotIndex);																		
 										}
 								}
 						}
@@ -605,7 +605,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 										  			ShowPopupMessage(sourceItemTitle + " -1", 1, uiColors.ExpiredItemMessageColor, "Items", sourceItemIconName, string.Empty, string.Empty, UIPopupLabel.IconAlignTypes.LEFT);
 										   			ShowPopupMessage(HUD.PopupMessageAnimationTypes.FROM_CENTER_TO_INVENTORY, itemToGet.Title, 1, uiColors.ItemPickupMessageColor, "Items", itemToGet.IconName, string.Empty, string.Empty, UIPopupLabel.IconAlignTypes.LEFT);
 										   			player.Inventory.AddItem(itemToGet);
-										   			player.AutoEquipItem(itemToGet, Player.ItemUsageTypes.NONE);
+										   			player.AutoEquipItem(itemToGet);
 								   		}
 								}
 						    }						    

@@ -311,7 +311,7 @@ public class GlobalPlayerData : ISerializable {
             }
             int iapIdentifier = IAPIdentifiers.S.FindIDByValue(virtualGood.ItemId);
             IAPContainer iapContainer = IAPData.S[iapIdentifier];
-            if (iapContainer == null || iapContainer.Type != IAPContainer.ContainerTypes.CURRENCY) {
+            if (iapContainer == null || iapContainer.Type != IAPContainer.EntityTypes.ITEM) {
                 continue;
             }
             Item shopItem = ShopsManager.S.GetAnyShopItem(iapContainer.EntityID);

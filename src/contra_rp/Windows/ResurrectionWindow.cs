@@ -182,7 +182,7 @@ public class ResurrectionWindow : UIWindow
         }
         else
         {
-            StatusLabel.text = Locale.Instance.Get((int)Useful.GetCurrentMapType() == (int)MapType.STORY ? "UI/Resurrection/NoRevivalItems_STORY1" : "UI/Resurrection/NoRevivalItems");
+            StatusLabel.text = Locale.Instance.Get((int)Useful.GetCurrentMapType() == (int)MapTypes.PRIMARY ? "UI/Resurrection/NoRevivalItems_STORY1" : "UI/Resurrection/NoRevivalItems");
         }
 
         string dynamicIcon = string.Empty;

@@ -141,7 +141,7 @@ public class RecipesManager : ISerializable
 		return null;
 	}
 
-	public RecipeData FindRecipe(int resultingItemID, HashSet<RecipeData.Types> supportedRecipeTypesSet)
+	public RecipeData FindRecipe(int resultingItemID, HashSet<RecipeData.Types> supportedRecipeTypesSet = null)
 	{
 		foreach (var kvPair in RecipesMap) 
 		{

@@ -44,7 +44,7 @@ public class ShopData : ISerializable
 
 			item.Load(reader);
 
-			if (itemType == Item.Types.CASH ||
+			if (itemType == Item.Types.AMMO ||
 				itemType == Item.Types.COLLECTIBLE ||
 				itemType == Item.Types.EXPLOSIVE ||
 				itemType == Item.Types.FIREWOOD ||

@@ -15,7 +15,7 @@ public class UISlotButton : UICheckButton
 	/// <summary>
 	/// Equipment type.
 	/// </summary>
-	public Item.EquipmentTypes EquipmentType = Item.EquipmentTypes.NONE;
+	public Item.EquipmentTypes EquipmentType = Item.EquipmentTypes.OTHER;
 		
 	/// <summary>
 	/// Slot ID.
@@ -255,7 +255,7 @@ public class UISlotButton : UICheckButton
 		}
 		
 		if(CurrentItem == null ||
-		   CurrentItem.EquipmentType == Item.EquipmentTypes.NONE ||
+		   CurrentItem.EquipmentType == Item.EquipmentTypes.OTHER ||
 		   CurrentItem.EquipmentType == Item.EquipmentTypes.PLASMA_COLLECTOR)
 		{
 			return;

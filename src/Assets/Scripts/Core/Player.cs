@@ -366,7 +366,7 @@ public class Player
 
 	public Item ActivateArtifact(ArtifactItem artifact)
 	{
-		if (artifact.State != ArtifactItem.States.READY_FOR_ACTIVATION)
+		if (artifact.State != ArtifactItem.States.INACTIVE)
 		{
 			Debug.LogError("Can't activate artifact - invalid artifact state " + artifact.State + "!");
 
@@ -720,7 +720,7 @@ public class Player
 	{
 		bool result = false;
 
-		if (!bSynchronization && container.CurrencyType != IAPContainer.CurrencyTypes.FREE) // Shouldn't reregister purchase during synchronization
+		if (!bSynchronization && container.CurrencyType != IAPContainer.CurrencyTypes.REAL_MONEY) // Shouldn't reregister purchase during synchronization
 		{
 			GlobalPlayerData.S.SpendCurrency(container.CurrencyType, container.CostInVirtualCurrency);
 			GlobalPlayerData.S.RegisterIAPContainerPurchasedForVirtualCurrency(container.ID);
@@ -1416,7 +1416,7 @@ public class Player
 
     public void CompensateUsedItem(int itemID, int usedAmount, bool bAllowAgregation)
     {
-        CraftReplacementData replacementData = null;
+        PlayerItemData replacementData = null;
 
         if (GameSettings.S.CraftIngredientsReplacementMap.TryGetValue(itemID, out replacementData))
         {
@@ -2069,7 +2069,7 @@ public class Player
 		return true;
 	}
 
-	public bool SellItem(Item item, int quantity)
+	public bool SellItem(Item item, int quantity = 1)
 	{
 		if (quantity > item.Amount)
 		{
@@ -2091,7 +2091,7 @@ public class Player
 		return true;
 	}
 	
-	public bool ThrowItemAway(Item item, int quantity, bool bRefund = false)
+	public bool ThrowItemAway(Item item, int quantity = 1, bool bRefund = false)
 	{
 		if (quantity > item.Amount)
 		{
@@ -2786,7 +2786,7 @@ public class Player
 		return status;
 	}
 
-	public ItemsStorage.AdditionStatus WithdrawItemFromWarehouse(ItemsStorage warehouse, int itemID, int amount)
+	public ItemsStorage.AdditionStatus WithdrawItemFromWarehouse(ItemsStorage warehouse, int itemID, int amount = 1)
 	{
 		ItemsStorage.AdditionStatus status = ItemsStorage.AdditionStatus.ADDED;
 		
@@ -4143,7 +4143,7 @@ public class Player
 	}
 
 
-	public ItemsStorage GenerateChest(int dropListID, System.Action<ItemsStorage> callBack)
+	public ItemsStorage GenerateChest(int dropListID, System.Action<ItemsStorage> callBack = null)
 	{
 		return GenerateChest(dropListID, -1, callBack);
 	}
@@ -4714,7 +4714,7 @@ public class Player
 			}
 
 			// If task is generated (no item by default) - take needed items from the player inventory
-			if (questTask.IsGeneratedQuest && questTask.Type == TaskTypes.COLLECT)
+			if (questTask.IsGeneratedQuest && questTask.Type == TaskTypes.FIND_ITEM)
 			{
 				int amount = questTask.TargetObjectsCount;
 
@@ -4862,7 +4862,7 @@ public class Player
 							{
 								UIMessageBoxSettings mboxSettings = new UIMessageBoxSettings();
 
-								mboxSettings.Mode = (UIMessageBox.Modes)(bIsTutorialMode ? UIMessageBox.Modes.OK : UIMessageBox.Modes.OK_NO);
+								mboxSettings.Mode = (UIMessageBox.Modes)(bIsTutorialMode ? UIMessageBox.Modes.OK : UIMessageBox.Modes.YES_NO);
 								mboxSettings.Message = Locale.Instance.Get(bIsTutorialMode ? "UI/TutorialModeEndMessage" : "UI/STORYModeEndMessage");
 								mboxSettings.LeftButtonText = Locale.Instance.Get(bIsTutorialMode ? "UI/Global/Ok" : "UI/Global/No");
 

@@ -521,7 +521,7 @@ public class CharacterDamage : RespawnableObject, ISupportDebuffs, IUITarget
 	}
 	
 	public void ApplyDamage(Transform attacker, float damage, Debuffs.DamageType damageType, bool bAttackedByPlayer, DeathReason source, 
-	                        bool bFromDebuff, bool bRangedAttack, float impulse = 0, Color? painColor = null)
+	                        bool bFromDebuff = false, bool bRangedAttack = false, float impulse = 0, Color? painColor = null)
 	{
 		if (hitPoints <= 0 || this.IsInvincible) return;
 		float damageMult = 0;
@@ -582,7 +582,7 @@ public class CharacterDamage : RespawnableObject, ISupportDebuffs, IUITarget
 		for (int i = 0; i < GameClient.player.tasksManager.ChallengeTasks.Count; ++i)
 		{
 			ChallengeTaskData challengeTaskData = GameClient.player.tasksManager.ChallengeTasks[i];
-			if (challengeTaskData.State == ChallengeTaskState.NotCompleted && challengeTaskData.TargetSkillPointsModifier != 1.0f && challengeTaskData.TargetID == ID)
+			if (challengeTaskData.State == BaseTaskData.States.ACTIVE && challengeTaskData.TargetSkillPointsModifier != 1.0f && challengeTaskData.TargetID == ID)
 			{
 				skillPointsAmount *= challengeTaskData.TargetSkillPointsModifier;
 			}

@@ -1,4 +1,3 @@
-using Holoville.HOTween;
 
 using System.Collections;
 using System.Collections.Generic;
@@ -7,11 +6,9 @@ using UnityEngine;
 
 #region
 
-using Debuffs = Hunter.Debuffs;
 
 #endregion
 
-using SaveCuratorGroups = SaveCurator.SaveHelpers.SerializationGroups;
 
 public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 {

@@ -745,7 +745,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
     {
         get
         {
-            List<Item> items = Owner.Inventory.GetItems(Item.Types.VIP, (int)VIPItem.Subtypes.GD);
+            List<Item> items = Owner.Inventory.GetItems(Item.Types.VIP, (int)VIPItem.Types.EXPERIENCE_MULTIPLIER);
             if (items != null && items.Count > 0)
             {
                 VIPItem vipItem = (VIPItem)items[0];
@@ -1071,7 +1071,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
         { 
             _DisableRadar = Mathf.Max(_DisableRadar + (value ? 1 : -1), 0); 
             
-            AnomalyDetectorItem detectorItemInHands = (AnomalyDetectorItem)Owner.InventorySlots.GetItemForSlot(InventorySlots.Slots.DETECTOR);
+            AnomalyDetectorItem detectorItemInHands = (AnomalyDetectorItem)Owner.InventorySlots.GetItemForSlot(InventorySlots.AnomaliesDetectorSlotID);
             if (detectorItemInHands != null)
             {
                 bAnomalyDetectorResistsInterference = detectorItemInHands.DoesResistInterference = true;
@@ -1198,7 +1198,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
     /// <param name="source"></param>
     /// <param name="bAttackedByPlayer"></param>
     public void ApplyDamage(Transform attacker, float damage, Debuffs.DamageType damageType, bool bAttackedByPlayer,
-        DeathReason source, bool bFromDebuff, bool bRangedAttack, float impulse, Color? painColor = null)
+        DeathReason source, bool bFromDebuff = false, bool bRangedAttack = false, float impulse = 0f, Color? painColor = null)
     {
         if (FPSPlayer.Instance != null)
         {
@@ -1745,7 +1745,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
             }
             else
             {
-                if (container.Type == IAPContainer.TypesOfContainer.ITEMS)
+                if (container.Type == IAPContainer.EntityTypes.ITEM)
                 {
                     // unique items, recreating the inventory from the bottom up is no bueno
                     Item data = ShopsManager.S.GetAnyShopItem(container.EntityID);
@@ -1828,7 +1828,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
             }
             else
             {
-                if (container.Type == IAPContainer.TypesOfContainer.ITEMS)
+                if (container.Type == IAPContainer.EntityTypes.ITEM)
                 {
                     // get component item to get list of items from the global inventory
                     // unique items, recreating the inventory from the bottom up is no bueno

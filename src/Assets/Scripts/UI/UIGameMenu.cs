@@ -390,7 +390,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
               }
 
               if (menuSettingsWindowInstance == null)
-                menuSettingsWindowInstance = UIWindowsManager.OpenWindow<MenuSettingsWindow_PC>(UIWindow.AnimationTypes.NONE, false);
+                menuSettingsWindowInstance = UIWindowsManager.OpenWindow<MenuSettingsWindow_PC>(UIWindow.AnimationTypes.NONE);
               break;
 
             case SettingsModes.HOT_KEYS:
@@ -401,7 +401,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
                 menuSettingsWindowInstance = null;
               }
 
-              menuHotKeysWindowInstance = UIWindowsManager.OpenWindow<MenuHotKeysWindow>(UIWindow.AnimationTypes.NONE, false);
+              menuHotKeysWindowInstance = UIWindowsManager.OpenWindow<MenuHotKeysWindow>(UIWindow.AnimationTypes.NONE);
               break;
           }
         }
@@ -428,11 +428,11 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
           {
             UI.ShowSimpleMessageBox(Locale.Instance.Get("UI/Settings/RestartNeededMessage"), UIMessageBox.BackgroundTypes.DEFAULT, () =>
             {
-              UIWindowsManager.OpenWindow<HelpWindow>(UIWindow.AnimationTypes.FADE_AND_SCALE, false);
+              UIWindowsManager.OpenWindow<HelpWindow>(UIWindow.AnimationTypes.FADE_AND_SCALE);
             });
           }
           else
-            UIWindowsManager.OpenWindow<HelpWindow>(UIWindow.AnimationTypes.FADE_AND_SCALE, false);
+            UIWindowsManager.OpenWindow<HelpWindow>(UIWindow.AnimationTypes.FADE_AND_SCALE);
 
           HelpWindow.OnClosed = () => 
           {
@@ -533,7 +533,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
     CurrentQuestTaskItem = UI.AddUIObject<UIMenuTaskItem>(StatesListView.CachedTransform.parent.gameObject,
                                                           IsStandalone ? CustomCurrentTaskPrefab : TasksListView.ItemPrefab);
     CurrentQuestTaskItem.Visible = false;
-    UI.Reposition(CurrentQuestTaskItem, CurrentQuestTaskItemPosition.x, CurrentQuestTaskItemPosition.y);
+    UI.RepositionXY(CurrentQuestTaskItem, CurrentQuestTaskItemPosition.x, CurrentQuestTaskItemPosition.y);
 
     LeftButton.onClickAction = onLeftButtonClick;
     RightButton.onClickAction = onRightButtonClick;
@@ -765,7 +765,7 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
       {
         IAPProductData.Buy(string.Empty); // localPayload (parameter of 'Buy' method) is always empty for simplicity
 
-        if (container.Type == IAPContainer.ContentTypes.ITEM) // for now we should process only item container
+        if (container.Type == IAPContainer.EntityTypes.ITEM) // for now we should process only item container
         {
           Item realItem = ShopsManager.S.GetAnyShopItem(container.EntityID);
           if (realItem.Type == Item.Types.SPECIAL)
@@ -788,6 +788,23 @@ public partial class UIGameMenu : CachedMonoBehaviour, ISupportGamePad, IShopOwn
 
     Debug.LogError("ERROR - unsupported operation!");
     return false;
+  }
+
+  public void RefreshItem(RecipeData recipe)
+  {
+    ShopItemsListConfigurator listItem = shopItemsList.GetItemByID(recipe);
+    if (listItem != null)
+      shopItemsList.UpdateItem(listItem, true);
+  }
+
+  public void RefreshList()
+  {
+    fillShopItemsList();
+  }
+
+  // the menu shop lists in-app containers only: it has no filters to switch
+  public void SwitchToMode(ShopWindow.Filters newMode)
+  {
   }
   #endregion
 

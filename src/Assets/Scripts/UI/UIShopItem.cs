@@ -283,7 +283,7 @@ public class UIShopItem : UIControl
 					Background.Phase = (int)(bIsRecipeBonus ? 
 						BackgroundPhases.SPECIAL : BackgroundPhases.DEFAULT);					
 
-					bool hasToDisplayRegularIcon;
+					bool hasToDisplayRegularIcon = false;
 
 					bool bRequiredConstructionIsBuidlt = Recipe != null ? 
 						GameClient.player.HasPlayerBuiltRequiredConstruction(Recipe, false) : 

@@ -225,7 +225,7 @@ public class UICustomProgressBar : UIControl
         return Mathf.Round(currentHeight * heightScaleFactor - currentHeight);
     }
 
-    public void SetProgress(float progress, float min, float max, bool bForce = false)
+    public void SetProgress(float progress, float min = 0f, float max = 1f, bool bForce = false)
     {
         if (!this.bInitialized ||
             (!bForce && this.value == progress && this.minValue == min && this.maxValue == max))

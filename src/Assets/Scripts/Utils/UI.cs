@@ -659,7 +659,7 @@ public static class UI {
 	}
 
 	public static void ShowRequiredConstructionMessageBox(RecipeData.Types recipeType) {
-		bool hasPlayerBuiltRequiredConstruction = GameClient.player.HasPlayerBuiltRequiredConstruction(recipeType);
+		bool hasPlayerBuiltRequiredConstruction = GameClient.player.HasPlayerBuiltRequiredConstruction(recipeType, false);
 		bool isPlayerNearRequiredConstruction = hasPlayerBuiltRequiredConstruction && GameClient.player.IsPlayerNearRequiredConstruction(recipeType);
 
 		string message = string.Empty;
@@ -1319,10 +1319,10 @@ public static class UI {
         else {
             TaskData simpleTask = (TaskData)task;
             Color color = UIColors.Instance.NormalTaskGradientColor;
-            if (simpleTask.Difficulty == TaskData.TaskDifficulty.EASY) {
+            if (simpleTask.GetDifficultyPhase() == (int)TaskData.DifficultyTypes.EASY) {
                 color = UIColors.Instance.EasyTaskGradientColor;
             }
-            else if (simpleTask.Difficulty == TaskData.TaskDifficulty.HARD) {
+            else if (simpleTask.GetDifficultyPhase() == (int)TaskData.DifficultyTypes.HARD) {
                 color = UIColors.Instance.HardTaskGradientColor;
             }
             gradient.color = color;
@@ -1591,7 +1591,7 @@ public static class UI {
         }
     }
 
-    public static void FinishItemsAggregationAndShowPopupMessages(AggregationMessages messageType) {
+    public static void FinishItemsAggregationAndShowPopupMessages(AggregationMessages messageType = AggregationMessages.PICKUP) {
         foreach (var item in tempItemsMap) {
             ShowItemMessage(messageType, item.Key, item.Value);
         }

@@ -49,6 +49,10 @@ public abstract class UIWindow : CachedMonoBehaviour, ISupportGamePad {
         UIWindowsManager.CloseWindow(this, animationType, false);
     }
 
+    public void Close() {
+        Close(curAnimationType);
+    }
+
     public virtual int GetMinDepth() {
         return WindowPanel.depth;
     }

@@ -116,7 +116,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
                 // immediately close the previously opened ShopWindow instance in order to recreate it with new parameters
                 ShopWindow.Instance.ForceClosure();
             }
-            ShopWindow.RequestedFilter = player.PlayerData.FavouriteRecipeIDs.Count > 0 ? ShopWindow.Filters.FAVOURITE_BLUEPRINTS : ShopWindow.Filters.ALL;
+            ShopWindow.RequestedFilter = player.PlayerData.FavouriteRecipeIDs.Count > 0 ? ShopWindow.Filters.FAVOURITES : ShopWindow.Filters.WEAPONS;
             
             UIWindowsManager.OpenWindow< ShopWindow >( UIWindow.AnimationTypes.TOP );
         }
@@ -701,7 +701,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 
     public bool IsPointInJoystickMovementArea( Vector2 pos ) {
         pos = UI.ConvertPositionToUIPosition( pos );
-        return UI.IsPointInRect( pos, JoystickMovementArea );
+        return UI.IsPointInRect( pos, JoystickMovementArea, Vector2.zero );
     }
 
     private void OnTimeOfTheDayChanged( TimeOfTheDay timeOfTheDay ) {

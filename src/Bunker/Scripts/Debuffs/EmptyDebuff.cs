@@ -15,5 +15,21 @@ namespace Debuffs
         {
             get { return DebuffType.EMPTY; }
         }
+
+        public override bool isActive
+        {
+            get { return true; }
+            set { }
+        }
+
+        // nothing to do: it ends at once
+        public override bool UpdateDebuff(ISupportDebuffs victim)
+        {
+            return true;
+        }
+
+        public override void UpgradeDebuff(float amount)
+        {
+        }
     }
 }

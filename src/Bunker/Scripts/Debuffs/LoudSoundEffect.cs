@@ -6,7 +6,7 @@ namespace Debuffs
     public class LoudSoundEffect : TimeDependentDebuff
     {
         [HideInInspector, SerializeField] 
-        protected HeardSoundData SoundData = null;
+        protected HeardSoundData SoundData;
 
         public LoudSoundEffect() : base(1f, 0f)
         {
@@ -60,6 +60,10 @@ namespace Debuffs
         {
             base.FromCurvyParams(par, t, damageMod);
             SoundData = par.SoundData.Evaluate(t);
+        }
+
+        public override void UpgradeDebuff(float amount)
+        {
         }
 
         protected override void OnActivation()

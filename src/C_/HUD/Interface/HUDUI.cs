@@ -139,7 +139,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 			}
 			Debuffs.RadiationController.Contoroller.OnActivated += onRadiationControllerActivated;
 		}
-		using (List<QuestTaskData>.Enumerator enumerator2 = this.player.tasksManager.QuestTasks.GetEnumerator())
+		using (HashSet<QuestTaskData>.Enumerator enumerator2 = this.player.tasksManager.QuestTasks.GetEnumerator())
 		{
 			while (enumerator2.MoveNext())
 			{
@@ -231,7 +231,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		primaryQuest = null;
 		optionalQuest = null;
 		contract = null;
-		using (List<QuestTaskData>.Enumerator enumerator = this.player.tasksManager.QuestTasks.GetEnumerator())
+		using (HashSet<QuestTaskData>.Enumerator enumerator = this.player.tasksManager.QuestTasks.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -298,7 +298,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		}
 	}
 
-	public void ProcessActiveTask(bool bShowUnlockedRecipes)
+	public void ProcessActiveTask(bool bShowUnlockedRecipes = false)
 	{
 		if (activeTask != null)
 		{
@@ -353,7 +353,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		if (this.globalPlayerData.IsSecondMapMode())
 		{
 			bool flag = true;
-			using (List<QuestTaskData>.Enumerator enumerator = this.player.tasksManager.QuestTasks.GetEnumerator())
+			using (HashSet<QuestTaskData>.Enumerator enumerator = this.player.tasksManager.QuestTasks.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{

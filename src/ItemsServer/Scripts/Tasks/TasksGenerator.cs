@@ -96,7 +96,7 @@ public static class TasksGenerator
 				(int)Math.Pow(task.Level, tasksGeneratorSettings.GoldRewardLevelPower) *
 				tasksGeneratorSettings.GoldRewardLevelMultiplier;
 
-		if (task.Type == DelayedTaskData.Types.KILL && targetData.IsSpecial)
+		if (task.Type == TaskTypes.KILL_MOB && targetData.IsSpecial)
 		{
 			task.IsSpecialFetchTask = true;
 		}

@@ -164,7 +164,7 @@ public class GhostController : CachedMonoBehaviour
 	{
 		if (ghostAnimator == null) return;
 		
-		AnimationCurves curves = AnimationCurves.Instance;
+		UIAnimationCurves curves = UIAnimationCurves.Instance;
 		AnimationCurve appearanceCurve = curves.GhostManifestationCurve;
 		AnimationCurve vanishingCurve = curves.GhostVanishingCurve;
 

@@ -47,7 +47,7 @@ public class SanctuaryItem : Item
 		characteristicsList.Add(characteristic);
 
 		//Morale Recovery.
-		if(Useful.GetCurrentMapType() == MapType.SURVIVAL || !GameSettings.S.STORY2IsMoraleHidden)
+		if(Useful.GetCurrentMapType() == MapTypes.PRIMARY || !GameSettings.S.STORY2IsMoraleHidden)
 		{
 			characteristic = new ItemCharacteristic();
 			characteristic.Title = Locale.Instance.Get("UI/Characteristics/SleepMorale");

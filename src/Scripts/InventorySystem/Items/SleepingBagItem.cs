@@ -78,7 +78,7 @@ public class SleepingBagItem : Item
 		characteristicsList.Add(characteristic);
 
 		//Morale Recovery.
-		if(Useful.GetCurrentMapType() == MapType.SURVIVAL || !GameSettings.S.STORY2IsMoraleHidden)
+		if(Useful.GetCurrentMapType() == MapTypes.PRIMARY || !GameSettings.S.STORY2IsMoraleHidden)
 		{
 			characteristic = new ItemCharacteristic();
 			characteristic.Title = Locale.Instance.Get("UI/Characteristics/SleepMorale");

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIList<Control, ItemConfigurator> : IList
+public class UIList<Control, ItemConfigurator> : IList, IListViewOwner
     where Control : UIControl
     where ItemConfigurator : UIListItemConfigurator<Control>
 {

@@ -14,6 +14,8 @@ public class UIControl : UIWidgetContainer, IEventsListener
 	private bool bCheckPolygonCollision = true;
 	private IEventsListener dragAndDropEventsListener = null;
 	private bool bBlockedInput = false;
+	private GameObject cachedGameObject;
+	private Transform cachedTransform;
 	public System.Action OnClicked;
 	public System.Action OnBecameInvisible;
 
@@ -88,6 +90,10 @@ public class UIControl : UIWidgetContainer, IEventsListener
 			}
 		}
 	}
+
+	public GameObject CachedGameObject { get { if (cachedGameObject == null) cachedGameObject = gameObject; return cachedGameObject; } }
+
+	public Transform CachedTransform { get { if (cachedTransform == null) cachedTransform = transform; return cachedTransform; } }
 
     public BoxCollider BoxCollision3D
     {

@@ -36,8 +36,14 @@ public class UIControlsGroup : UIWidgetContainer
 	protected float dx;
 	
 	private BetterList<UIControl> controlsList = new BetterList<UIControl>();
+	private GameObject cachedGameObject;
+	private Transform cachedTransform;
 
-	public void Reposition(bool bUpdateControlsList)
+	public GameObject CachedGameObject { get { if (cachedGameObject == null) cachedGameObject = gameObject; return cachedGameObject; } }
+
+	public Transform CachedTransform { get { if (cachedTransform == null) cachedTransform = transform; return cachedTransform; } }
+
+	public void Reposition(bool bUpdateControlsList = true)
 	{
 		if (bUpdateControlsList)
 		{

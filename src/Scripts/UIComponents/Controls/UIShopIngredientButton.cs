@@ -1,4 +1,3 @@
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 public class UIShopIngredientButton : UICheckButton

@@ -414,7 +414,7 @@ public class Campfire : Construction, ICampfireConstruction
 					PlayerData playerData = GameClient.player.PlayerData;
 
 					// add morale
-					if (Useful.GetCurrentMapType() == GameMapType.Ground || !GameSettings.S.STORY2IsMoraleHidden)
+					if (Useful.GetCurrentMapType() == MapTypes.PRIMARY || !GameSettings.S.STORY2IsMoraleHidden)
 					{
 						playerData.ChangeMorale(MoralePerSecond * Time.deltaTime, DeathReason.UNKNOWN);
 					}
@@ -690,7 +690,7 @@ public class Campfire : Construction, ICampfireConstruction
 			for (int i = 0; i < item.Amount; ++i)
 			{
 				GameObject go = Object.Instantiate(itemPrefab) as GameObject;
-				if (item.sourceType == ItemType.ARTIFACTS)
+				if (item.sourceType == LootGroupVariant.SourceTypes.ARTIFACTS)
 				{
 					ArtifactPickup pickup2 = go.GetComponent<ArtifactPickup>();
 					pickup2.ArtId = item.ID;

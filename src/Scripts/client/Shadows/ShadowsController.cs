@@ -39,7 +39,7 @@ public class ShadowsController : CachedMonoBehaviour {
 	private const float textureUploadDelay = 1f;
 	public List<Material> shadowedMaterials = new List<Material>();
 	[System.NonSerializedAttribute]
-	[HideInInspectorAttribute]
+	[HideInInspector]
 	private Texture2D shadowsTex;
 	
 	private static ShadowsController _S = null;

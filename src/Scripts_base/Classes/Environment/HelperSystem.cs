@@ -147,7 +147,7 @@ public class HelperSystem : CachedMonoBehaviour, ISerializable
 					if (group.IsSpecial)
 					{
 						UIInfoBoxSettings settings = new UIInfoBoxSettings();
-						settings.Mode = (group.OfferPurchase || group.OfferLootModeChange) ? UIMessageBox.Modes.OK_BUTTON : UIMessageBox.Modes.INFO;
+						settings.Mode = (group.OfferPurchase || group.OfferLootModeChange) ? UIMessageBox.Modes.YES_NO : UIMessageBox.Modes.OK;
 						settings.BackgroundType = group.MessageBackgroundType;
 						settings.MessageType = group.MessageType;
 						settings.Message = Locale.Instance.Get(group.MesageLocalizationKey).Replace("\\n", "\n");

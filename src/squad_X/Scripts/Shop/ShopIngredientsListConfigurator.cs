@@ -1,4 +1,3 @@
-using EvmeBex.UIFramework;
 
 public class ShopIngredientsListConfigurator : UIListItemConfigurator<UIShopIngredientButton>
 {

@@ -1,5 +1,4 @@
 using Soomla.Store;
-using EvmeBex.UIFramework;
 
 public class ShopItemsListConfigurator : UIListItemConfigurator<UIShopItem>
 {

@@ -223,7 +223,7 @@ public class IngredientsWindow : UIWindow
 		{
 			RecipeData recipeData = RecipesManager.S[uIRequiredIngredientInfo.DataID];
 			Item anyShopItem = ShopsManager.S.GetAnyShopItem(recipeData.ResultingItemID);
-			GameClient.player.BuildConstructionPlaceholder(anyShopItem, recipeData);
+			GameClient.player.BuildConstructionPlaceholder(anyShopItem, recipeData, true);
 			if (HUD.Instance != null)
 			{
 				HUD.Instance.OnAllWindowsClosure();

@@ -236,7 +236,7 @@ public class LaboratoryWindow : UIWindow
 		if(Mode == Modes.ARTIFACT_ACTIVATION)
 		{
 			ArtifactItem artifact = (ArtifactItem)item;
-			operation = (artifact.State == ArtifactItem.States.IDLE) ? ServiceOperations.ACTIVATE_ARTIFACT : ServiceOperations.SPEEDUP_ARTIFACT_ACTIVATION;
+			operation = (artifact.State == ArtifactItem.States.INACTIVE) ? ServiceOperations.ACTIVATE_ARTIFACT : ServiceOperations.SPEEDUP_ARTIFACT_ACTIVATION;
 		}
 
 		return GameClient.player.GetOperationPrice(operation, item, otherItem, out currencyType);
@@ -312,9 +312,9 @@ public class LaboratoryWindow : UIWindow
 			}
 		}
 
-		CharacteristicsGroup.Reposition(repositionOnLateUpdate : true);
-		TransmutationCharacteristcsGroup.Reposition(repositionOnLateUpdate : true);
-		FilterIconsGroup.Reposition(repositionOnLateUpdate : true);
+		CharacteristicsGroup.Reposition();
+		TransmutationCharacteristcsGroup.Reposition();
+		FilterIconsGroup.Reposition();
 
 		Mode = Modes.ARTIFACT_ACTIVATION;
 		FilterGroup = FilterGroups.ALL;
@@ -322,7 +322,7 @@ public class LaboratoryWindow : UIWindow
 		registerTab(Modes.ARTIFACT_ACTIVATION, "UI/Services/Modes/ActivateArtifact");
 		registerTab(Modes.ARTIFACT_TRANSMUTATION, "UI/Services/Modes/TransmutateArtifact");
 
-		ModeButtonsGroup.Reposition(repositionOnLateUpdate : true);
+		ModeButtonsGroup.Reposition();
 	}
 
 	void registerTab(Modes tabMode, string localizationKey)
@@ -792,7 +792,7 @@ public class LaboratoryWindow : UIWindow
 				if(ActionButton.Visible)
 				{
 					ActionButton.Phase = (int)currencyType;
-					UI.RepositionX(actionButtonLabel, xTransmutateStateLabelOffset, repositionOnLateUpdate : true);
+					UI.RepositionX(actionButtonLabel, xTransmutateStateLabelOffset);
 
 					switch(Mode)
 					{
@@ -840,7 +840,7 @@ public class LaboratoryWindow : UIWindow
 			ActionButton.Phase = PlainActionButtonPhase;
 			ActionButton.Text = Locale.Instance.Get("UI/Laboratory/GotoStore");
 			ActionButton.OverlayText = string.Empty;
-			UI.RepositionX(actionButtonLabel, 0, repositionOnLateUpdate : true);
+			UI.RepositionX(actionButtonLabel, 0);
 		}
 
 		for(int i = 0; i < characteristicsList.size; ++i)
@@ -932,7 +932,7 @@ public class LaboratoryWindow : UIWindow
 			{
 				ArtifactItem artifact = (ArtifactItem)item;
 
-				if(artifact.State == ArtifactItem.States.IDLE)
+				if(artifact.State == ArtifactItem.States.INACTIVE)
 				{
 					CheckedButtonData = GameClient.player.ActivateArtifact(artifact);
 				}

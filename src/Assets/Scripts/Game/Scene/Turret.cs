@@ -227,7 +227,7 @@ public class Turret : Construction
         if (go == owner)
             return;
 
-        if (go.layer == (int)Layer.Player)
+        if (go.layer == (int)Layer.NetworkMonster)
         {
             var cd = go.GetComponent<CharacterDamage>();
             if (cd != null)

@@ -74,7 +74,7 @@ public class CampfireItem : Item
                 HPRegen.OldValue = string.Empty;
             characteristicsList.Add(HPRegen);
         }
-        if (Useful.GetCurrentMapType() == MapType.STORY || !GameSettings.S.STORY2IsMoraleHidden)
+        if (Useful.GetCurrentMapType() == MapTypes.PRIMARY || !GameSettings.S.STORY2IsMoraleHidden)
         {
             ItemCharacteristic morale;
             {

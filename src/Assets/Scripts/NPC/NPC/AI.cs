@@ -13,6 +13,8 @@ public enum MobState
 	Attacking,
 	LookingForPlayer,
 	NumberOfStates,
+	Defensive,
+	Undefined,
 }
 
 #endregion

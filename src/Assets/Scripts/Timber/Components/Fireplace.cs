@@ -599,7 +599,7 @@ public class Fireplace : Construction, ICampfireConstruction
 				{
 					PlayerData player = GameClient.player.PlayerData;
 					
-					if ( Useful.GetCurrentMapType() == MapTypes.SpecialAA || !GameSettings.S.STORY2IsMoraleHidden)
+					if ( Useful.GetCurrentMapType() == MapTypes.PRIMARY || !GameSettings.S.STORY2IsMoraleHidden)
 						player.ChangeMorale( MoralePerSecond * Time.deltaTime, DeathReason.UNKNOWN );
 
 					if (player.MaxHP - player.HP > 0.5f)

@@ -1,4 +1,3 @@
-using Pathfinding.Serialization.JsonFx;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -498,6 +497,6 @@ public class UIInventoryButton : UICheckButton
 			}
 
 			// inventory or warehouse
-			UIWindowsManager.GetOpenedWindow<InventoryWindow>().ProcessDragging(this, CurrentItem, ItemsStack, delta, WarehouseMode ? InventoryWindow.DNDMode.PLACE_ITEM_IN_WAREHOUSE : InventoryWindow.DNDMode.PLACE_ITEM_IN_INVENTORY);
+			UIWindowsManager.GetOpenedWindow<InventoryWindow>().ProcessDragging(this, CurrentItem, ItemsStack, delta, IsWarehouseItem ? InventoryWindow.DNDMode.WITHDRAW_ITEM : InventoryWindow.DNDMode.EQUIP_ITEM);
 		}
 	}

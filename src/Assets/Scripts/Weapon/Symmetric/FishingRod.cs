@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using SmartLocalization;
 
 public class FishingRod : CachedMonoBehaviour
 {
@@ -8,7 +7,7 @@ public class FishingRod : CachedMonoBehaviour
 	
 	public static bool IsFishingAllowed()
 	{
-		if (Useful.GetCurrentMapType() == MapType.OFFLINE_MAP)
+		if (Useful.GetCurrentMapType() == MapTypes.PRIMARY)
 		{
 			return false;
 		}
@@ -207,7 +206,7 @@ public class FishingRod : CachedMonoBehaviour
 		lineLine.enabled = false;
 		lure.CachedGameObject.SetActive(false);
 		
-		var weaponSlot = GameClient.player.InventorySlots.GetItemForSlot((int)EquipmentSlot.Weapon);
+		var weaponSlot = GameClient.player.InventorySlots.GetItemForSlot(GameClient.player.InventorySlots.WeaponSlotID);
 		if (weaponSlot != null)
 		{
 			var weaponItem = (WeaponItem)weaponSlot;

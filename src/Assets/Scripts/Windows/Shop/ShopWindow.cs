@@ -771,7 +771,7 @@ public class ShopWindow : UIWindow, IShopOwner
                 }
 
                 // lookups: fumatory
-                if (Useful.GetCurrentMapType() == MapTypes.MAIN && isConstructionRecipeLearned(Item.Types.FUMATORY))
+                if (Useful.GetCurrentMapType() == MapTypes.PRIMARY && isConstructionRecipeLearned(Item.Types.FUMATORY))
                 {
                     registerFilter(Filters.FUMATORY, GameClient.player.PlayerData.IsNearFumatory || ShowAllRecipes);
                 }
@@ -1216,7 +1216,7 @@ public class ShopWindow : UIWindow, IShopOwner
                 bool bSpecialItems = (filter == Filters.SPECIAL_IAP_ITEMS);
                 if (bCrystals || bSpecialItems)
                 {
-                    if (bCrystals && kvp.Value.Type != IAPCategories.CRYSTAL_SHOP)
+                    if (bCrystals && kvp.Value.Type != IAPContainer.EntityTypes.ITEM)
                     {
                         continue;
                     }

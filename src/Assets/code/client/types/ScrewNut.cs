@@ -18,7 +18,7 @@ public class ScrewNut : CachedMonoBehaviour {
 	private AudioSource audioSource;
 	private GameObject enteredGameObject;
 	[SerializeField]
-	[HideInInspectorAttribute]
+	[HideInInspector]
 	public int PropertyID= -1;
 
 	void Awake(){

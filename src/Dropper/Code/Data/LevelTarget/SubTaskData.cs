@@ -86,7 +86,7 @@ public class SubTaskData : ISerializable
 
   public void Tick(TaskData owner)
   {
-    if (State == BaseTaskData.States.NONE)
+    if (State == BaseTaskData.States.ACTIVE)
     {
       if (Type == Types.FAST_COMPLETION)
       {

@@ -48,7 +48,7 @@ public class TaskData : BaseTaskData
   {
     get
     {
-      if (state == BaseTaskData.States.NONE && TargetObjectsCount > 0 && CurrentAmount >= TargetObjectsCount)
+      if (state == BaseTaskData.States.ACTIVE && TargetObjectsCount > 0 && CurrentAmount >= TargetObjectsCount)
       {
         state = States.COMPLETED;
         completeSubTasks();
@@ -196,7 +196,7 @@ public class TaskData : BaseTaskData
 
   public void Tick()
   {
-    if (State == BaseTaskData.States.NONE)
+    if (State == BaseTaskData.States.ACTIVE)
     {
       if (IsExpired)
         State = BaseTaskData.States.FAILED;
@@ -217,7 +217,7 @@ public class TaskData : BaseTaskData
     {
       SubTaskData subTask = SubTasks[i];
 
-      if (subTask.State == States.NONE)
+      if (subTask.State == States.ACTIVE)
         subTask.State = BaseTaskData.States.COMPLETED;
     }
   }

@@ -246,7 +246,7 @@ public class ObjectInteractionTrigger : Construction
 							{
 								var iap = kvp.Value;
 								if (iap.SupportedGameModes.Contains(GlobalPlayerData.S.CurrentGameMode) &&
-									iap.Type == IAPContainer.IAPType.ITEM &&
+									iap.Type == IAPContainer.EntityTypes.ITEM &&
 									iap.EntityID == requiredItem.ID)
 								{
 									shopIAP = iap;

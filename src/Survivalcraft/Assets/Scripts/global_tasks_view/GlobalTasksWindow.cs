@@ -439,7 +439,7 @@ public class GlobalTasksWindow : UIWindow
 				tempQuestsList.Clear();
 				foreach (QuestTaskData task in allQuestTasks)
 				{
-					if ((task.State == BaseTaskData.States.NONE) || 
+					if ((task.State == BaseTaskData.States.ACTIVE) || 
 					    ((task.State == BaseTaskData.States.COMPLETED) && (!task.IsDelivered)))
 					{
 						if (task.IsTaken)

@@ -158,6 +158,30 @@ public class UIAnimationCurves : MonoBehaviour
     new Keyframe(0f, 0f, 0f, 1f),
     new Keyframe(1f, 1f, 1f, 0f) });
 
+  public AnimationCurve FlashbacksCurve = new AnimationCurve(
+  new Keyframe[]
+  {
+    new Keyframe(0f, 0f, 0f, 1f),
+    new Keyframe(1f, 1f, 1f, 0f) });
+
+  public AnimationCurve ResurrectionCurve = new AnimationCurve(
+  new Keyframe[]
+  {
+    new Keyframe(0f, 0f, 0f, 1f),
+    new Keyframe(1f, 1f, 1f, 0f) });
+
+  public AnimationCurve GhostManifestationCurve = new AnimationCurve(
+  new Keyframe[]
+  {
+    new Keyframe(0f, 0f, 0f, 1f),
+    new Keyframe(1f, 1f, 1f, 0f) });
+
+  public AnimationCurve GhostVanishingCurve = new AnimationCurve(
+  new Keyframe[]
+  {
+    new Keyframe(0f, 0f, 0f, 1f),
+    new Keyframe(1f, 1f, 1f, 0f) });
+
   private static UIAnimationCurves instance = null;
   public static UIAnimationCurves Instance
   {

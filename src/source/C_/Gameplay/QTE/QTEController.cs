@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Debug = FastDebug;
 
 
 public class QTEController : CachedMonoBehaviour

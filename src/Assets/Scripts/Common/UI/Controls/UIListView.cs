@@ -18,7 +18,7 @@ public class UIListView : CachedMonoBehaviour
 	private UIPanel		panel;
 	private BoxCollider2D boxCollision;
 
-	public IList		Owner {get;set;}
+	public IListViewOwner	Owner {get;set;}
 
 	public UIPanel		Panel
 	{

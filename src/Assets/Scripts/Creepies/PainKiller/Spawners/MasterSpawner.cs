@@ -171,7 +171,7 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 		
 		{
 			var Spawner = ObjectSpawners[i];
-			if (Spawner.SpawnType != ServerSpawnType.OnlySpawnThis || Spawner.DestroyOffTime)
+			if (Spawner.SpawnType != SpawnZoneType.Once || Spawner.DestroyOffTime)
 			{
 				answerVersion = (byte) Mathf.Max((int) answerVersion, ObjectSpawners[i].MaxLevel + 1);
 			}
@@ -186,7 +186,7 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 		for (int i = 0; i < co; i++)
 		{
 			var Spawner = ListedObjectSpawners[i];
-			if (Spawner.SpawnType != ServerSpawnType.OnlySpawnThis || Spawner.DestroyOffTime)
+			if (Spawner.SpawnType != SpawnZoneType.Once || Spawner.DestroyOffTime)
 			{
 				answerVersion = (byte) Mathf.Max((int) answerVersion, Spawner.MaxLevel + 1);
 			}
@@ -661,7 +661,7 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 		{
 			var CurPoint = ObjectSpawners[i];
 			CurPoint.SpawnOnline(LayersMask,CollisionModifier,i,isInitial,IsStreaming,hour,curDay, questSpawn, UseNewSpawnConcept);
-			if (CurPoint.SomethingSpawned && CurPoint.SpawnType == ServerSpawnType.OnlySpawnThis)
+			if (CurPoint.SomethingSpawned && CurPoint.SpawnType == SpawnZoneType.Once)
 			{
 				ObjectSpawners.RemoveAt(i);
 				i--;

@@ -27,7 +27,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 			for (int i = 0; i < this.craftShortcutButtons.size; i++)
 			{
 				UICraftShortcutButton uicraftShortcutButton = this.craftShortcutButtons.buffer[i];
-				if (uicraftShortcutButton.Visible && uicraftShortcutButton.SpecialType == UICraftShortcutButton.SpecialTypes.DEFAULT)
+				if (uicraftShortcutButton.Visible && uicraftShortcutButton.SpecialType == UICraftShortcutButton.SpecialTypes.NONE)
 				{
 					bool flag = uicraftShortcutButton.CurrentRecipe.InteractionType == RecipeData.InteractionTypes.CONSTRUCTION_BLOCK;
 					if ((!value && flag) || (value && !flag))
@@ -372,7 +372,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 				}
 				else
 				{
-					this.nearestConstructionsList.Sort(new BetterList<HUD.NearestConstructionData>.CompareFunc(this.NearestConstructionsComparator));
+					this.nearestConstructionsList.Sort(new BetterList<HUD.NearestConstructionData>.CompareFunc(HUD.NearestConstructionsComparator));
 					this.NearbyConstructionType = this.nearestConstructionsList[0].Type;
 				}
 			}
@@ -464,7 +464,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 		{
 			nightMessageModes = HUD.NightMessageModes.OUTBURST;
 		}
-		else if (Useful.GetCurrentMapType() == MapLoader.MapTypes.BASE)
+		else if (Useful.GetCurrentMapType() == MapTypes.PRIMARY)
 		{
 			if (DayController.S.CurrentHour >= this.settings.NightMessageMinHour || DayController.S.CurrentHour < this.settings.NightMessageMaxHour)
 			{

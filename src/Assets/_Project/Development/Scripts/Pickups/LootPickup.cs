@@ -32,11 +32,11 @@ public class LootPickup : PickupObject
 		set;
 	}
 
-	public override ItemPickupType ObjType
+	public override ObjectType ObjType
 	{
 		get
 		{
-			return ItemPickupType.LootPickup;
+			return ObjectType.DROPLIST;
 		}
 	}
 

@@ -825,7 +825,7 @@ public class InteractionWindow : UIWindow
 
 					bool bPurchaseViaCollectiblesIsAllowed = false;
 					bool bCraftingForExistingItemIsAllowed =
-						GameClient.player.HasPlayerBuiltRequiredConstruction(ingredientData.Recipe);
+						GameClient.player.HasPlayerBuiltRequiredConstruction(ingredientData.Recipe, false);
 					bool bIsNearRequiredConstruction =
 						bCraftingForExistingItemIsAllowed
 						&& GameClient.player.IsPlayerNearRequiredConstruction(ingredientData.Recipe);

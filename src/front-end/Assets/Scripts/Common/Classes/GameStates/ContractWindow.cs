@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using TelvaZo.Common;
 
 public class ContractWindow : UIWindow
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelvaZo.Common;
 
 public class CraftShorcutConfigurator : UIListItemConfigurator<UICraftShortcutButton>
 {
@@ -23,7 +22,7 @@ public class CraftShorcutConfigurator : UIListItemConfigurator<UICraftShortcutBu
         }
         else
         {
-            control.SetData(Recipe, CraftItem);
+            control.SetData(Recipe, CraftItem, 0f);
         }
     }
 }

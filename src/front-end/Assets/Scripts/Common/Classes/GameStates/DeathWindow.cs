@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TelvaZo.Common;
 
 public class DeathWindow : UIWindow 
 {

@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using TelvaZo.Common;
 
 public class FuelShorcutConfigurator : UIListItemConfigurator<UICustomButton>
 {

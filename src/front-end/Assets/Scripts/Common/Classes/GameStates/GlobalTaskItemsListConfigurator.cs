@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelvaZo.Common;
 
 public class GlobalTaskItemsListConfigurator : UIListItemConfigurator<UIGlobalTaskItem>
 {

@@ -65,7 +65,7 @@ public abstract class BaseTaskData : ISerializable
 	{
 		get
 		{
-			if (this.Type == TaskTypes.FETCH_ITEM || this.Type == TaskTypes.KILL_MOB || this.Type == TaskTypes.KILL_MOB_FAMILY || this.Type == TaskTypes.GATHER_PLASM)
+			if (this.Type == TaskTypes.FIND_ITEM || this.Type == TaskTypes.KILL_MOB || this.Type == TaskTypes.KILL_MOB_FAMILY || this.Type == TaskTypes.GATHER_PLASM)
 			{
 				return true;
 			}

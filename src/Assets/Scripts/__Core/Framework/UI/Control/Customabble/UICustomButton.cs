@@ -379,7 +379,7 @@ public class UICustomButton : UIControl
 		return 3;
 	}
 
-	public UILabel GetLabel(int index)
+	public UILabel GetLabel(int index = 0)
 	{
 		if (curPhaseData == null)
 		{
@@ -699,12 +699,12 @@ public class UICustomButton : UIControl
 		}
 	}
 
-	public UISprite GetSprite(int layer)
+	public UISprite GetSprite(int layer = 0)
 	{
 		return layer < spritesList.Count ? spritesList[layer] : null;
 	}
 	
-	public UITexture GetTexture(int index)
+	public UITexture GetTexture(int index = 0)
 	{
 		return index < texturesList.Count ? texturesList[index] : null;
 	}

@@ -1525,7 +1525,7 @@ public class FPSPlayer : CachedMonoBehaviour
 		lastThirstTime = Time.time;
 	}
 	
-	public void ApplyDamage(Transform attacker, float damage, DamageType damageType, DeathReason source, bool bFromDebuff,
+	public void ApplyDamage(Transform attacker, float damage, DamageType damageType, DeathReason source, bool bFromDebuff = false,
 	                        CharacterDamage.DamageDirection damageDirection = CharacterDamage.DamageDirection.UNKNOWN_SIDE,
 	                        bool bRangedAttack = false, Color? painColor = null)
 	{
@@ -2587,7 +2587,7 @@ public class FPSPlayer : CachedMonoBehaviour
 		ProcessOverweightDebuff();
 	}
 	
-	public void OnItemPickup(Item item, int amount, bool bShowPickupMessage)
+	public void OnItemPickup(Item item, int amount, bool bShowPickupMessage = false)
 	{
 		Player player = GameClient.player;
 		player.tasksManager.OnItemPickup(item, amount, false);

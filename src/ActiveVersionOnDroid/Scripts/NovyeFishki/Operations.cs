@@ -1,0 +1,9 @@
+namespace Helper
+{
+	public enum Operations
+	{
+		AND,
+		OR,
+		XOR
+	}
+}

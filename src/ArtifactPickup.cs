@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class ArtifactPickup : PickupObject
+{
+	[HideInInspector]
+	[SerializeField]
+	public int ArtId = -1;
+
+	public AudioClip fullSound;
+
+	public override Item GetItemData()
+	{
+		return ArtifactsDescriptions.S.GetItemByID(ArtId);
+	}
+
+	public override void SetItemData(Item item)
+	{
+		ArtId = item.ID;
+	}
+
+	public override void PickUpItem()
+	{
+		GameClient.player.PickupArtifact(ArtId, delegate(ItemsStorage.AdditionStatus status)
+		{
+			if (status == ItemsStorage.AdditionStatus.NOT_ENOUGH_SPACE)
+			{
+				if (fullSound)
+				{
+					AudioSource.PlayClipAtPoint(fullSound, CachedTransform.position, 0.75f);
+				}
+				ShowNotEnoughSpaceMessage(GetItemData());
+			}
+			else
+			{
+				if (FPSPlayer.Instance != null)
+				{
+					FPSPlayer.Instance.PlayItemPickupSound(CachedTransform.position);
+				}
+				Dispose();
+			}
+		});
+	}
+}

@@ -1,0 +1,24 @@
+public enum SpecialObjectType
+{
+    None,
+    Anvil,
+    Campfire,
+    ConstructionBlock,
+    DemolitionCharge,
+    Fireplace,
+    Fumatory,
+    HouseSpawnerTrigger,
+    HouseTrapTrigger,
+    LabBench,
+    MetalWorkbench,
+    Placeholder,
+    PotStill,
+    Sanctuary,
+    SimpleConstruction,
+    SpawnerConstruct,
+    Stove,
+    Trap,
+    Turret,
+    Warehouse,
+    Workbench
+}

@@ -1,0 +1,2 @@
+// An anomaly discharges on everything around it
+public delegate void AOEActivation();

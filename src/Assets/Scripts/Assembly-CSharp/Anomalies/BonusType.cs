@@ -1,0 +1,6 @@
+public enum BonusType
+{
+    ARTIFACT,
+    MONSTER,
+    DROPLIST
+}

@@ -1,0 +1,5 @@
+public enum AATypes
+{
+    NONE,
+    FAST_APPROXIMATE
+}

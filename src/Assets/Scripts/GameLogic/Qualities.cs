@@ -1,0 +1,10 @@
+// QualitySettings levels, as PlayerSettingsData.SetDefaultQuality sets them.
+public enum Qualities
+{
+    FASTEST,
+    FAST,
+    SIMPLE,
+    GOOD,
+    BEAUTIFUL,
+    FANTASTIC
+}

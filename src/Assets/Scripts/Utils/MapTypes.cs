@@ -1,0 +1,6 @@
+public enum MapTypes
+{
+	PRIMARY,
+	SECONDARY,
+	ANY
+}

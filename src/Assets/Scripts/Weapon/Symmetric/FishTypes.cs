@@ -1,0 +1,7 @@
+public enum FishTypes
+{
+	SMALL,
+	POISONOUS,
+	WEED,
+	LARGE
+}

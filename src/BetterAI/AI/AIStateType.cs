@@ -1,0 +1,13 @@
+public enum AIStateType
+{
+	Wander,
+	Search,
+	MeleeAttack,
+	RangedAttack,
+	Unrest,
+	Kite,
+	Nightmare,
+	Flying,
+	Holder,
+	QTE
+}

@@ -1,0 +1,6 @@
+/** What a wandering mob goes to do its stuff at. */
+public enum POIType
+{
+	HereAndNow,
+	TheTree
+}

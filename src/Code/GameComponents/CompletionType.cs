@@ -1,0 +1,8 @@
+public enum CompletionType
+{
+	Craft,
+	DaySurvived,
+	Building,
+	MonsterKilled,
+	Achievement
+}

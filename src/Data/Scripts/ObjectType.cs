@@ -1,0 +1,12 @@
+public enum ObjectType
+{
+	PREFAB,
+	ANOMALY,
+	ARTIFACT,
+	DROPLIST,
+	MONSTER,
+	ITEM,
+	MOBGROUP,
+	SPAWNZONE,
+	PREFABGROUP
+}

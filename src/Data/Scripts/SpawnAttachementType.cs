@@ -1,0 +1,6 @@
+public enum SpawnAttachementType
+{
+	Rand,
+	Close,
+	Far
+}

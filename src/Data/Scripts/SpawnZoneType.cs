@@ -1,0 +1,7 @@
+public enum SpawnZoneType
+{
+	Random,
+	Periodic,
+	Daily,
+	Once
+}

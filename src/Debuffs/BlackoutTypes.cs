@@ -1,0 +1,6 @@
+public enum BlackoutTypes
+{
+	DEFAULT,
+	VIRUS,
+	ANY
+}

@@ -1,0 +1,12 @@
+public enum StatisticsType
+{
+    CraftedItems,
+    KilledMobs,
+    BuiltConstructions,
+    ChoppedTrees,
+    CollectedSkillPoints,
+    CrushedStones,
+    TravelledDistance,
+    BushesDestroyed,
+    Count
+}

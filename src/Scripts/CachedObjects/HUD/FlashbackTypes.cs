@@ -1,0 +1,7 @@
+public enum FlashbackTypes
+{
+    NONE,
+    DEFAULT,
+    TUTORIAL,
+    RESURRECTION
+}

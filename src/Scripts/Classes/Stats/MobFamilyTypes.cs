@@ -1,0 +1,5 @@
+public enum MobFamilyTypes
+{
+    ANIMAL,
+    ZOMBIE
+}

@@ -1,0 +1,4 @@
+public static class DateTimeUtils
+{
+	public const int HoursInDay = 24;
+}

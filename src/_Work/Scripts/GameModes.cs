@@ -1,0 +1,10 @@
+public enum GameModes
+{
+    NONE,
+    ADVENTURE,
+    STORY,
+    STORY2,
+    SURVIVAL,
+    SURVIVAL2,
+    TUTORIAL
+}

@@ -1,0 +1,9 @@
+public enum ConnectionType
+{
+	GREEN,
+	BLUE,
+	WHITE,
+	BLUEDOTTED,
+	WHITEDOTTED,
+	RED
+}

@@ -1,0 +1,7 @@
+public enum AnomalyReactionType
+{
+	WEAPON,
+	ANY,
+	INVENTORY,
+	SLOT
+}

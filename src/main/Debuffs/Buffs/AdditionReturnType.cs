@@ -1,0 +1,12 @@
+namespace Debuffs
+{
+    public enum AdditionReturnType
+    {
+        WTF,
+        ADDSEPARATE,
+        DUNNO,
+        THROWAWAY,
+        KILLUSBOTH,
+        KILLFIRSTADDSECOND
+    }
+}

@@ -1,0 +1,10 @@
+namespace Debuffs
+{
+    public enum DebuffSource
+    {
+        INDEPENDENT,
+        POTION,
+        ARTIFACT,
+        GAMEOBJECT
+    }
+}

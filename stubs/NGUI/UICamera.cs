@@ -1,0 +1,151 @@
+// Stands in for NGUI: UICamera, which delivers the interface's input events (sent by the host here).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+	public enum UIEventType { ON_PRESS, ON_CLICK, ON_DOUBLE_CLICK, ON_DRAG, ON_DROP, ON_SCROLL, DND_CANCEL }
+
+	public class MouseOrTouch
+	{
+		public GameObject current;
+	}
+
+	// The interface's cameras, registered while enabled.
+	public static BetterList<UICamera> list = new BetterList<UICamera>();
+
+	public static KeyCode currentKey;
+	public static MouseOrTouch currentTouch;
+	public static int currentTouchID = -1;
+	public static GameObject hoveredObject;
+	public static Vector2 lastTouchPosition;
+
+	// The game's additions: input on this object counts as input on no object;
+	// whether several touches may act at once; the callback for a change of the screen's size.
+	public static GameObject CustomInputIgnoredGameObject;
+	public static bool IsMultiTouchAllowed = true;
+	public static Action onScreenResize;
+
+	static readonly Dictionary<GameObject, IEventsListener> listeners = new Dictionary<GameObject, IEventsListener>(ReferenceEqualityComparer.Instance);
+	static readonly List<Action<UIEventType, GameObject, object>> globalCallbacks = new List<Action<UIEventType, GameObject, object>>();
+
+	int screenWidth, screenHeight;
+
+	public GameObject CachedGameObject => gameObject;
+
+	public static Camera mainCamera => list.size > 0 ? list[0].GetComponent<Camera>() : null;
+
+	void OnEnable()
+	{
+		list.Add(this);
+		screenWidth = Screen.width;
+		screenHeight = Screen.height;
+	}
+
+	void OnDisable()
+	{
+		list.Remove(this);
+	}
+
+	void Update()
+	{
+		if (list[0] != this || (Screen.width == screenWidth && Screen.height == screenHeight)) return;
+		screenWidth = Screen.width;
+		screenHeight = Screen.height;
+		if (onScreenResize != null) onScreenResize();
+	}
+
+	// The game's additions: each object's listener, and the callbacks that see every event.
+	public static void RegisterEventListener(GameObject go, IEventsListener listener) => listeners[go] = listener;
+
+	public static void RemoveEventListener(GameObject go) => listeners.Remove(go);
+
+	public static void RegisterGlobalEventCallback(Action<UIEventType, GameObject, object> callback) => globalCallbacks.Add(callback);
+
+	public static void RemoveGlobalEventCallback(Action<UIEventType, GameObject, object> callback) => globalCallbacks.Remove(callback);
+
+	public static void ProcessGlobalEvent(UIEventType eventType, GameObject go, object data)
+	{
+		foreach (Action<UIEventType, GameObject, object> callback in globalCallbacks.ToArray()) callback(eventType, go, data);
+	}
+
+	// The host's entry point: a left click on an object (null: on no object): press, release, click.
+	public static void Click(GameObject go)
+	{
+		go = touch(go);
+		press(go, true);
+		press(go, false);
+		ProcessGlobalEvent(UIEventType.ON_CLICK, go, null);
+		IEventsListener listener = listenerOf(go);
+		if (listener != null && !listener.IsInputBlocked) listener.onClick();
+	}
+
+	// The host's entry point: a left drag of an object by delta screen pixels, released where it ends.
+	public static void Drag(GameObject go, Vector2 delta) => drag(touch(go), delta, null, false);
+
+	// The host's entry point: a left drag of an object onto the target object, which gets the drop.
+	public static void DragAndDrop(GameObject go, GameObject target)
+	{
+		Vector2 delta = screenPosition(target) - screenPosition(go);
+		drag(touch(go), delta, hit(target), true);
+	}
+
+	static void drag(GameObject go, Vector2 delta, GameObject target, bool drop)
+	{
+		press(go, true);
+		lastTouchPosition += delta;
+		ProcessGlobalEvent(UIEventType.ON_DRAG, go, delta);
+		IEventsListener listener = listenerOf(go);
+		if (listener != null && !listener.IsInputBlocked) listener.DragAndDropEventsListener.onDrag(go, delta);
+		if (drop) currentTouch.current = target;
+		press(go, false);
+		if (!drop) return;
+		ProcessGlobalEvent(UIEventType.ON_DROP, target, go);
+		IEventsListener receiver = listenerOf(target);
+		if (receiver != null && !receiver.IsInputBlocked) receiver.onDrop(go);
+	}
+
+	static GameObject hit(GameObject go) => go == CustomInputIgnoredGameObject ? null : go;
+
+	// A new touch of the left button on the object, at the object's place on the screen.
+	static GameObject touch(GameObject go)
+	{
+		go = hit(go);
+		currentKey = KeyCode.Mouse0;
+		currentTouchID = -1;
+		currentTouch = new MouseOrTouch { current = go };
+		hoveredObject = go;
+		lastTouchPosition = screenPosition(go);
+		return go;
+	}
+
+	static void press(GameObject go, bool pressed)
+	{
+		ProcessGlobalEvent(UIEventType.ON_PRESS, go, pressed);
+		IEventsListener listener = listenerOf(go);
+		if (listener != null)
+		{
+			if (!listener.IsInputBlocked) listener.onPress(pressed);
+			else if (!pressed) listener.onPressUpWhenBlocked();
+		}
+		UIScrollBar bar = go != null ? go.GetComponent<UIScrollBar>() : null;
+		if (bar != null) bar.OnPress(pressed);
+	}
+
+	static IEventsListener listenerOf(GameObject go)
+	{
+		if (go == null) return null;
+		IEventsListener listener;
+		return listeners.TryGetValue(go, out listener) ? listener : go.GetComponent<IEventsListener>();
+	}
+
+	// Where an object is on the screen, in pixels from the bottom left (the screen's centre for no object).
+	static Vector2 screenPosition(GameObject go)
+	{
+		Vector2 centre = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+		if (go == null || UIRoot.Root == null) return centre;
+		Vector3 p = UIRoot.Root.transform.InverseTransformPoint(go.transform.position);
+		return centre + new Vector2(p.x, p.y) * UIRoot.LogicalMultiplier;
+	}
+}

@@ -1,0 +1,56 @@
+// Stands in for the Soomla store: the billing service, which reaches no market here and so answers unpaid.
+using System.Collections.Generic;
+
+namespace Soomla.Store
+{
+	// The goods that the game's store holds.
+	public interface IStoreAssets
+	{
+		VirtualGood[] GetGoods();
+	}
+
+	public static class SoomlaStore
+	{
+		static bool iabServiceStarted;
+
+		public static void Initialize(IStoreAssets storeAssets) => StoreInfo.Assets = storeAssets;
+
+		public static void StartIabServiceInBg() => iabServiceStarted = true;
+
+		public static void StopIabServiceInBg() => iabServiceStarted = false;
+
+		// No market is reachable here: nothing is restored.
+		public static void RestoreTransactions()
+		{
+		}
+	}
+
+	public static class StoreInfo
+	{
+		internal static IStoreAssets Assets;
+
+		// The good sold under the market's product id; throws when the store holds none.
+		public static PurchasableVirtualItem GetPurchasableItemWithProductId(string productId)
+		{
+			if (Assets != null)
+				foreach (VirtualGood good in Assets.GetGoods())
+					if (good.PurchaseType is PurchaseWithMarket p && p.MarketItem != null && p.MarketItem.ProductId == productId)
+						return good;
+			throw new KeyNotFoundException("No good is sold under the product id " + productId);
+		}
+	}
+
+	// The balances of the goods: 0 until a call sets one (no purchase ever does here).
+	public static class VirtualGoodsStorage
+	{
+		static readonly Dictionary<string, int> balances = new Dictionary<string, int>();
+
+		public static int GetBalance(VirtualItem item)
+		{
+			int balance;
+			return balances.TryGetValue(item.ItemId, out balance) ? balance : 0;
+		}
+
+		public static void SetBalance(VirtualItem item, int balance) => balances[item.ItemId] = balance;
+	}
+}

@@ -1,0 +1,24 @@
+// Stands in for the Unity engine: Application, the Windows player's paths, scene loads and quit.
+using System;
+using UnityEngine.Hosting;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public static string persistentDataPath => Engine.DataPath;
+		// The player's data folder: the one that holds the Resources folder.
+		public static string dataPath => System.IO.Path.GetDirectoryName(Engine.ResourcesPath.TrimEnd('/', '\\'));
+		public static bool isEditor => false;
+		public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
+		public static string loadedLevelName { get; internal set; } = "";
+
+		// Both load at the end of the current frame, through the host's scene builder.
+		public static void LoadLevel(string name) => Engine.RequestLoad(name);
+		public static AsyncOperation LoadLevelAsync(string levelName) => Engine.RequestLoad(levelName);
+
+		public static void OpenURL(string url) => Console.WriteLine("Application.OpenURL: " + url);
+
+		public static void Quit() => Engine.QuitRequested = true;
+	}
+}

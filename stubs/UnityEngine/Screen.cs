@@ -1,0 +1,24 @@
+// Stands in for the Unity engine: Screen, a fixed virtual resolution (1920 x 1080 unless the game sets one).
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1920;
+		public static int height { get; private set; } = 1080;
+		public static bool fullScreen { get; set; } = true;
+		public static bool lockCursor { get; set; }
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+
+		internal static void Reset()
+		{
+			SetResolution(1920, 1080, true);
+			lockCursor = false;
+		}
+	}
+}
