@@ -17,6 +17,10 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => Engine.RequestLoad(name);
 		public static AsyncOperation LoadLevelAsync(string levelName) => Engine.RequestLoad(levelName);
 
+		// Nothing is rendered here, so there is no picture to write.
+		public static void CaptureScreenshot(string filename) =>
+			Debug.LogWarning("CaptureScreenshot: nothing is rendered, so no screenshot is written to " + filename);
+
 		public static void OpenURL(string url) => Console.WriteLine("Application.OpenURL: " + url);
 
 		public static void Quit() => Engine.QuitRequested = true;

@@ -30,6 +30,7 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
 		public void SetFloat(int nameID, float value) => values[nameID] = value;
 		public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
+		public void SetTexture(int nameID, Texture value) => values[nameID] = value;
 		public Color GetColor(int nameID) => Get<Color>(nameID);
 		public float GetFloat(int nameID) => Get<float>(nameID);
 

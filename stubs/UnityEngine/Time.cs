@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public static float time => (float)(s_InFixedStep ? s_FixedTime : s_Time);
 		public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
-		public static float unscaledTime => (float)s_Unscaled;
 		public static float unscaledDeltaTime => s_UnscaledDeltaTime;
 		public static float realtimeSinceStartup => (float)s_Unscaled;
 		public static float fixedDeltaTime { get; set; } = 0.02f;

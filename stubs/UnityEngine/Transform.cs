@@ -37,7 +37,11 @@ namespace UnityEngine
 		public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale);
 
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 up => rotation * Vector3.up;
+		public Vector3 up
+		{
+			get => rotation * Vector3.up;
+			set => rotation = Quaternion.FromToRotation(Vector3.up, value);
+		}
 		public Vector3 right => rotation * Vector3.right;
 
 		public Matrix4x4 localToWorldMatrix =>

@@ -185,6 +185,12 @@ namespace Anomalies
 			AnomalyMovementController movement = GetComponent<AnomalyMovementController>();
 			if (movement != null) movement.MyAnomaly = this;
 
+			AnomaliesList.Add(this);
+		}
+
+		// Wired once every controller has set up its own defaults in its Awake
+		private void Start()
+		{
 			// What enters the anomaly goes to its conditions, and the conditions call its effects
 			if (collision != null && conditions != null)
 				collision.onScrewNut = conditions.OnScrewNut;
@@ -196,8 +202,6 @@ namespace Anomalies
 				conditions.screwNutEffects = effects.OnScrewNut;
 				conditions.aoeActivation = effects.AOEExplosion;
 			}
-
-			AnomaliesList.Add(this);
 		}
 
 		private void OnDestroy()

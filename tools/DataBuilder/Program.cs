@@ -1,0 +1,125 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+/// <summary>
+/// Writes each static data file from the readable source beside it: for every &lt;name&gt;.json under the data folder
+/// (src/Resources/Data unless given), the object that loads &lt;name&gt;.bytes (named by "$type") is created, its fields are
+/// set from the source by name, and its own Save writes the file, after the float header ("$header") that its loader checks.
+/// In a source: enums by name, lists and sets as arrays, dictionaries as objects (or as [key, value] pairs when the key
+/// is not a name or a number), nested objects as objects ("$type" where a field holds a subclass), unset fields keep
+/// the values that the class gives them.
+/// </summary>
+static class DataBuilder
+{
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+	static readonly Type[] gameTypes = typeof(ISerializable).Assembly.GetTypes();
+
+	static void Main(string[] args)
+	{
+		string folder = args.Length > 0 ? args[0] : Path.Combine("src", "Resources", "Data");
+		foreach (string source in Directory.GetFiles(folder, "*.json", SearchOption.AllDirectories).OrderBy(s => s, StringComparer.Ordinal))
+		{
+			string target = Path.ChangeExtension(source, ".bytes");
+			try
+			{
+				JsonNode root = JsonNode.Parse(File.ReadAllText(source));
+				ISerializable data = (ISerializable)Convert(root, typeof(ISerializable), null);
+				using (BinaryWriter writer = new BinaryWriter(File.Create(target)))
+				{
+					if (root["$header"] != null)
+						writer.Write(root["$header"].GetValue<float>());
+					data.Save(writer);
+				}
+				Console.WriteLine(target);
+			}
+			catch (Exception e)
+			{
+				throw new InvalidDataException("Can't build " + target + " from " + source, e);
+			}
+		}
+	}
+
+	static object Convert(JsonNode node, Type type, object current)
+	{
+		if (node == null)
+			return null;
+		if (type.IsEnum)
+			return node.GetValueKind() == JsonValueKind.String ? Enum.Parse(type, node.GetValue<string>()) : Enum.ToObject(type, node.GetValue<long>());
+		if (type.IsPrimitive || type == typeof(string))
+			return node.Deserialize(type);
+		if (type.IsArray)
+		{
+			JsonArray items = node.AsArray();
+			Array array = Array.CreateInstance(type.GetElementType(), items.Count);
+			for (int i = 0; i < items.Count; i++)
+				array.SetValue(Convert(items[i], type.GetElementType(), null), i);
+			return array;
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.KeyValuePair<,>))
+			return Activator.CreateInstance(type, Convert(node[0], type.GetGenericArguments()[0], null), Convert(node[1], type.GetGenericArguments()[1], null));
+
+		JsonNode subclass = node is JsonObject ? node["$type"] : null;
+		object result = subclass != null ? Create(gameTypes.Single(t => t.FullName == subclass.GetValue<string>() || t.Name == subclass.GetValue<string>()))
+		                                 : current ?? Create(type);
+		if (result is IDictionary map)
+		{
+			Type[] kv = map.GetType().GetGenericArguments();
+			map.Clear();
+			if (node is JsonObject entries)
+				foreach (var entry in entries)
+					map.Add(kv[0].IsEnum ? Enum.Parse(kv[0], entry.Key) : System.Convert.ChangeType(entry.Key, kv[0], CultureInfo.InvariantCulture), Convert(entry.Value, kv[1], null));
+			else
+				foreach (JsonNode pair in node.AsArray())
+					map.Add(Convert(pair[0], kv[0], null), Convert(pair[1], kv[1], null));
+		}
+		else if (node is JsonArray items)
+		{
+			// a list, a set or NGUI's BetterList: whatever has Clear() and Add(item)
+			MethodInfo add = result.GetType().GetMethods().First(m => m.Name == "Add" && m.GetParameters().Length == 1);
+			result.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(result, null);
+			foreach (JsonNode item in items)
+				add.Invoke(result, new[] { Convert(item, add.GetParameters()[0].ParameterType, null) });
+		}
+		else
+		{
+			foreach (var member in node.AsObject().Where(m => !m.Key.StartsWith("$")))
+				set(result, member.Key, member.Value);
+		}
+		return result;
+	}
+
+	// A field by name, in the class or its bases; an auto-property by its backing field
+	static void set(object target, string name, JsonNode value)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, Fields) ?? type.GetField("<" + name + ">k__BackingField", Fields);
+			if (field != null)
+			{
+				field.SetValue(target, Convert(value, field.FieldType, field.GetValue(target)));
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().FullName, name);
+	}
+
+	// A component on a new game object; otherwise the constructor with the fewest parameters, given their defaults
+	static object Create(Type type)
+	{
+		if (typeof(UnityEngine.Component).IsAssignableFrom(type))
+			return new UnityEngine.GameObject(type.Name).AddComponent(type);
+		ConstructorInfo constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+		                                  .OrderBy(c => c.GetParameters().Length).FirstOrDefault();
+		if (constructor == null)
+			return Activator.CreateInstance(type);
+		return constructor.Invoke(constructor.GetParameters().Select(p => p.HasDefaultValue && p.DefaultValue != null
+			? (p.ParameterType.IsEnum ? Enum.ToObject(p.ParameterType, p.DefaultValue) : p.DefaultValue)
+			: (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null)).ToArray());
+	}
+}
