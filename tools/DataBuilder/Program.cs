@@ -8,24 +8,28 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 
 /// <summary>
-/// Writes each static data file from the readable source beside it: for every &lt;name&gt;.json under the data folder
+/// Writes each static data file from the readable source beside it: for every &lt;name&gt;.bytes.json under the data folder
 /// (src/Resources/Data unless given), the object that loads &lt;name&gt;.bytes (named by "$type") is created, its fields are
 /// set from the source by name, and its own Save writes the file, after the float header ("$header") that its loader checks.
+/// (Not &lt;name&gt;.json: Resources.Load("Data/&lt;name&gt;") could take it for the data file.)
 /// In a source: enums by name, lists and sets as arrays, dictionaries as objects (or as [key, value] pairs when the key
 /// is not a name or a number), nested objects as objects ("$type" where a field holds a subclass), unset fields keep
-/// the values that the class gives them.
+/// the values that the class gives them. Scene objects (components) also take "transform": { "position": ... } and
+/// "$components" (their other components, such as a collider, by type name).
 /// </summary>
 static class DataBuilder
 {
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-	static readonly Type[] gameTypes = typeof(ISerializable).Assembly.GetTypes();
+	static readonly Type[] gameTypes = typeof(ISerializable).Assembly.GetTypes().Concat(typeof(UnityEngine.Object).Assembly.GetTypes()).ToArray();
 
 	static void Main(string[] args)
 	{
-		string folder = args.Length > 0 ? args[0] : Path.Combine("src", "Resources", "Data");
-		foreach (string source in Directory.GetFiles(folder, "*.json", SearchOption.AllDirectories).OrderBy(s => s, StringComparer.Ordinal))
+		string folder = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine("src", "Resources", "Data"));
+		// a Save that reads other data (a spawner reads its spawn zones) reads the files written before it
+		UnityEngine.Hosting.Engine.ResourcesPath = Path.GetDirectoryName(folder);
+		foreach (string source in Directory.GetFiles(folder, "*.bytes.json", SearchOption.AllDirectories).OrderBy(s => s, StringComparer.Ordinal))
 		{
-			string target = Path.ChangeExtension(source, ".bytes");
+			string target = source.Substring(0, source.Length - ".json".Length);
 			try
 			{
 				JsonNode root = JsonNode.Parse(File.ReadAllText(source));
@@ -36,7 +40,7 @@ static class DataBuilder
 						writer.Write(root["$header"].GetValue<float>());
 					data.Save(writer);
 				}
-				Console.WriteLine(target);
+				Console.WriteLine(Path.GetRelativePath(Environment.CurrentDirectory, target));
 			}
 			catch (Exception e)
 			{
@@ -65,8 +69,7 @@ static class DataBuilder
 			return Activator.CreateInstance(type, Convert(node[0], type.GetGenericArguments()[0], null), Convert(node[1], type.GetGenericArguments()[1], null));
 
 		JsonNode subclass = node is JsonObject ? node["$type"] : null;
-		object result = subclass != null ? Create(gameTypes.Single(t => t.FullName == subclass.GetValue<string>() || t.Name == subclass.GetValue<string>()))
-		                                 : current ?? Create(type);
+		object result = subclass != null ? Create(gameType(subclass.GetValue<string>())) : current ?? Create(type);
 		if (result is IDictionary map)
 		{
 			Type[] kv = map.GetType().GetGenericArguments();
@@ -88,32 +91,51 @@ static class DataBuilder
 		}
 		else
 		{
+			// a scene object's other components, as "$components": { "<type>": { fields } }
+			if (node["$components"] is JsonObject components)
+				foreach (var component in components)
+					Convert(component.Value, typeof(UnityEngine.Component), ((UnityEngine.Component)result).gameObject.AddComponent(gameType(component.Key)));
 			foreach (var member in node.AsObject().Where(m => !m.Key.StartsWith("$")))
 				set(result, member.Key, member.Value);
 		}
 		return result;
 	}
 
-	// A field by name, in the class or its bases; an auto-property by its backing field
+	// A field by name, in the class or its bases (an auto-property by its backing field), or else a property with a setter
 	static void set(object target, string name, JsonNode value)
 	{
 		for (Type type = target.GetType(); type != null; type = type.BaseType)
 		{
 			FieldInfo field = type.GetField(name, Fields) ?? type.GetField("<" + name + ">k__BackingField", Fields);
+			PropertyInfo property = type.GetProperty(name, Fields);
 			if (field != null)
-			{
 				field.SetValue(target, Convert(value, field.FieldType, field.GetValue(target)));
-				return;
-			}
+			else if (property != null && property.CanWrite)
+				property.SetValue(target, Convert(value, property.PropertyType, property.CanRead ? property.GetValue(target) : null));
+			else if (property != null && value is JsonObject)
+				Convert(value, property.PropertyType, property.GetValue(target)); // an object held by a getter (a component's transform) is filled
+			else
+				continue;
+			return;
 		}
 		throw new MissingFieldException(target.GetType().FullName, name);
 	}
 
-	// A component on a new game object; otherwise the constructor with the fewest parameters, given their defaults
+	static Type gameType(string name)
+	{
+		return gameTypes.FirstOrDefault(t => t.FullName == name) ?? gameTypes.Single(t => t.Name == name);
+	}
+
+	// A component on a new inactive game object (its Awake doesn't run: this is no scene); otherwise the constructor
+	// with the fewest parameters, given their defaults
 	static object Create(Type type)
 	{
 		if (typeof(UnityEngine.Component).IsAssignableFrom(type))
-			return new UnityEngine.GameObject(type.Name).AddComponent(type);
+		{
+			UnityEngine.GameObject gameObject = new UnityEngine.GameObject(type.Name);
+			gameObject.SetActive(false);
+			return gameObject.AddComponent(type);
+		}
 		ConstructorInfo constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 		                                  .OrderBy(c => c.GetParameters().Length).FirstOrDefault();
 		if (constructor == null)

@@ -187,11 +187,12 @@ namespace UnityEngine.Hosting
 
 		// Brings the scripts of an object and its children in line with their active and enabled state:
 		// Awake on first activation, OnEnable/OnDisable on each change, coroutines stopped on deactivation.
+		// Children come first: the game's windows use their child controls in their own Awake, set up by then in Unity.
 		internal static void Refresh(GameObject go)
 		{
 			if (go.m_IsAsset || go.m_Destroyed || go.m_Dying || s_Building) return;
-			foreach (Component c in go.m_Components.ToArray()) Refresh(c);
 			foreach (Transform child in go.transform.m_Children.ToArray()) Refresh(child.gameObject);
+			foreach (Component c in go.m_Components.ToArray()) Refresh(c);
 		}
 
 		internal static void Refresh(Component c)

@@ -31,7 +31,9 @@ public class GameLauncher : MonoBehaviour
 			DontDestroyOnLoad(new GameObject("GameClient").AddComponent<GameClient>().gameObject);
 		}
 
-		GameClient.S.CompleteReset(null);
+		// no game yet on a new profile: the menu readies one when a mode is chosen
+		if (GlobalPlayerData.S.CurrentGameMode != GameModes.NONE)
+			GameClient.S.CompleteReset(null);
 
 		UIGameMenu.AddToScene();
 

@@ -476,7 +476,7 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 			{
 				DescribedTypes.Add(reader.ReadInt32());
 				Restrictions.Add(reader.ReadInt32());
-				Weights.Add(reader.ReadInt32());
+				Weights.Add(reader.ReadSingle());
 			}
 		}
 		
