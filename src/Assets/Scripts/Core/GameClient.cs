@@ -46,6 +46,7 @@ public class GameClient : MonoBehaviour
 	private byte[] savedGame;
 	private Task checkpointWriting = Task.CompletedTask;
 	private bool bKeepPlayer;
+	private bool bSceneStarting;
 	private float nextSaveTime;
 
 	#region Public members
@@ -151,6 +152,11 @@ public class GameClient : MonoBehaviour
 		if (S != this || fpsPlayer == null || !fpsPlayer.IsInitialized)
 			return;
 
+		// the scene's first frame ran: its loading is over, the loading screen goes
+		if (bSceneStarting && LoadingScreenController.Instance != null)
+			Destroy(LoadingScreenController.Instance.CachedGameObject);
+		bSceneStarting = false;
+
 		player.tasksManager.Tick();
 		player.RemoveExpiredItems();
 
@@ -176,6 +182,7 @@ public class GameClient : MonoBehaviour
 	private void onSceneStart()
 	{
 		loadScene();
+		bSceneStarting = true;
 		SceneStartTime = DayController.S != null ? DayController.S.CurrentHour : (byte)0;
 		nextSaveTime = Time.time + GameSettings.S.GameSaveInterval;
 	}
