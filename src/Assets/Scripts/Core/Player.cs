@@ -114,6 +114,7 @@ public class Player
 		PlayerStatistics = new PlayerStats();
 		tasksManager = new TasksManager(this);
 		InventorySlots = new InventorySlots();
+		Inventory.onEquippedItemRemoved = InventorySlots.RemoveItem;
 	}
 
 	public System.Action<Item> OnItemCraftCompleted;

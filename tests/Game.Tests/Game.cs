@@ -1,0 +1,80 @@
+// Drives the game as the host does (host/Host.cs: the same scenes, frame loop and commands). One game runs for the
+// whole test run, as in one sitting: each test takes it from where the last one left it, through the game's own flows.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Game
+{
+	public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+	static bool started;
+
+	// Runs host commands (wait N, key K, click PATH, screen) and gives what they print.
+	public static string Do(params string[] commands)
+	{
+		if (!started)
+		{
+			started = true;
+			Host.Start(DataFolder);
+			Host.Execute("wait 5", TextWriter.Null);
+		}
+		StringWriter output = new StringWriter();
+		foreach (string command in commands)
+			Host.Execute(command, output);
+		return output.ToString();
+	}
+
+	public static string Screen() => Do("screen");
+
+	// The path of the control whose label shows that text, as `screen` prints it; null if none.
+	public static string Control(string text) => Screen().Split('\n').Where(l => l.StartsWith("click ") && l.TrimEnd().EndsWith("| " + text))
+		.Select(l => l.Substring(6, l.LastIndexOf(" | ") - 6)).FirstOrDefault();
+
+	public static void Click(string text)
+	{
+		string path = Control(text);
+		Assert.True(path != null, "nothing to click shows \"" + text + "\":\n" + Screen());
+		Do("click " + path, "wait 10");
+	}
+
+	public static void WaitUntil(Func<bool> done, int frames = 1000)
+	{
+		for (int i = 0; !done(); i++)
+		{
+			Assert.True(i < frames, "waited " + frames + " frames:\n" + Screen());
+			Do("wait 1");
+		}
+	}
+
+	// From anywhere back to the main menu, the way the game leaves a game when it ends.
+	public static void ToMenu()
+	{
+		Do();
+		if (Application.loadedLevelName != "start")
+			Useful.ReturnToGameMenu();
+		WaitUntil(() => Application.loadedLevelName == "start" && UIGameMenu.Instance != null);
+		Do("wait 10");
+	}
+
+	// A new game from the main menu: the mode, the map, New game, then yes to what it asks, until the player is in.
+	public static void NewGame(string mode = "Story", string map = "Forest")
+	{
+		ToMenu();
+		if (Control(mode) == null) Click("Back");
+		Click(mode);
+		Click(map);
+		Do("click UI Root/UIGameMenu_PC(Clone)/LeftButton");
+		WaitUntil(() =>
+		{
+			if (FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.IsStackEmpty) return true;
+			string screen = Screen();
+			if (screen.Contains("UIMessageBox(Clone)/RightButton")) Do("click UI Root/UIMessageBox(Clone)/RightButton", "wait 20");
+			else if (screen.Contains("StoryIntroWindow(Clone)")) Do("click UI Root/StoryIntroWindow(Clone)/CollisionControl", "wait 20");
+			return false;
+		}, 2000);
+	}
+}
