@@ -55,6 +55,16 @@ public static class Host
 			fpsPlayer.HorrorPlaceholder = Add("Horror Placeholder", player.transform).transform;
 			fpsPlayer.TargetRayOrigins = new[] { camera };
 			Add("MasterSpawner", null, typeof(MasterSpawner)).GetComponent<MasterSpawner>().MyPath = MasterSpawner.CurrentMapDescrition.SpawnerDataFile;
+			Object.Instantiate(Resources.Load<GameObject>("Scene/Outburst")).name = "Outburst"; // the surges (the first on the second night)
+			if (Useful.GetCurrentMapType() == MapTypes.SECONDARY)
+			{
+				// the secondary map's virus: it grows each second, and each grade past a threshold slows the player more
+				Debuffs.RadiationController virus = Add("RadiationController", null, typeof(Debuffs.RadiationController)).GetComponent<Debuffs.RadiationController>();
+				virus.RadiationPerSecond = AnimationCurve.Linear(0f, 1f, 24f, 1f);
+				virus.RadiationChangePlaces.AddRange(new[] { 250f, 500f, 750f });
+				foreach (float slowdown in new[] { 1f, 0.9f, 0.8f, 0.7f })
+					virus.RadiationDebuffs.Add(new Debuffs.AllDebuffParameters { SlowMultiplicator = slowdown, MinDamage = 0f, MaxDamage = 0f });
+			}
 			// the world's grid, as baked for an empty world: one cell holding nothing
 			Grid grid = Add("World", null, typeof(Grid), typeof(DecalsController)).GetComponent<Grid>();
 			grid.Width = grid.Height = 1;

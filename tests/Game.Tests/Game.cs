@@ -60,20 +60,22 @@ public static class Game
 		Do("wait 10");
 	}
 
-	// A new game from the main menu: the mode, the map, New game, then yes to what it asks, until the player is in.
+	// A new game from the main menu: the mode, the map (unless the menu has it chosen already: a click would unchoose
+	// it), New game, then yes to what it asks, until the player is in.
 	public static void NewGame(string mode = "Story", string map = "Forest")
 	{
 		ToMenu();
 		if (Control(mode) == null) Click("Back");
 		Click(mode);
-		Click(map);
+		if (!Screen().Contains("/CurrentModeLabel | " + map + "\n")) Click(map);
 		Do("click UI Root/UIGameMenu_PC(Clone)/LeftButton");
 		WaitUntil(() =>
 		{
-			if (FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.IsStackEmpty) return true;
 			string screen = Screen();
 			if (screen.Contains("UIMessageBox(Clone)/RightButton")) Do("click UI Root/UIMessageBox(Clone)/RightButton", "wait 20");
 			else if (screen.Contains("StoryIntroWindow(Clone)")) Do("click UI Root/StoryIntroWindow(Clone)/CollisionControl", "wait 20");
+			else if (screen.Contains("UIInfoBox(Clone)/ActionButton")) Do("click UI Root/UIInfoBox(Clone)/ActionButton", "wait 20");
+			else return FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.IsStackEmpty;
 			return false;
 		}, 2000);
 	}

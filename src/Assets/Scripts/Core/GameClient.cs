@@ -121,6 +121,7 @@ public class GameClient : MonoBehaviour
 	/// </summary>
 	public void SaveCheckpoint(bool bUseSaveFolder, bool bAsync)
 	{
+		registerCheckpointTask();
 		byte[] data = bUseSaveFolder && savedGame != null ? savedGame : serializeGame();
 		string fileName = Useful.GetGameSaveName(GlobalPlayerData.S.CurrentGameMode, GlobalPlayerData.S.CurrentMapID, true);
 		Action write = () => Useful.SaveFile(fileName, writer => writer.Write(data));
@@ -282,6 +283,22 @@ public class GameClient : MonoBehaviour
 		else
 		{
 			player.PlayerData.HasSavedData = false;
+		}
+	}
+
+	// The story's primary quest at this checkpoint (between two, the last one): the revival choice offers to go back to it.
+	private void registerCheckpointTask()
+	{
+		foreach (QuestTaskData quest in player.tasksManager.QuestTasks)
+		{
+			if (!quest.IsPrimaryQuest)
+				continue;
+			switch (GlobalPlayerData.S.CurrentGameMode)
+			{
+				case GameModes.STORY: GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID = quest.ID; break;
+				case GameModes.STORY2: GlobalPlayerData.S.Story2ModeCheckpointActiveTaskID = quest.ID; break;
+				case GameModes.TUTORIAL: GlobalPlayerData.S.TutorialModeCheckpointActiveTaskID = quest.ID; break;
+			}
 		}
 	}
 

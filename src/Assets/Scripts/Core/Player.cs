@@ -304,7 +304,7 @@ public class Player
 
 							if (radiationDamage != null)
 							{
-								effectAmount = radiationDamage.sourceRadiation;
+								effectAmount = -radiationDamage.sourceRadiation;
 							}
 						}
 

@@ -62,6 +62,32 @@ public class HotKeysWindow : UIWindow
 		Instance = null;
 	}
 
+	// While a row listens (OnStartReconfiguration), the next key pressed becomes its hot key; Escape cancels.
+	protected override void Update()
+	{
+		base.Update();
+		if (hotKeyListeningData == null)
+		{
+			return;
+		}
+		if (Input.GetKeyDown(GlobalPlayerData.S.HotKeySettings.Escape.Code))
+		{
+			finishReconfiguration(true);
+			return;
+		}
+		foreach (KeyCode code in System.Enum.GetValues(typeof(KeyCode)))
+		{
+			if (Input.GetKeyDown(code))
+			{
+				KeyCode oldCode = hotKeyListeningData.Code;
+				hotKeyListeningData.Code = code;
+				solveHotKeyConflicts(hotKeyListeningData, oldCode);
+				finishReconfiguration(false);
+				return;
+			}
+		}
+	}
+
 	private void fillHotKeysList()
 	{
 		hotKeysList.ResetScrolling();

@@ -105,7 +105,7 @@ public class WarehouseTrigger : Construction
 			List<Item> keys = GameClient.player.Inventory.GetItemsByID(requiredItemID);
 			if (keys == null || keys.Count == 0)
 			{
-				HUD.Instance.ShowPopupMessage(Locale.Instance.Get("UI/ObjectInteractionIsNotPossible"), 1.5f, UIColors.Instance.EmptyChestMessageColor);
+				HUD.Instance.ShowPopupMessage(Locale.Instance.Get("UI/ObjectInteractionIsNotPossible").Replace("{x}", ShopsManager.S.GetAnyShopItem(requiredItemID).Title), 1.5f, UIColors.Instance.EmptyChestMessageColor);
 				return;
 			}
 		}

@@ -1,0 +1,326 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CraftTests
+{
+	static Player P => GameClient.player;
+	static int Count(int id) => P.Inventory.GetItemsListAccess().Where(i => i.ID == id).Sum(i => i.Amount);
+	static void Give(int id, int amount) { Item it = ShopsManager.S.GetAnyShopItem(id).Clone(); it.Amount = amount; P.PickUpItem(it, -1); }
+	static void Settle() => Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+
+	// A story game past the quest that unlocks craft
+	static void Start()
+	{
+		Game.NewGame();
+		P.PlayerData.RegisterCompletedQuestTask(GameSettings.S.StoryModeQuestRequiredToUnlockCraft, true);
+	}
+
+	// Escape closes the top window, once the last one has settled
+	static void Escape()
+	{
+		Settle();
+		Game.Do("key Escape", "wait 1");
+		Settle();
+	}
+
+	// E at what the player faces, once he faces it and the game runs (the interactions are read at its fixed steps)
+	static void Interact()
+	{
+		Game.WaitUntil(() => Time.timeScale > 0f && FPSPlayer.Instance.CanInteractWithConstruction(out _));
+		Game.Do("key E", "wait 1");
+		Settle();
+	}
+
+	// A new game on the secondary map (story2), as Game.NewGame starts one, but without clicking the map when the list
+	// comes with it already checked (it does once the tutorial was skipped, and a click would uncheck it)
+	static void Shop(ShopWindow.Filters filter)
+	{
+		Game.Do("key B", "wait 1");
+		Settle();
+		ShopWindow.Instance.SwitchToMode(filter);
+		Game.Do("wait 5");
+	}
+
+	// Places a construction from the construction yard in front of the player and builds it there (E, Build)
+	static void Build(string title)
+	{
+		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
+		ClickRow(title);
+		Settle();
+		Interact();
+		Game.Click("Build");
+		Game.WaitUntil(() => CraftController.Instance != null);
+		Game.WaitUntil(() => CraftController.Instance == null && ConstructionPlaceholderTrigger.AllPlaceholders.Count == 0);
+	}
+
+	static Campfire BuildCampfire()
+	{
+		Give(21, 3); Give(22, 2);
+		Build("Campfire");
+		Game.WaitUntil(() => Campfire.AllCampfires.Count == 1);
+		return Campfire.AllCampfires.Single();
+	}
+
+	// The action button of the shop row that shows that title
+	static void ClickRow(string title)
+	{
+		string row = Game.Control(title);
+		Assert.True(row != null, Game.Screen());
+		Game.Do("click " + row + "/ActionButton", "wait 1");
+	}
+
+	// Job 26/27: B opens the recipes; Craft takes the ingredients and blocks the player under a progress bar until the
+	// item is made
+	[Fact]
+	public void A_recipe_crafted_from_the_shop_turns_its_ingredients_into_the_item()
+	{
+		Start();
+		Give(21, 2);
+		int rods = Count(5);
+		Shop(ShopWindow.Filters.WEAPONS);
+		ClickRow("Fishing rod");
+		Game.WaitUntil(() => CraftController.Instance != null);
+		Assert.Equal(0, Count(21));
+		Assert.True(P.PlayerData.MovementBlocksCount > 0);
+		Assert.Contains("Fishing rod", Game.Screen());
+
+		Game.WaitUntil(() => CraftController.Instance == null);
+		Assert.Equal(rods + 1, Count(5));
+		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+	}
+
+	// Job 26: without the ingredients the recipe shows what it needs and nothing is crafted
+	[Fact]
+	public void A_recipe_without_its_ingredients_is_refused()
+	{
+		Start();
+		Shop(ShopWindow.Filters.WEAPONS);
+		ClickRow("Fishing rod");
+		Settle();
+		Assert.Contains("Ingredients for Fishing rod", Game.Screen());
+		Assert.Contains("Sticks x 2", Game.Screen());
+		Assert.Empty(P.CraftedItemsMap);
+		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		Game.Click("OK");
+	}
+
+	// Job 27: cancelling gives back what the recipe's recovery chance gives back (the knife's all, the rod's nothing)
+	[Fact]
+	public void A_cancelled_craft_returns_the_ingredients_that_its_recipe_recovers()
+	{
+		Start();
+		Give(21, 3); Give(22, 1);
+		int stones = Count(22);
+		Shop(ShopWindow.Filters.WEAPONS);
+		ClickRow("Knife");
+		Game.WaitUntil(() => QTEController.Instance != null);
+		Assert.Equal(2, Count(21));
+		Game.Click("Cancel craft");
+		Assert.Null(QTEController.Instance);
+		Assert.Equal(3, Count(21));
+		Assert.Equal(stones, Count(22));
+
+		int rods = Count(5);
+		Shop(ShopWindow.Filters.WEAPONS);
+		ClickRow("Fishing rod");
+		Game.WaitUntil(() => CraftController.Instance != null);
+		Game.Do("key C", "wait 5");
+		Assert.Null(CraftController.Instance);
+		Assert.Equal(1, Count(21));
+		Assert.Equal(rods, Count(5));
+		Assert.Empty(P.CraftedItemsMap);
+		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+	}
+
+	// Job 27: a QTE recipe crafts under the QTE; missing it hands the craft back to the progress bar, which finishes it
+	[Fact]
+	public void A_failed_QTE_leaves_the_craft_to_the_progress_bar()
+	{
+		Start();
+		Give(21, 1); Give(22, 1);
+		int knives = Count(1);
+		Shop(ShopWindow.Filters.WEAPONS);
+		ClickRow("Knife");
+		Game.WaitUntil(() => QTEController.Instance != null);
+		Assert.Contains("Crafting Knife", Game.Screen());
+		Game.WaitUntil(() => CraftController.Instance != null);
+		Assert.Null(QTEController.Instance);
+		Game.WaitUntil(() => CraftController.Instance == null);
+		Assert.Equal(knives + 1, Count(1));
+		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+	}
+
+	// Job 28: the construction yard places a campfire; E at it and Build put the materials in and build it under the
+	// progress bar, which C pauses and E resumes; the campfire stands where it was placed and stays in the save
+	[Fact]
+	public void A_placed_construction_is_built_from_its_materials_and_kept_in_the_save()
+	{
+		Start();
+		Give(21, 3); Give(22, 2);
+		int stones = Count(22);
+		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
+		ClickRow("Campfire");
+		Settle();
+		ConstructionPlaceholderTrigger placeholder = ConstructionPlaceholderTrigger.AllPlaceholders.Single();
+		Vector3 place = placeholder.CachedTransform.position;
+		Assert.InRange((place - FPSPlayer.Instance.CachedTransform.position).magnitude, 2f, 4f);
+
+		Interact();
+		Assert.Contains("Ingredients", Game.Screen());
+		Game.Click("Build");
+		Game.WaitUntil(() => CraftController.Instance != null);
+		Assert.Equal(0, Count(21));
+		Assert.Equal(stones - 2, Count(22));
+		Assert.Contains("CraftedItemLabel | Campfire", Game.Screen());
+		Game.Do("key C", "wait 5");
+		Assert.Null(CraftController.Instance);
+		Assert.True(placeholder.Placeholder.IsCraftPaused);
+		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+
+		Interact();
+		Game.WaitUntil(() => Campfire.AllCampfires.Count > 0 && CraftController.Instance == null);
+		Assert.Empty(ConstructionPlaceholderTrigger.AllPlaceholders);
+		Assert.Equal(place, Campfire.AllCampfires.Single().CachedTransform.position);
+		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+
+		GameClient.S.saveData();
+		Game.ToMenu();
+		Game.Click("Continue");
+		Game.Do("click UI Root/UIGameMenu_PC(Clone)/RightButton");
+		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
+		Assert.Equal(place, Campfire.AllCampfires.Single().CachedTransform.position);
+		Assert.True(Campfire.AllCampfires.Single().TTL > 0);
+	}
+
+	// Job 29: by a burning campfire the player is in camp (morale rises); E opens it: raw fish cooks there while the
+	// game runs and comes to the player, a stick feeds the fire, rain shortens it, and a fire too low to cook refuses
+	[Fact]
+	public void A_campfire_cooks_keeps_burning_on_fuel_and_refuses_to_cook_when_too_low()
+	{
+		Start();
+		Campfire fire = BuildCampfire();
+		P.PlayerData.Morale = 50;
+		Game.Do("wait 50");
+		Assert.True(P.PlayerData.IsAroundCamp);
+		Assert.True(P.PlayerData.Morale > 50);
+
+		Give(14, 1);
+		int cooked = Count(15);
+		Interact();
+		Game.Click("Cooked fish");
+		Assert.Equal(0, Count(14));
+		Assert.Null(CraftController.Instance);
+		Escape();
+		Game.WaitUntil(() => Count(15) == cooked + 1);
+
+		Give(21, 1);
+		float ttl = fire.TTL;
+		Interact();
+		Game.Do("click " + Game.Control("+00:15"), "wait 1");
+		Assert.Equal(0, Count(21));
+		Assert.Equal(DayController.GHoursToRSeconds(0.5f) * fire.Efficiency, fire.TTL - ttl, 1);
+		Escape();
+
+		ttl = fire.TTL;
+		FPSPlayer.Instance.StartRain(60f, 1f, 1f);
+		Assert.Equal(ttl / fire.RainMultiplier, fire.TTL, 1);
+
+		fire.OnTimeSkipped(fire.TTL - 5f);
+		Give(14, 1);
+		Interact();
+		Game.Click("Cooked fish");
+		Assert.Contains("You need a burning campfire.", Game.Screen());
+		Assert.Equal(1, Count(14));
+		Assert.Empty(P.CraftedItemsMap);
+	}
+
+	// Job 30: a station's recipe needs the station: refused before the anvil is built, crafted at it after (E, the
+	// recipe)
+	[Fact]
+	public void A_workstation_crafts_its_recipes_once_built_and_near()
+	{
+		Start();
+		Give(21, 1); Give(22, 5);
+		int axes = Count(2);
+		Shop(ShopWindow.Filters.ANVIL);
+		ClickRow("Axe");
+		Settle();
+		Assert.Contains("Can't craft", Game.Screen());
+		Assert.Contains("Requires: [B2B2CC]Anvil", Game.Screen());
+		Assert.Empty(P.CraftedItemsMap);
+		Game.Click("OK");
+		Escape();
+
+		Build("Anvil");
+		Game.WaitUntil(() => Anvil.AllAnvils.Count == 1 && P.PlayerData.IsNearAnvil);
+		Interact();
+		Game.Click("Axe");
+		Game.WaitUntil(() => CraftController.Instance != null);
+		Game.WaitUntil(() => CraftController.Instance == null);
+		Assert.Equal(axes + 1, Count(2));
+		Assert.Equal(0, Count(21));
+	}
+
+	// Job 32: a built trap catches what its drop list gives (a fish) in its own time; walking into it collects the catch
+	[Fact]
+	public void A_trap_catches_in_time_and_gives_its_catch_to_the_player_walking_in()
+	{
+		Start();
+		Give(21, 3);
+		int fish = Count(14);
+		Build("Trap");
+		Game.WaitUntil(() => TrapTrigger.AllTraps.size == 1);
+		Trap trap = TrapTrigger.AllTraps[0].TrapInstance;
+		Assert.Equal(0, trap.ItemsCount);
+		Game.WaitUntil(() => trap.ItemsCount == 1, 500);
+		Assert.Equal(fish, Count(14));
+
+		UnityEngine.Hosting.Engine.PressKey(KeyCode.W);
+		Game.WaitUntil(() => Count(14) == fish + 1, 300);
+		UnityEngine.Hosting.Engine.ReleaseKey(KeyCode.W);
+		Assert.Equal(0, trap.ItemsCount);
+	}
+
+	// Job 31: standing in the puddle and looking down at the water, E offers to fill the empty bottle: it becomes water
+	[Fact]
+	public void A_puddle_fills_an_empty_bottle()
+	{
+		Game.NewGame("Story", "Forest story2");
+		Give(23, 1);
+		int bottles = Count(23), water = Count(11);
+		FPSPlayer.Instance.CachedTransform.position = new Vector3(-12f, 1f, -12f);
+		FPSPlayer.Instance.TargetRayOrigins[0].GetComponent<SmoothMouseLook>().SetRotation(new Vector3(60f, 0f, 0f));
+		Game.WaitUntil(() => FPSPlayer.Instance.IsInPuddle && FPSPlayer.Instance.CanInteractWithPuddle());
+		Game.Do("key E", "wait 1");
+		Settle();
+		Assert.Contains("Gather water", Game.Screen());
+		Game.Click("Empty bottle");
+		Assert.Equal(bottles - 1, Count(23));
+		Assert.Equal(water + 1, Count(11));
+	}
+
+	// Job 32: a turret is placed by hand (Confirm), built, and shoots the monster that comes in range
+	[Fact]
+	public void A_turret_is_placed_by_hand_and_shoots_a_monster_in_range()
+	{
+		Start();
+		Give(22, 2); Give(4, 10);
+		Game.WaitUntil(() => UnityEngine.Object.FindObjectsOfType<BetterAI>().Length > 0);
+		CharacterDamage zombie = UnityEngine.Object.FindObjectsOfType<BetterAI>().First().GetComponent<CharacterDamage>();
+		float hp = zombie.hitPoints;
+		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
+		ClickRow("Turret");
+		Settle();
+		Assert.NotNull(PlaceholderPlacementController.Instance);
+		Game.WaitUntil(() => ConstructionPlaceholderTrigger.ManuallyPlacedPlaceholderPositionIsValid);
+		Game.Click("Confirm");
+		Assert.Null(PlaceholderPlacementController.Instance);
+		zombie.transform.position = ConstructionPlaceholderTrigger.AllPlaceholders.Single().CachedTransform.position + new Vector3(0f, 0f, 10f);
+		Interact();
+		Game.Click("Build");
+		Game.WaitUntil(() => Turret.AllTurrets.Count == 1);
+		Game.WaitUntil(() => zombie.hitPoints < hp, 300);
+	}
+}

@@ -1,0 +1,336 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Tasks and progression, and death (jobs 49 to 61): the story's quests, a quest giver's quest, global and challenge
+// tasks, the quest log, experience and levels, skills, night messages; dying and coming back, restarting the story,
+// the survival's purgatory and a new playthrough, the adventure's end.
+public class ProgressTests
+{
+	static Player P => GameClient.player;
+	static TasksManager Tasks => GameClient.player.tasksManager;
+
+	static int Amount(int itemID) => P.Inventory.GetTotalAmount(itemID);
+	static int[] QuestIDs() => Tasks.QuestTasks.Select(q => q.ID).OrderBy(id => id).ToArray();
+	static bool Shows(string text) => Game.Screen().Contains(text);
+	static string Label(string name) =>
+		Game.Screen().Split('\n').First(l => l.Contains("/" + name + " | ")).Split(" | ")[1].Trim();
+
+	// Clicks the control that shows the text once it shows and no window moves, then waits for the windows to stand still.
+	static void Press(string text)
+	{
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating && Game.Control(text) != null);
+		Game.Click(text);
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+	}
+
+	// The player picks up every pickup of the item that lies in the world.
+	static void PickUp(int itemID)
+	{
+		BetterList<Transform> pickups = PickupObject.GetAllObjectsByID(itemID);
+		for (int i = 0; i < pickups.size; i++)
+			pickups[i].GetComponent<PickupObject>().TryToPickItem();
+		Game.Do("wait 10");
+	}
+
+	// An item comes into the inventory and is handed on as a pickup is (FPSPlayer.OnItemPickup).
+	static void Give(int itemID, int amount)
+	{
+		Item item = ShopsManager.S.GetAnyShopItem(itemID).Clone();
+		item.Amount = amount;
+		P.Inventory.AddItem(item);
+		FPSPlayer.Instance.OnItemPickup(item, amount);
+	}
+
+	// A new story, its first quest (the sticks) done and the second one read.
+	static void StoryAfterFirstQuest()
+	{
+		Game.NewGame();
+		PickUp(21);
+		Press("OK");
+		Game.WaitUntil(() => Shows("Kill the [FFFFFF]Zombie[-]"));
+		Press("OK");
+	}
+
+	[Fact]
+	public void The_story_leads_from_quest_to_quest_to_its_end_and_back_to_the_menu()
+	{
+		Game.NewGame();
+		Assert.Equal(new[] { 1 }, QuestIDs()); // the world's quest activation trigger starts the story
+
+		PickUp(21);
+		Assert.Contains("Quest completed: Firewood", Game.Screen());
+		Press("OK");
+		Assert.Equal(50, P.Account.Experience);
+		Assert.Contains(1, GlobalPlayerData.S.CompletedStoryQuestIDs);
+		Assert.Equal(1, GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID);
+
+		// the next story quest comes after a delay, on the HUD too
+		Game.WaitUntil(() => Shows("Kill the [FFFFFF]Zombie[-] that roams the forest."));
+		Assert.Equal(new[] { 2 }, QuestIDs());
+		Assert.Equal("0/1", Label("ActiveTaskProgressLabel_Standalone"));
+		Assert.Equal(2, GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID);
+		Press("OK");
+
+		Tasks.OnMobKilled(1, MobFamilyTypes.ZOMBIE); // what a zombie's death reports (CharacterDamage.Die)
+		Game.WaitUntil(() => Shows("Quest completed: The walking dead"));
+		Press("OK");
+		Assert.True(P.PlayerData.IsQuestLineCompleted());
+		Assert.Contains("The story is over. Thank you for playing! Keep playing?", Game.Screen());
+		Press("No");
+		Game.WaitUntil(() => Application.loadedLevelName == "start" && UIGameMenu.Instance != null);
+	}
+
+	[Fact]
+	public void A_quest_giver_offers_a_quest_that_is_taken_with_U_and_done_with_its_reward()
+	{
+		StoryAfterFirstQuest();
+
+		// the world has no NPC: the fisherman stands where the player is
+		GameObject fisherman = new GameObject("Fisherman");
+		fisherman.transform.position = FPSPlayer.Instance.transform.position;
+		BoxCollider area = fisherman.AddComponent<BoxCollider>();
+		area.isTrigger = true;
+		area.size = Vector3.one * 4;
+		fisherman.AddComponent<QuestGiver>().QuestGiverID = 1;
+		Game.WaitUntil(() => Shows("New quest: A fish for the fisherman"));
+		Game.Do("key U", "wait 10");
+		Assert.Equal(new[] { 2, 3 }, QuestIDs());
+
+		long gold = P.Account.Gold;
+		int points = P.PlayerData.PooledSkillPoints;
+		Give(14, 1);
+		Game.WaitUntil(() => !Tasks.IsQuestProcessed(3));
+		Assert.True(P.PlayerData.IsQuestTaskCompleted(3));
+		// the quest's 40 gold and skill point, and level 2's 50 gold and 2 points that its experience brings
+		Assert.Equal((gold + 90, points + 3, 0), (P.Account.Gold, P.PlayerData.PooledSkillPoints, Amount(14)));
+		Assert.Null(QuestGiver.GetAvailableQuestDescriptor(1, false)); // done once, the fisherman has nothing more
+		Object.Destroy(fisherman);
+	}
+
+	[Fact]
+	public void A_global_task_is_completed_once_with_its_reward()
+	{
+		Game.NewGame();
+		int medkits = Amount(12);
+		for (int i = 0; i < 4; i++)
+			Tasks.OnMobKilled(1, MobFamilyTypes.ZOMBIE);
+		Assert.Equal((4, 0), (Tasks.GlobalTasks.Single().CurrentAmount, Amount(12) - medkits));
+
+		Tasks.OnMobKilled(1, MobFamilyTypes.ZOMBIE);
+		Game.Do("wait 10");
+		Assert.Equal("Achievement: Kill 5 Zombie.", Label("InfoMessageLabel"));
+		Assert.Equal(2, Amount(12) - medkits);
+		Assert.True(GlobalPlayerData.S.IsGlobalTaskCompleted(1));
+
+		// a single shot: the next game does not offer it again
+		Game.NewGame();
+		Assert.Empty(Tasks.GlobalTasks);
+	}
+
+	[Fact]
+	public void A_challenge_comes_after_its_delay_and_pays_out_when_done()
+	{
+		Game.NewGame();
+		Assert.Empty(Tasks.ChallengeTasks);
+		Game.WaitUntil(() => Tasks.ChallengeTasks.Count == 1, 400);
+		int points = P.PlayerData.PooledSkillPoints;
+		int cooked = Amount(15);
+
+		Give(14, 3);
+		Game.Do("wait 5");
+		Assert.Empty(Tasks.ChallengeTasks);
+		Assert.True(P.PlayerData.IsChallengeTaskCompleted(1));
+		Assert.Equal((points + 2, cooked + 1), (P.PlayerData.PooledSkillPoints, Amount(15)));
+	}
+
+	[Fact]
+	public void The_tasks_window_lists_quests_global_tasks_statistics_and_the_log()
+	{
+		Game.NewGame();
+		Game.Do("key Tab", "wait 60");
+		Assert.Contains("Story: firewood[-] /  / Gather [FFFFFF]3[-] [FFFFFF]Sticks[-] for a campfire.", Game.Screen());
+		Assert.Contains("Progress 0 / 3", Game.Screen());
+		Game.Click("Global tasks");
+		Assert.Contains("| Kill 5 Zombie.", Game.Screen());
+		Game.Click("Statistics");
+		Assert.Contains("| Game sessions", Game.Screen());
+		Game.Do("key Escape", "wait 60");
+
+		PickUp(21);
+		Press("OK");
+		Game.Do("key J", "wait 60");
+		Assert.Contains("Firewood[-] Result: /  / Well done! Now you can make a fire.", Game.Screen());
+		Game.Do("key Escape", "wait 60");
+	}
+
+	[Fact]
+	public void Experience_raises_the_level_gives_its_rewards_and_shows_the_new_level()
+	{
+		Game.NewGame();
+		long gold = P.Account.Gold;
+		int points = P.PlayerData.PooledSkillPoints;
+		P.PlayerData.AddExperience(99); // what quests, contracts and plasma hand on
+		Assert.Equal(1, P.PlayerData.Level);
+
+		P.PlayerData.AddExperience(1);
+		Game.WaitUntil(() => Shows("LevelUpWindow(Clone)/LevelLabel | Level [FFEB04]2[-]"));
+		Assert.Equal((gold + 50, points + 2), (P.Account.Gold, P.PlayerData.PooledSkillPoints));
+		Press("OK");
+	}
+
+	[Fact]
+	public void A_skill_is_learned_with_skill_points_and_refused_without_them()
+	{
+		StoryAfterFirstQuest(); // the skills open with the first quest done
+		const string Learn = "click UI Root/StoryModeSkillsWindow(Clone)/WeaponSkillsGroup/SkillItem(Clone)[0]/PurchaseButton";
+		Game.Do("key Escape", "wait 60");
+		Press("Skills");
+		int points = GlobalPlayerData.S.SkillPoints;
+
+		GlobalPlayerData.S.SkillPoints = 4;
+		Game.Do(Learn, "wait 60");
+		Assert.Contains("Not enough skill points.", Game.Screen());
+		Press("OK");
+		Assert.False(GlobalPlayerData.S.IsSkillLearned(3));
+
+		GlobalPlayerData.S.SkillPoints = points;
+		Game.Do(Learn, "wait 60");
+		Assert.True(GlobalPlayerData.S.IsSkillLearned(3));
+		Assert.Equal(points - 5, GlobalPlayerData.S.SkillPoints);
+		Assert.Equal(1.1f, P.PlayerData.Boosts.UnarmedDamageFactor, 3);
+		Assert.Contains("No weapon skills left", Game.Screen());
+		Press("OK");
+	}
+
+	[Fact]
+	public void At_night_the_HUD_proposes_a_campfire_and_U_lays_out_one()
+	{
+		Game.NewGame();
+		DayController.S.SetCurrentTime(22 * 60);
+		Game.WaitUntil(() => Shows("Night is coming. Build a campfire!") && Shows("NightMessageInteractionTipLabel | Press"));
+		Assert.Empty(ConstructionPlaceholderTrigger.AllPlaceholders);
+		Game.Do("key U", "wait 10");
+		Assert.Equal(GameSettings.S.NightMessageCampfireIdentifier, ConstructionPlaceholderTrigger.AllPlaceholders.Single().Placeholder.RecipeID);
+		Assert.Equal("campfire", Label("CurrentTargetLabel")); // in front of the player, to be built with E
+	}
+
+	[Fact]
+	public void A_killed_story_player_comes_back_with_half_health_and_worn_items()
+	{
+		Game.NewGame();
+		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
+		WeaponItem spare = P.Inventory.GetItemsListAccess().OfType<WeaponItem>().First(w => w.SlotID == 0); // not in hand
+		float durability = spare.Durability;
+
+		FPSPlayer.Instance.ApplyDamage(null, 500, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
+		Game.WaitUntil(() => Shows("You were killed by a monster."));
+		Game.WaitUntil(() => FPSPlayer.Instance.hitPoints > 0);
+		Assert.Equal((50f, 50f, 50f), (FPSPlayer.Instance.hitPoints, P.PlayerData.Morale, P.PlayerData.Satiation));
+		Assert.True(FPSPlayer.Instance.IsInvulnerable);
+		Assert.Equal(1, GlobalPlayerData.S.Story1ModeCurrentDeathsCount);
+		Assert.Equal(durability - 0.1f, spare.Durability, 3);
+	}
+
+	[Fact]
+	public void Armour_takes_its_share_of_a_hit_of_its_kind_and_wears()
+	{
+		Game.NewGame();
+		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
+		FPSPlayer.Instance.ApplyDamage(null, 20, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
+		float bare = 100 - FPSPlayer.Instance.hitPoints;
+
+		Give(30, 1);
+		ArmorItem jacket = (ArmorItem)P.Inventory.GetItemsByID(30)[0];
+		P.AutoEquipItem(jacket);
+		float hp = FPSPlayer.Instance.hitPoints;
+		FPSPlayer.Instance.ApplyDamage(null, 20, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
+		Assert.Equal(bare * 0.85f, hp - FPSPlayer.Instance.hitPoints, 3); // its 15 % against physical harm
+		float durability = jacket.Durability;
+		Assert.True(durability < 1);
+
+		hp = FPSPlayer.Instance.hitPoints;
+		FPSPlayer.Instance.ApplyDamage(null, 20, Debuffs.DamageType.TERMAL, DeathReason.MONSTER); // heat: no resistance, no wear
+		Assert.Equal(bare, hp - FPSPlayer.Instance.hitPoints, 3);
+		Assert.Equal(durability, jacket.Durability);
+	}
+
+	[Fact]
+	public void A_story_restart_goes_back_to_the_checkpoint_or_to_a_new_game()
+	{
+		Game.NewGame();
+		Game.WaitUntil(() => Tasks.ChallengeTasks.Count == 1, 400); // its arrival saves the last checkpoint
+		Give(21, 2);
+		Game.Do("key Escape", "wait 60");
+		Press("Settings");
+		Press("Restart");
+		Press("Yes");
+		Press("Load checkpoint");
+		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
+		Assert.Equal((0, 0), (Amount(21), Tasks.QuestTasks.Single().CurrentAmount));
+
+		Press("OK"); // the quest, told again
+		P.PlayerData.Day = 2;
+		Game.Do("key Escape", "wait 60");
+		Press("Settings");
+		Press("Restart");
+		Press("Yes");
+		Press("From scratch");
+		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
+		Assert.Equal(1, P.PlayerData.Day);
+	}
+
+	[Fact]
+	public void A_survival_death_leads_through_purgatory_to_a_new_playthrough()
+	{
+		NewGameOf("Survival", "Forest survival", GameModes.SURVIVAL);
+		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
+		P.PlayerData.Day = 3;
+		Give(14, 2);
+
+		FPSPlayer.Instance.ApplyDamage(null, 500, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
+		Game.WaitUntil(() => Shows("You survived 2 days."));
+		Press("Accept fate");
+		Game.WaitUntil(() => Application.loadedLevelName == "purgatory" && Shows("UIPurgatory/PlaythroughPointsLabel"));
+		Assert.StartsWith("Survived days: [FFFFFF]2[-], skill points:", Label("PlaythroughPointsLabel"));
+
+		Press("Return to game");
+		Press("Start next playthrough"); // skill points left to spend: the purgatory asks
+		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
+		Assert.Equal((1, 0, 1), (P.PlayerData.Day, Amount(14), P.PlayerStatistics.TotalDeathsCount));
+	}
+
+	// Nothing unlocks the adventure mode yet (the menu asks for days survived) and the PC menu has no button to pay the maps'
+	// skill points: their hidden New game button is clicked as Game.NewGame does.
+	static void NewGameOf(string mode, string map, GameModes gameMode)
+	{
+		Game.NewGame(mode, map);
+		Assert.Equal(gameMode, GlobalPlayerData.S.CurrentGameMode);
+	}
+
+	static void NewAdventure()
+	{
+		NewGameOf("Adventure", "Forest adventure", GameModes.ADVENTURE);
+	}
+
+	[Fact]
+	public void An_adventure_ends_in_the_menu_when_lost_or_won_with_its_points()
+	{
+		NewAdventure();
+		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
+		FPSPlayer.Instance.ApplyDamage(null, 500, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
+		Press("Accept fate");
+		Game.WaitUntil(() => Application.loadedLevelName == "start" && UIGameMenu.Instance != null);
+
+		NewAdventure();
+		int points = GlobalPlayerData.S.AdventurePoints;
+		Assert.Equal(new[] { 4 }, QuestIDs());
+		PickUp(21);
+		Press("OK");
+		Assert.Contains("Adventure completed!", Game.Screen());
+		Assert.Equal(points + 10, GlobalPlayerData.S.AdventurePoints);
+		Assert.True(GlobalPlayerData.S.IsAdventureCompleted(4));
+		Press("OK");
+		Game.WaitUntil(() => Application.loadedLevelName == "start" && UIGameMenu.Instance != null);
+	}
+}

@@ -1,0 +1,236 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+// Survival stats and status effects (jobs 10 to 16): decay, eating, quick-use, overweight, debuffs, radiation, sleep.
+public class StatsTests
+{
+	static PlayerData Data => GameClient.player.PlayerData;
+	static int Count(int id) => GameClient.player.Inventory.GetItemsListAccess().Where(i => i.ID == id).Sum(i => i.Amount);
+	static bool Has<T>() => Data.myDebuffsController.DebuffsList.ToArray().Any(d => d is T);
+
+	static bool DebuffShown => Object.FindObjectsOfType<UIDebuffButton>().Any(b => b.Visible);
+
+	static string Label(string name) =>
+		Game.Screen().Split('\n').FirstOrDefault(l => l.Contains("/" + name + " | "))?.Split(" | ")[1].Trim();
+
+	// Game time in frames of the same loop, not paced by the wall clock (for what the game times by Time.time only).
+	static void Skip(float seconds)
+	{
+		for (float t = 0; t < seconds; t += Engine.FrameTime) Engine.RunFrame();
+	}
+
+	static Item Give(int id, int amount)
+	{
+		Item item = ShopsManager.S.GetAnyShopItem(id).Clone();
+		item.Amount = amount;
+		GameClient.player.PickUpItem(item, -1);
+		return GameClient.player.Inventory.GetItemsByID(id)[0];
+	}
+
+	static void Start()
+	{
+		Game.NewGame();
+		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable && Data.IsInventoryAvailable);
+	}
+
+	// Opens the inventory, selects an item with the given action and clicks the window's Use button.
+	static void UseFromInventory(System.Action select)
+	{
+		Game.Do("key I", "wait 60");
+		select();
+		Game.Do("wait 40", "click UI Root/InventoryWindow(Clone)/ActionButton", "wait 40");
+	}
+
+	static void SelectFirstBeltSlot() => Game.Do("click UI Root/InventoryWindow(Clone)/BeltSlots/SlotButton(Clone)[0]");
+
+	// Clicks the control that shows that text once the windows stand still (the game ignores clicks that close a
+	// window while one is animating).
+	static void Answer(string text)
+	{
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+		Game.Click(text);
+	}
+
+	// Esc closes the window on top, once its animation is over.
+	static void CloseWindow()
+	{
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+		Game.Do("key Escape");
+		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty && !UIWindowsManager.IsAnimating);
+	}
+
+	// Game.NewGame on the second map: once the tutorial is skipped, the menu's story list opens with that map selected,
+	// and a second click would unselect it.
+	[Fact]
+	public void Satiation_falls_with_time_morale_from_the_second_day_and_the_HUD_follows()
+	{
+		Start();
+		Skip(65);
+		Assert.InRange(Data.Satiation, 97, 98);
+		Assert.Equal(100, Data.Morale);
+		Assert.Equal(Data.Satiation.ToString(), Label("PlayerSatiationLabel"));
+
+		Data.Day = 2;
+		Skip(80);
+		Assert.InRange(Data.Morale, 97, 98);
+		Assert.Equal(Data.Morale.ToString(), Label("PlayerMoraleLabel"));
+	}
+
+	[Fact]
+	public void A_starving_demoralised_player_loses_health_and_blacks_out()
+	{
+		Start();
+		Data.Day = 2;
+		Data.Satiation = 5;
+		Data.ChangeMorale(3 - Data.Morale, DeathReason.DEMORALIZATION);
+		Skip(45);
+		Assert.InRange(FPSPlayer.Instance.hitPoints, 1, 95);
+		Assert.True(Has<Debuffs.BlackoutDebuff>());
+
+		Data.ChangeMorale(50, DeathReason.UNKNOWN);
+		Skip(40);
+		Assert.False(Has<Debuffs.BlackoutDebuff>());
+	}
+
+	[Fact]
+	public void Eating_from_the_inventory_raises_satiation_and_uses_up_the_food()
+	{
+		Start();
+		Data.ChangeSatiation(-50, DeathReason.STARVATION);
+		UseFromInventory(SelectFirstBeltSlot);
+		Assert.Equal(80, Data.Satiation);
+		Assert.Equal(1, Count(10));
+		CloseWindow();
+		Assert.Equal("80", Label("PlayerSatiationLabel"));
+	}
+
+	[Fact]
+	public void Belt_hotkeys_and_stat_icons_use_the_remedy_that_helps()
+	{
+		Start();
+		Data.ChangeSatiation(-50, DeathReason.STARVATION);
+		Data.ChangeMorale(-50, DeathReason.DEMORALIZATION);
+		FPSPlayer.Instance.hitPoints = 40;
+
+		Game.Do("key F1", "wait 5");
+		Assert.Equal((80f, 1), (Data.Satiation, Count(10)));
+		Game.Do("click UI Root/HUD(Clone)/MoraleInteractiveArea", "wait 5");
+		Assert.Equal((55f, 1), (Data.Morale, Count(11)));
+		Game.Do("click UI Root/HUD(Clone)/HealthInteractiveArea", "wait 5");
+		Assert.Equal(1, Count(13));
+		Assert.True(Has<Debuffs.PeriodicHeal>());
+	}
+
+	[Fact]
+	public void A_remedy_on_cooldown_is_refused_by_the_belt_and_the_inventory()
+	{
+		Start();
+		Data.ChangeSatiation(-80, DeathReason.STARVATION);
+		Game.Do("key F1", "wait 10", "key F1", "wait 10");
+		Assert.Equal((50f, 1), (Data.Satiation, Count(10)));
+
+		UseFromInventory(SelectFirstBeltSlot);
+		Assert.Equal("This item can't be used yet.", Label("MessageLabel"));
+		Assert.Equal(1, Count(10));
+		Answer("OK");
+		CloseWindow();
+
+		Skip(2);
+		Game.Do("key F1", "wait 10");
+		Assert.Equal((80f, 0), (Data.Satiation, Count(10)));
+	}
+
+	[Fact]
+	public void Carrying_too_much_slows_the_player_until_the_load_is_dropped()
+	{
+		Start();
+		Item stones = Give(22, 42);
+		Game.Do("wait 10");
+		Assert.True(FPSPlayer.Instance.IsOverweight());
+		Assert.True(Data.SlowdownMultiplier < 0.5f, "slowdown " + Data.SlowdownMultiplier);
+		Assert.Equal("27.9 / 20", Label("InventoryWeightLabel_Standalone"));
+		Assert.Equal("Overweight", Label("PopupLabel(Clone)/Label"));
+
+		Game.Do("click UI Root/HUD(Clone)/DebuffsGroup/DebuffButton(Clone)[0]", "wait 60");
+		Assert.Equal("Movement speed:", Label("ValueLabel"));
+		Assert.Equal("-57%[-]", Label("DebuffLabel"));
+		Answer("OK");
+
+		stones.Amount = 2;
+		Game.Do("wait 10");
+		Assert.False(FPSPlayer.Instance.IsOverweight());
+		Assert.Equal(1, Data.SlowdownMultiplier);
+	}
+
+	[Fact]
+	public void A_healing_buff_ticks_shows_on_the_HUD_can_be_inspected_and_expires()
+	{
+		Start();
+		FPSPlayer.Instance.hitPoints = 40;
+		Game.Do("key F4", "wait 5");
+		Skip(3.5f);
+		Assert.InRange(FPSPlayer.Instance.hitPoints, 50, 60);
+		Assert.True(DebuffShown);
+
+		Game.Do("click UI Root/HUD(Clone)/DebuffsGroup/DebuffButton(Clone)[0]", "wait 60");
+		Assert.Equal("Healing over time", Label("MessageLabel"));
+		Answer("OK");
+		Game.Do("wait 60");
+
+		Skip(10);
+		Assert.Equal(95, FPSPlayer.Instance.hitPoints);
+		Assert.False(Has<Debuffs.PeriodicHeal>());
+		Assert.False(DebuffShown);
+	}
+
+	[Fact]
+	public void Sleeping_in_a_bag_skips_hours_restores_the_player_and_must_wait_before_the_next_sleep()
+	{
+		Start();
+		SleepingBagItem bag = (SleepingBagItem)Give(31, 1);
+		FPSPlayer.Instance.hitPoints = 40;
+		Data.ChangeMorale(-50, DeathReason.DEMORALIZATION);
+		float minutes = DayController.S.curMinutes;
+
+		UseFromInventory(() => Game.Click("Sleeping bag"));
+		Assert.Equal("Sleep for 8 hours?", Label("MessageLabel"));
+		Answer("Yes");
+		Game.Do("wait 60");
+		Assert.InRange(DayController.S.curMinutes - minutes, 480, 490);
+		Assert.Equal((70f, 70f, 85f), (FPSPlayer.Instance.hitPoints, Data.Morale, Data.Satiation));
+		Assert.Equal(0.9f, bag.Durability, 3);
+
+		UseFromInventory(() => Game.Click("Sleeping bag"));
+		Assert.StartsWith("You can sleep again in 1", Label("MessageLabel"));
+		Answer("OK");
+	}
+
+	[Fact]
+	public void The_virus_grows_on_the_second_map_a_shelter_halves_it_and_the_virus_icon_cures_it()
+	{
+		Game.NewGame("Story", "Forest story2");
+		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
+		Skip(260);
+		Assert.Equal(1, Debuffs.RadiationDamage.curRadationState);
+		Assert.Equal(0.9f, Data.SlowdownMultiplier, 3);
+		Assert.Equal((100 - Mathf.RoundToInt((Data.RadiationLevel - 250) / 250 * 100)).ToString(), Label("PlayerVirusLabel"));
+
+		GameObject shelter = new GameObject("Shelter", typeof(BoxCollider), typeof(RadiationShelter));
+		shelter.GetComponent<BoxCollider>().isTrigger = true;
+		shelter.GetComponent<BoxCollider>().size = new Vector3(10, 10, 10);
+		shelter.transform.position = FPSPlayer.Instance.transform.position;
+		Data.ChangeMorale(-50, DeathReason.DEMORALIZATION);
+		float radiation = Data.RadiationLevel;
+		Skip(10);
+		Assert.InRange(Data.RadiationLevel - radiation, 4, 6);
+		Assert.InRange(Data.Morale, 59, 61);
+		Object.Destroy(shelter);
+
+		Give(16, 1);
+		Game.Do("wait 5", "click UI Root/HUD(Clone)/VirusInteractiveArea", "wait 10");
+		Assert.Equal((0, 1f, 0), (Debuffs.RadiationDamage.curRadationState, Data.SlowdownMultiplier, Count(16)));
+		Assert.Equal("100", Label("PlayerVirusLabel"));
+	}
+}

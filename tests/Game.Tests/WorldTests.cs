@@ -1,0 +1,358 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+// The world, combat and environment (JOBS.md, group E): moving and fighting, monsters, resources, anomalies, surges,
+// day and weather, the world's population, travel, evacuation and scripted events.
+public class WorldTests
+{
+	static Transform Player => FPSPlayer.Instance.CachedTransform;
+
+	// One of the monsters that the map's spawner put in the world, brought to the player, facing the player or away.
+	static BetterAI ZombieInFront(float distance, bool facingPlayer = true)
+	{
+		BetterAI zombie = Object.FindObjectsOfType<BetterAI>().First(ai => ai.characterDamage.hitPoints > 0f);
+		zombie.CachedTransform.position = Player.position + Player.forward * distance;
+		Vector3 toPlayer = Player.forward * -Mathf.Sign(distance);
+		zombie.CachedTransform.rotation = Quaternion.LookRotation(facingPlayer ? toPlayer : -toPlayer);
+		return zombie;
+	}
+
+	static WeaponItem WeaponInHand
+	{
+		get
+		{
+			PlayerWeapons weapons = Object.FindObjectOfType<PlayerWeapons>();
+			return weapons.weaponOrder[weapons.currentWeapon].WeaponItem;
+		}
+	}
+
+	// The player stands at that point (on the ground), looking along the direction.
+	static void StandAt(Vector3 point, Vector3 direction)
+	{
+		Player.position = new Vector3(point.x, 1f, point.z);
+		FPSPlayer.Instance.FPSWalkerComponent.SmoothMouseLookComponent.SetRotation(Quaternion.LookRotation(direction).eulerAngles);
+		Game.Do("wait 5");
+	}
+
+	// Frames of the world's own time, unpaced (nothing in the world goes by the wall clock).
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++) Engine.RunFrame();
+	}
+
+	// A key pressed and released, then frames of the world's time.
+	static void Tap(string key, int frames)
+	{
+		Game.Do("key " + key);
+		Run(frames);
+	}
+
+	static void RunUntil(System.Func<bool> done, int frames)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.RunFrame();
+		Assert.True(done(), "not within " + frames + " frames");
+	}
+
+	// The day's end report that a day's rollover opens, closed with its button: the next day begins.
+	static void RestAfterTheDay()
+	{
+		Game.WaitUntil(() => UIWindowsManager.TopWindow is SurvivalWindow && !UIWindowsManager.IsAnimating);
+		Game.Click("Rest");
+		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
+	}
+
+	static bool Shows(string text) => Game.Screen().Contains("| " + text);
+
+	static void Hold(KeyCode key, int frames)
+	{
+		Engine.PressKey(key);
+		Game.Do("wait " + frames);
+		Engine.ReleaseKey(key);
+		Game.Do("wait 1");
+	}
+
+	[Fact]
+	public void The_player_walks_switches_weapons_and_strikes_a_monster()
+	{
+		Game.NewGame();
+		Vector3 start = Player.position;
+		Hold(KeyCode.W, 50);
+		Assert.InRange(Vector3.Distance(start, Player.position), 3f, 5f);
+
+		Game.Do("key Alpha3", "wait 30");
+		Assert.Equal(WeaponItem.Types.AXE, WeaponInHand.WeaponType);
+		Game.Do("key Alpha2", "wait 30");
+		WeaponItem knife = WeaponInHand;
+		Assert.Equal(WeaponItem.Types.MELEE, knife.WeaponType);
+
+		BetterAI zombie = ZombieInFront(1.5f);
+		float durability = knife.Durability;
+		Tap("Mouse0", 30);
+		Assert.InRange(zombie.characterDamage.hitPoints, 1f, zombie.characterDamage.defaultHitPoints - 15f);
+		Assert.True(knife.Durability < durability);
+	}
+
+	[Fact]
+	public void A_monster_that_sees_the_player_attacks_and_its_blow_hurts()
+	{
+		Game.NewGame();
+		RunUntil(() => !FPSPlayer.Instance.IsInvulnerable, 500);
+		BetterAI zombie = ZombieInFront(1.5f);
+		RunUntil(() => zombie.State == MobState.Attacking, 300);
+
+		// the attack animation's event lands the blow (the stand-in animates nothing, so it is raised here)
+		for (int i = 0; i < 20 && FPSPlayer.Instance.hitPoints >= 100f; i++)
+			zombie.DamageEvent(1f);
+		Assert.InRange(FPSPlayer.Instance.hitPoints, 80f, 95f);
+	}
+
+	[Fact]
+	public void A_monster_out_of_sight_hears_a_shot_and_comes_searching()
+	{
+		Game.NewGame();
+		BetterAI zombie = ZombieInFront(-15f, facingPlayer: false);
+		Game.Do("wait 20");
+		Assert.Equal(0f, zombie.Agression);
+
+		Game.Do("key Alpha4", "wait 30");
+		Assert.Equal(WeaponItem.Types.PISTOL, WeaponInHand.WeaponType);
+		Tap("Mouse0", 100); // the empty clip loads first
+		Assert.Equal(0f, zombie.Agression);
+		Tap("Mouse0", 5);
+		Assert.True(zombie.Agression > 0f);
+		Assert.True(Vector3.Distance(zombie.AgressionProperties.GetTargetPosition().Value, Player.position) < 1f);
+		// enough shots make it come looking where it heard them
+		Hold(KeyCode.Mouse0, 50);
+		Game.WaitUntil(() => Vector3.Distance(zombie.navMeshAgent.steeringTarget, Player.position) < 1f, 100);
+	}
+
+	[Fact]
+	public void Killing_a_monster_gives_skill_points_and_counts_the_kill()
+	{
+		Game.NewGame();
+		Game.Do("key Alpha2", "wait 30");
+		PlayerData data = GameClient.player.PlayerData;
+		int points = data.PooledSkillPoints, kills = GameClient.player.PlayerStatistics.GetMobKillsCount(1);
+		BetterAI zombie = ZombieInFront(1.5f);
+		for (int i = 0; i < 20 && zombie.characterDamage.hitPoints > 0f; i++)
+			Tap("Mouse0", 40);
+
+		Assert.True(zombie.characterDamage.hitPoints <= 0f);
+		Assert.Equal(points + 1, data.PooledSkillPoints);
+		Assert.Equal(kills + 1, GameClient.player.PlayerStatistics.GetMobKillsCount(1));
+		Game.Do("wait 5");
+		Assert.False(zombie.CachedGameObject.activeSelf);
+	}
+
+	[Fact]
+	public void A_thrown_grenade_blows_up_at_the_monster()
+	{
+		Game.NewGame("Story", "Forest story2");
+		Item grenade = ShopsManager.S.GetAnyShopItem(6).Clone();
+		grenade.Amount = 2;
+		GameClient.player.Inventory.AddItem(grenade, false);
+		Game.Do("wait 5");
+		BetterAI zombie = ZombieInFront(6f);
+		Tap("Mouse1", 150);
+		Assert.Equal(1, GameClient.player.Inventory.GetTotalAmount(6));
+		Assert.True(zombie.characterDamage.hitPoints < zombie.characterDamage.defaultHitPoints);
+		Assert.Equal(100f, FPSPlayer.Instance.hitPoints);
+	}
+
+	[Fact]
+	public void Walking_up_to_a_tree_takes_the_axe_and_chopping_fells_it_for_wood()
+	{
+		Game.NewGame();
+		Game.Do("key Alpha2", "wait 30");
+		TreeController tree = Object.FindObjectOfType<TreeController>();
+		StandAt(tree.CachedTransform.position - Vector3.forward * 1.5f, Vector3.forward);
+		Game.Do("wait 20");
+		Assert.Equal(WeaponItem.Types.AXE, WeaponInHand.WeaponType);
+
+		int sticks = GameClient.player.Inventory.GetTotalAmount(21), trees = GameClient.player.PlayerStatistics.TotalChoppedTrees;
+		Tap("Mouse0", 60);
+		Assert.True(tree.HP < tree.MaxHP);
+		Assert.True(GameClient.player.Inventory.GetTotalAmount(21) > sticks);
+		for (int i = 0; i < 10 && tree.HP > 0f; i++)
+			Tap("Mouse0", 60);
+		Game.WaitUntil(() => !tree.CachedGameObject.activeSelf, 100);
+		Assert.Equal(trees + 1, GameClient.player.PlayerStatistics.TotalChoppedTrees);
+		Assert.Contains(Object.FindObjectsOfType<FirewoodPickup>(), p => Vector3.Distance(p.CachedTransform.position, tree.CachedTransform.position) < 10f);
+	}
+
+	[Fact]
+	public void A_fishing_rod_cast_into_the_pond_catches_a_fish()
+	{
+		Game.NewGame("Story", "Forest story2");
+		Game.Do("key Alpha3", "wait 30");
+		StandAt(new Vector3(-25f, 0f, 14.5f), Vector3.forward); // before the pond
+		GameClient.player.InventorySlots.InsertItem(GameClient.player.Inventory.GetItemsByID(5)[0], InventorySlots.FarmingToolsSlotID);
+		Game.Do("wait 5", "key Alpha3", "wait 30");
+		Assert.Equal(WeaponItem.Types.FISHING_ROD, WeaponInHand.WeaponType);
+
+		int fish = GameClient.player.Inventory.GetTotalAmount(14);
+		for (int cast = 0; cast < 10 && GameClient.player.Inventory.GetTotalAmount(14) == fish; cast++)
+		{
+			Game.Do("key Mouse0");
+			for (int i = 0; i < 50 && !HUD.Instance.FishCatchingBackground.Visible; i++) Run(10);
+			Tap("Mouse0", 5); // hooks the biting fish, or reels in to cast again
+		}
+		Assert.Equal(fish + 1, GameClient.player.Inventory.GetTotalAmount(14));
+	}
+
+	[Fact]
+	public void The_day_ends_with_a_report_and_its_skill_points_and_the_next_day_begins()
+	{
+		Game.NewGame();
+		int points = GlobalPlayerData.S.SkillPoints;
+		DayController.S.SkipHours(23);
+		Assert.Equal(9, DayController.S.CurrentHour);
+		Run(1300); // the last hour of the day
+		Assert.IsType<SurvivalWindow>(UIWindowsManager.TopWindow);
+		Assert.True(GlobalPlayerData.S.SkillPoints > points);
+		RestAfterTheDay();
+		Assert.Equal(2, GameClient.player.PlayerData.Day);
+		Game.Do("wait 20");
+		Assert.True(Shows("Day 2"), Game.Screen());
+	}
+
+	[Fact]
+	public void Time_of_day_goes_round_and_the_afternoon_rain_comes_and_goes()
+	{
+		Game.NewGame();
+		Assert.Equal(TimeOfTheDay.Day, DayController.S.CurrentDayTime);
+		DayController.S.SkipHours(5);
+		RunUntil(() => GameClient.player.PlayerData.RainEffectEndTime > Time.time, 600);
+		Assert.NotNull(Object.FindObjectOfType<RainController>());
+		DayController.S.SkipHours(3);
+		Game.Do("wait 5");
+		Assert.Null(Object.FindObjectOfType<RainEvent>());
+		DayController.S.SkipHours(2);
+		Game.Do("wait 5");
+		Assert.Equal(TimeOfTheDay.Evening, DayController.S.CurrentDayTime);
+	}
+
+	[Fact]
+	public void A_surge_is_announced_then_hurts_and_demoralizes_until_it_ends()
+	{
+		Game.NewGame();
+		DayController.S.SkipHours(34); // to the second evening
+		RestAfterTheDay();
+		Assert.True(Shows("A surge is coming. Build a sanctuary!"));
+		Assert.Contains(Game.Screen().Split('\n'), l => l.Contains("| Surge in "));
+		float hp = FPSPlayer.Instance.hitPoints, morale = GameClient.player.PlayerData.Morale;
+		OutburstController surge = OutburstController.S;
+		for (int i = 0; i < 30 && !surge.IsInOutburst; i++) Run(100);
+		Run(500);
+		Assert.True(surge.IsInOutburst);
+		Assert.True(FPSPlayer.Instance.hitPoints < hp);
+		Assert.True(GameClient.player.PlayerData.Morale < morale);
+		for (int i = 0; i < 30 && surge.IsInOutburst; i++) Run(100);
+		Assert.False(surge.IsInOutburst);
+		Assert.True(FPSPlayer.Instance.hitPoints > 0f);
+	}
+
+	[Fact]
+	public void The_map_opens_with_M_and_walking_clears_its_fog()
+	{
+		Game.NewGame();
+		int discovered = MiniMapWindow.GetFOWDiscoveryPercent();
+		for (int i = 0; i < 4; i++)
+			StandAt(new Vector3(150f, 0f, -150f + 80f * i), Vector3.forward);
+		Assert.True(MiniMapWindow.GetFOWDiscoveryPercent() > discovered);
+
+		Game.Do("key M");
+		Game.WaitUntil(() => UIWindowsManager.TopWindow is MiniMapWindow && !UIWindowsManager.IsAnimating);
+		Game.Do("key Escape");
+		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
+
+		// the cave's entrance takes the player to its far exit
+		int teleports = GameClient.player.PlayerStatistics.TotalTeleportationsCount;
+		StandAt(new Vector3(25f, 0f, -10f), Vector3.forward);
+		Assert.True(Vector3.Distance(Player.position, new Vector3(-60f, 1f, -60f)) < 2f);
+		Assert.Equal(teleports + 1, GameClient.player.PlayerStatistics.TotalTeleportationsCount);
+	}
+
+	[Fact]
+	public void Monsters_far_from_the_player_are_switched_off_and_come_back_as_the_player_returns()
+	{
+		Game.NewGame();
+		BetterAI[] zombies = Object.FindObjectsOfType<BetterAI>();
+		Assert.NotEmpty(zombies);
+		Vector3 home = Player.position;
+		StandAt(new Vector3(-200f, 0f, -200f), Vector3.forward);
+		Game.Do("wait 20");
+		Assert.All(zombies, z => Assert.False(z.CachedGameObject.activeSelf));
+		StandAt(home, Vector3.forward);
+		Game.Do("wait 20");
+		Assert.All(zombies, z => Assert.True(z.CachedGameObject.activeSelf));
+	}
+
+	[Fact]
+	public void Entering_the_evacuation_zone_and_agreeing_takes_the_player_to_the_purgatory()
+	{
+		Game.NewGame();
+		StandAt(new Vector3(40f, 0f, -40f), Vector3.forward);
+		Game.WaitUntil(() => Shows("Evacuate from here?") && !UIWindowsManager.IsAnimating);
+		Game.Click("Yes");
+		Game.WaitUntil(() => Application.loadedLevelName == "purgatory", 600);
+	}
+
+	[Fact]
+	public void A_story_message_shows_once_where_the_player_comes_upon_it()
+	{
+		Game.NewGame();
+		RunUntil(() => !HUD.Instance.IsInfoMessageBeingShown(), 1000);
+		StandAt(new Vector3(-40f, 0f, 0f), Vector3.forward);
+		Game.WaitUntil(() => Shows("Someone camped here once. The ashes are cold."), 100);
+		StandAt(new Vector3(-60f, 0f, 0f), Vector3.forward);
+		RunUntil(() => !HUD.Instance.IsInfoMessageBeingShown(), 400);
+		StandAt(new Vector3(-40f, 0f, 0f), Vector3.forward);
+		Game.Do("wait 20");
+		Assert.False(Shows("Someone camped here once. The ashes are cold."));
+	}
+
+	[Fact]
+	public void An_anomaly_burns_the_player_inside_it_and_stops_once_the_player_is_out()
+	{
+		Game.NewGame();
+		RunUntil(() => !FPSPlayer.Instance.IsInvulnerable, 500);
+		Vector3 anomaly = Object.FindObjectOfType<Anomalies.RandomAnomaly>().CachedTransform.position;
+		StandAt(anomaly, Vector3.forward);
+		RunUntil(() => FPSPlayer.Instance.hitPoints < 100f, 200);
+		StandAt(anomaly + Vector3.right * 10f, Vector3.forward);
+		Run(150); // the last burn runs its course
+		float hp = FPSPlayer.Instance.hitPoints;
+		Run(150);
+		Assert.Equal(hp, FPSPlayer.Instance.hitPoints);
+	}
+
+	[Fact]
+	public void The_first_story_keeps_throwing_locked_until_a_quest_allows_it()
+	{
+		Game.NewGame();
+		Item grenade = ShopsManager.S.GetAnyShopItem(6).Clone();
+		grenade.Amount = 2;
+		GameClient.player.Inventory.AddItem(grenade, false);
+		Game.Do("wait 5");
+		Tap("Mouse1", 100);
+		Assert.Equal(2, GameClient.player.Inventory.GetTotalAmount(6));
+
+		GameClient.player.PlayerData.IsWeaponThrowingAvailable = true; // as the quest that unlocks throwing does
+		Tap("Mouse1", 100);
+		Assert.Equal(1, GameClient.player.Inventory.GetTotalAmount(6));
+	}
+
+	[Fact]
+	public void The_fishing_rod_stays_away_on_dry_land()
+	{
+		Game.NewGame("Story", "Forest story2");
+		Game.Do("key Alpha3", "wait 30");
+		StandAt(new Vector3(-25f, 0f, 14.5f), -Vector3.forward); // the pond behind
+		GameClient.player.InventorySlots.InsertItem(GameClient.player.Inventory.GetItemsByID(5)[0], InventorySlots.FarmingToolsSlotID);
+		Game.Do("wait 5", "key Alpha3", "wait 30");
+		Assert.NotEqual(WeaponItem.Types.FISHING_ROD, WeaponInHand?.WeaponType);
+	}
+}
