@@ -225,7 +225,7 @@ namespace Debuffs
             {
                 ItemCharacteristic characteristic;
                 characteristic = new ItemCharacteristic();
-                characteristic.Title = Locale.Instance.Get("UI/Characteristics/Debuffs/Radiation", null) + " " + Locale.Instance.Get("UI/Characteristics/Points", null) + ":";
+                characteristic.Title = Locale.Instance.Get("UI/Characteristics/Debuffs/Radiation", null) + " " + Locale.Instance.Get("UI/Characteristics/Points", null);
                 characteristic.Value = (sourceRadiation > 0f ? "+" : string.Empty) + sourceRadiation.ToString("0.0");
                 characteristic.OldValue = string.Empty;
                 characteristicsList.Add(characteristic);
@@ -234,7 +234,7 @@ namespace Debuffs
             {
                 ItemCharacteristic characteristic;
                 characteristic = new ItemCharacteristic();
-                characteristic.Title = Locale.Instance.Get("UI/Characteristics/Debuffs/Radiation", null) + " " + Locale.Instance.Get("UI/Characteristics/Debuffs/PointsPerSecond", null) + ":";
+                characteristic.Title = Locale.Instance.Get("UI/Characteristics/Debuffs/Radiation", null) + " " + Locale.Instance.Get("UI/Characteristics/Debuffs/PointsPerSecond", null);
                 characteristic.Value = (RadiationPerTick > 0f ? "+" : string.Empty) + (RadiationPerTick / Tick).ToString("0.0");
                 characteristic.OldValue = string.Empty;
                 characteristicsList.Add(characteristic);

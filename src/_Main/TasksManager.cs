@@ -440,6 +440,7 @@ public class TasksManager: ISerializable
                     challengeTask.CurrentAmount >= challengeTask.TargetObjectsCount)
                 {
                     challengeTask.State = BaseTaskData.States.COMPLETED;
+                    OnChallengeTaskCompleted(challengeTask);
                     bExpiredTasksRemoved = true;
                 }
                 else if (challengeTask.IsExpired)
@@ -447,6 +448,7 @@ public class TasksManager: ISerializable
                     if (challengeTask.Type == TaskTypes.HOLD_OUT)
                     {
                         challengeTask.State = BaseTaskData.States.COMPLETED;
+                        OnChallengeTaskCompleted(challengeTask);
                         bExpiredTasksRemoved = true;
 
                         continue;

@@ -81,37 +81,10 @@ public class UICamera : MonoBehaviour
 		if (listener != null && !listener.IsInputBlocked) listener.onClick();
 	}
 
-	// The host's entry point: a left drag of an object by delta screen pixels, released where it ends.
-	public static void Drag(GameObject go, Vector2 delta) => drag(touch(go), delta, null, false);
-
-	// The host's entry point: a left drag of an object onto the target object, which gets the drop.
-	public static void DragAndDrop(GameObject go, GameObject target)
-	{
-		Vector2 delta = screenPosition(target) - screenPosition(go);
-		drag(touch(go), delta, hit(target), true);
-	}
-
-	static void drag(GameObject go, Vector2 delta, GameObject target, bool drop)
-	{
-		press(go, true);
-		lastTouchPosition += delta;
-		ProcessGlobalEvent(UIEventType.ON_DRAG, go, delta);
-		IEventsListener listener = listenerOf(go);
-		if (listener != null && !listener.IsInputBlocked) listener.DragAndDropEventsListener.onDrag(go, delta);
-		if (drop) currentTouch.current = target;
-		press(go, false);
-		if (!drop) return;
-		ProcessGlobalEvent(UIEventType.ON_DROP, target, go);
-		IEventsListener receiver = listenerOf(target);
-		if (receiver != null && !receiver.IsInputBlocked) receiver.onDrop(go);
-	}
-
-	static GameObject hit(GameObject go) => go == CustomInputIgnoredGameObject ? null : go;
-
 	// A new touch of the left button on the object, at the object's place on the screen.
 	static GameObject touch(GameObject go)
 	{
-		go = hit(go);
+		if (go == CustomInputIgnoredGameObject) go = null;
 		currentKey = KeyCode.Mouse0;
 		currentTouchID = -1;
 		currentTouch = new MouseOrTouch { current = go };

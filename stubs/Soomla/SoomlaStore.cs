@@ -11,15 +11,17 @@ namespace Soomla.Store
 
 	public static class SoomlaStore
 	{
-		static bool iabServiceStarted;
-
 		public static void Initialize(IStoreAssets storeAssets) => StoreInfo.Assets = storeAssets;
 
-		public static void StartIabServiceInBg() => iabServiceStarted = true;
+		// No market is reachable here: there is no billing service to start or stop, and nothing is restored.
+		public static void StartIabServiceInBg()
+		{
+		}
 
-		public static void StopIabServiceInBg() => iabServiceStarted = false;
+		public static void StopIabServiceInBg()
+		{
+		}
 
-		// No market is reachable here: nothing is restored.
 		public static void RestoreTransactions()
 		{
 		}

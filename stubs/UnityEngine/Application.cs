@@ -9,8 +9,6 @@ namespace UnityEngine
 		public static string persistentDataPath => Engine.DataPath;
 		// The player's data folder: the one that holds the Resources folder.
 		public static string dataPath => System.IO.Path.GetDirectoryName(Engine.ResourcesPath.TrimEnd('/', '\\'));
-		public static bool isEditor => false;
-		public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
 		public static string loadedLevelName { get; internal set; } = "";
 
 		// Both load at the end of the current frame, through the host's scene builder.

@@ -30,6 +30,5 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value = null) => m_GameObject.SendMessage(methodName, value);
 		public void BroadcastMessage(string methodName, object parameter = null) => m_GameObject.BroadcastMessage(methodName, parameter);
-		public void SendMessageUpwards(string methodName, object value = null) => m_GameObject.SendMessageUpwards(methodName, value);
 	}
 }

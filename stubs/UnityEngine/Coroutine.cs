@@ -21,18 +21,18 @@ namespace UnityEngine
 		double m_Until;
 		object m_Target;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string name)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_Owner = owner;
 			m_Routine = routine;
-			m_Name = name;
+			m_Name = NameOf(routine);
 			m_Stack.Push(routine);
 		}
 
 		// The method name of a compiler-made iterator ("<Name>d__3"), for StopCoroutine(string).
-		internal static string NameOf(IEnumerator routine)
+		static string NameOf(IEnumerator routine)
 		{
-			string n = routine?.GetType().Name ?? "";
+			string n = routine.GetType().Name;
 			int end = n.IndexOf('>');
 			return n.StartsWith("<") && end > 0 ? n.Substring(1, end - 1) : n;
 		}

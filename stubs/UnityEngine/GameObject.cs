@@ -135,11 +135,6 @@ namespace UnityEngine
 			Messages.Send(this, methodName, parameter, false);
 		}
 
-		public void SendMessageUpwards(string methodName, object value = null)
-		{
-			for (Transform t = transform; t != null; t = t.parent) Messages.Send(t.gameObject, methodName, value, false);
-		}
-
 		// Finds an active object by name, or by a path of names from a root ("a/b/c").
 		public static GameObject Find(string name)
 		{

@@ -11,7 +11,8 @@ namespace UnityEngine
 		static readonly List<(KeyCode key, bool press, bool tap)> s_Pending = new List<(KeyCode, bool, bool)>();
 		static readonly List<KeyCode> s_ReleaseNext = new List<KeyCode>();
 
-		public static Vector3 mousePosition { get; internal set; }
+		// No mouse moves here: it stays at the screen's corner.
+		public static Vector3 mousePosition => Vector3.zero;
 		public static int touchCount => 0;
 
 		public static bool GetKey(KeyCode key) => s_Held.Contains(key);
@@ -25,24 +26,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
-		public static bool anyKey => s_Held.Count > 0;
 		public static bool anyKeyDown => s_Down.Count > 0;
-
-		// Unity's default input manager buttons.
-		static KeyCode[] ButtonKeys(string button) => button switch
-		{
-			"Fire1" => new[] { KeyCode.LeftControl, KeyCode.Mouse0 },
-			"Fire2" => new[] { KeyCode.LeftAlt, KeyCode.Mouse1 },
-			"Fire3" => new[] { KeyCode.LeftShift, KeyCode.Mouse2 },
-			"Jump" => new[] { KeyCode.Space },
-			"Submit" => new[] { KeyCode.Return, KeyCode.KeypadEnter },
-			"Cancel" => new[] { KeyCode.Escape },
-			_ => throw new ArgumentException("Input Button " + button + " is not setup.")
-		};
-
-		public static bool GetButton(string buttonName) => Array.Exists(ButtonKeys(buttonName), GetKey);
-		public static bool GetButtonDown(string buttonName) => Array.Exists(ButtonKeys(buttonName), GetKeyDown);
-		public static bool GetButtonUp(string buttonName) => Array.Exists(ButtonKeys(buttonName), GetKeyUp);
 
 		// Keyboard axes read from the keys (no smoothing); the mouse axes stay still.
 		public static float GetAxis(string axisName)
@@ -100,12 +84,6 @@ namespace UnityEngine
 				else if (s_Held.Remove(key)) s_Up.Add(key);
 			}
 			s_Pending.Clear();
-		}
-
-		internal static void Reset()
-		{
-			s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_Pending.Clear(); s_ReleaseNext.Clear();
-			mousePosition = Vector3.zero;
 		}
 	}
 }

@@ -20,15 +20,15 @@ namespace UnityEngine
 			return s_Cache[(type, name)] = found;
 		}
 
-		// Calls the message; a thrown exception is logged, as Unity does. A returned IEnumerator runs as a coroutine when asked.
-		internal static object Call(MonoBehaviour b, string name, object arg = null, bool asCoroutine = true)
+		// Calls the message; a thrown exception is logged, as Unity does. A returned IEnumerator runs as a coroutine.
+		internal static object Call(MonoBehaviour b, string name, object arg = null)
 		{
 			MethodInfo m = Find(b.GetType(), name);
 			if (m == null) return null;
 			try
 			{
 				object r = m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg });
-				if (asCoroutine && r is IEnumerator e) b.StartCoroutine(e);
+				if (r is IEnumerator e) b.StartCoroutine(e);
 				return r;
 			}
 			catch (TargetInvocationException ex)

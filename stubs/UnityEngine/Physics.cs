@@ -137,11 +137,5 @@ namespace UnityEngine
 			Rigidbody rb = self.attachedRigidbody;
 			if (rb != null && rb.gameObject != self.gameObject) Messages.Send(rb.gameObject, message, arg, false);
 		}
-
-		internal static void Reset()
-		{
-			System.Array.Clear(s_Ignore, 0, s_Ignore.Length);
-			s_Contacts.Clear();
-		}
 	}
 }

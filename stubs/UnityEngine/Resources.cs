@@ -93,7 +93,5 @@ namespace UnityEngine
 			s_Loaded.Clear();
 			return new AsyncOperation { isDone = true };
 		}
-
-		internal static void Reset() => s_Loaded.Clear();
 	}
 }

@@ -14,11 +14,5 @@ namespace UnityEngine
 			Screen.height = height;
 			fullScreen = fullscreen;
 		}
-
-		internal static void Reset()
-		{
-			SetResolution(1920, 1080, true);
-			lockCursor = false;
-		}
 	}
 }

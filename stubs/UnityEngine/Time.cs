@@ -4,7 +4,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		// Kept in double so that long runs stay exact; the frame loop (Hosting.Engine) advances them.
-		internal static double s_Time, s_FixedTime, s_Unscaled, s_LevelLoadTime;
+		internal static double s_Time, s_FixedTime, s_Unscaled;
 		internal static float s_DeltaTime, s_UnscaledDeltaTime;
 		internal static bool s_InFixedStep;
 		static float s_TimeScale = 1f;
@@ -14,23 +14,12 @@ namespace UnityEngine
 		public static float unscaledDeltaTime => s_UnscaledDeltaTime;
 		public static float realtimeSinceStartup => (float)s_Unscaled;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
 		public static int frameCount { get; internal set; }
 
 		public static float timeScale
 		{
 			get => s_TimeScale;
 			set => s_TimeScale = value < 0f ? 0f : value;
-		}
-
-		internal static void Reset()
-		{
-			s_Time = s_FixedTime = s_Unscaled = s_LevelLoadTime = 0;
-			s_DeltaTime = s_UnscaledDeltaTime = 0f;
-			s_InFixedStep = false;
-			s_TimeScale = 1f;
-			fixedDeltaTime = 0.02f;
-			frameCount = 0;
 		}
 	}
 }

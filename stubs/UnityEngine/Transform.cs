@@ -77,8 +77,6 @@ namespace UnityEngine
 		public int childCount => m_Children.Count;
 		public Transform GetChild(int index) => m_Children[index];
 
-		public void SetParent(Transform newParent) => SetParent(newParent, true);
-
 		// Keeps the world position, rotation and scale when worldPositionStays is true.
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{

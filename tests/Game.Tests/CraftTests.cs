@@ -6,8 +6,6 @@ using Xunit;
 public class CraftTests
 {
 	static Player P => GameClient.player;
-	static int Count(int id) => P.Inventory.GetItemsListAccess().Where(i => i.ID == id).Sum(i => i.Amount);
-	static void Give(int id, int amount) { Item it = ShopsManager.S.GetAnyShopItem(id).Clone(); it.Amount = amount; P.PickUpItem(it, -1); }
 	static void Settle() => Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
 
 	// A story game past the quest that unlocks craft
@@ -57,7 +55,7 @@ public class CraftTests
 
 	static Campfire BuildCampfire()
 	{
-		Give(21, 3); Give(22, 2);
+		Game.Give(21, 3); Game.Give(22, 2);
 		Build("Campfire");
 		Game.WaitUntil(() => Campfire.AllCampfires.Count == 1);
 		return Campfire.AllCampfires.Single();
@@ -77,17 +75,17 @@ public class CraftTests
 	public void A_recipe_crafted_from_the_shop_turns_its_ingredients_into_the_item()
 	{
 		Start();
-		Give(21, 2);
-		int rods = Count(5);
+		Game.Give(21, 2);
+		int rods = Game.Count(5);
 		Shop(ShopWindow.Filters.WEAPONS);
 		ClickRow("Fishing rod");
 		Game.WaitUntil(() => CraftController.Instance != null);
-		Assert.Equal(0, Count(21));
+		Assert.Equal(0, Game.Count(21));
 		Assert.True(P.PlayerData.MovementBlocksCount > 0);
 		Assert.Contains("Fishing rod", Game.Screen());
 
 		Game.WaitUntil(() => CraftController.Instance == null);
-		Assert.Equal(rods + 1, Count(5));
+		Assert.Equal(rods + 1, Game.Count(5));
 		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
 	}
 
@@ -111,25 +109,25 @@ public class CraftTests
 	public void A_cancelled_craft_returns_the_ingredients_that_its_recipe_recovers()
 	{
 		Start();
-		Give(21, 3); Give(22, 1);
-		int stones = Count(22);
+		Game.Give(21, 3); Game.Give(22, 1);
+		int stones = Game.Count(22);
 		Shop(ShopWindow.Filters.WEAPONS);
 		ClickRow("Knife");
 		Game.WaitUntil(() => QTEController.Instance != null);
-		Assert.Equal(2, Count(21));
+		Assert.Equal(2, Game.Count(21));
 		Game.Click("Cancel craft");
 		Assert.Null(QTEController.Instance);
-		Assert.Equal(3, Count(21));
-		Assert.Equal(stones, Count(22));
+		Assert.Equal(3, Game.Count(21));
+		Assert.Equal(stones, Game.Count(22));
 
-		int rods = Count(5);
+		int rods = Game.Count(5);
 		Shop(ShopWindow.Filters.WEAPONS);
 		ClickRow("Fishing rod");
 		Game.WaitUntil(() => CraftController.Instance != null);
 		Game.Do("key C", "wait 5");
 		Assert.Null(CraftController.Instance);
-		Assert.Equal(1, Count(21));
-		Assert.Equal(rods, Count(5));
+		Assert.Equal(1, Game.Count(21));
+		Assert.Equal(rods, Game.Count(5));
 		Assert.Empty(P.CraftedItemsMap);
 		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
 	}
@@ -139,8 +137,8 @@ public class CraftTests
 	public void A_failed_QTE_leaves_the_craft_to_the_progress_bar()
 	{
 		Start();
-		Give(21, 1); Give(22, 1);
-		int knives = Count(1);
+		Game.Give(21, 1); Game.Give(22, 1);
+		int knives = Game.Count(1);
 		Shop(ShopWindow.Filters.WEAPONS);
 		ClickRow("Knife");
 		Game.WaitUntil(() => QTEController.Instance != null);
@@ -148,7 +146,7 @@ public class CraftTests
 		Game.WaitUntil(() => CraftController.Instance != null);
 		Assert.Null(QTEController.Instance);
 		Game.WaitUntil(() => CraftController.Instance == null);
-		Assert.Equal(knives + 1, Count(1));
+		Assert.Equal(knives + 1, Game.Count(1));
 		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
 	}
 
@@ -158,8 +156,8 @@ public class CraftTests
 	public void A_placed_construction_is_built_from_its_materials_and_kept_in_the_save()
 	{
 		Start();
-		Give(21, 3); Give(22, 2);
-		int stones = Count(22);
+		Game.Give(21, 3); Game.Give(22, 2);
+		int stones = Game.Count(22);
 		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
 		ClickRow("Campfire");
 		Settle();
@@ -171,8 +169,8 @@ public class CraftTests
 		Assert.Contains("Ingredients", Game.Screen());
 		Game.Click("Build");
 		Game.WaitUntil(() => CraftController.Instance != null);
-		Assert.Equal(0, Count(21));
-		Assert.Equal(stones - 2, Count(22));
+		Assert.Equal(0, Game.Count(21));
+		Assert.Equal(stones - 2, Game.Count(22));
 		Assert.Contains("CraftedItemLabel | Campfire", Game.Screen());
 		Game.Do("key C", "wait 5");
 		Assert.Null(CraftController.Instance);
@@ -206,20 +204,20 @@ public class CraftTests
 		Assert.True(P.PlayerData.IsAroundCamp);
 		Assert.True(P.PlayerData.Morale > 50);
 
-		Give(14, 1);
-		int cooked = Count(15);
+		Game.Give(14, 1);
+		int cooked = Game.Count(15);
 		Interact();
 		Game.Click("Cooked fish");
-		Assert.Equal(0, Count(14));
+		Assert.Equal(0, Game.Count(14));
 		Assert.Null(CraftController.Instance);
 		Escape();
-		Game.WaitUntil(() => Count(15) == cooked + 1);
+		Game.WaitUntil(() => Game.Count(15) == cooked + 1);
 
-		Give(21, 1);
+		Game.Give(21, 1);
 		float ttl = fire.TTL;
 		Interact();
 		Game.Do("click " + Game.Control("+00:15"), "wait 1");
-		Assert.Equal(0, Count(21));
+		Assert.Equal(0, Game.Count(21));
 		Assert.Equal(DayController.GHoursToRSeconds(0.5f) * fire.Efficiency, fire.TTL - ttl, 1);
 		Escape();
 
@@ -228,11 +226,11 @@ public class CraftTests
 		Assert.Equal(ttl / fire.RainMultiplier, fire.TTL, 1);
 
 		fire.OnTimeSkipped(fire.TTL - 5f);
-		Give(14, 1);
+		Game.Give(14, 1);
 		Interact();
 		Game.Click("Cooked fish");
 		Assert.Contains("You need a burning campfire.", Game.Screen());
-		Assert.Equal(1, Count(14));
+		Assert.Equal(1, Game.Count(14));
 		Assert.Empty(P.CraftedItemsMap);
 	}
 
@@ -242,8 +240,8 @@ public class CraftTests
 	public void A_workstation_crafts_its_recipes_once_built_and_near()
 	{
 		Start();
-		Give(21, 1); Give(22, 5);
-		int axes = Count(2);
+		Game.Give(21, 1); Game.Give(22, 5);
+		int axes = Game.Count(2);
 		Shop(ShopWindow.Filters.ANVIL);
 		ClickRow("Axe");
 		Settle();
@@ -259,8 +257,8 @@ public class CraftTests
 		Game.Click("Axe");
 		Game.WaitUntil(() => CraftController.Instance != null);
 		Game.WaitUntil(() => CraftController.Instance == null);
-		Assert.Equal(axes + 1, Count(2));
-		Assert.Equal(0, Count(21));
+		Assert.Equal(axes + 1, Game.Count(2));
+		Assert.Equal(0, Game.Count(21));
 	}
 
 	// Job 32: a built trap catches what its drop list gives (a fish) in its own time; walking into it collects the catch
@@ -268,17 +266,17 @@ public class CraftTests
 	public void A_trap_catches_in_time_and_gives_its_catch_to_the_player_walking_in()
 	{
 		Start();
-		Give(21, 3);
-		int fish = Count(14);
+		Game.Give(21, 3);
+		int fish = Game.Count(14);
 		Build("Trap");
 		Game.WaitUntil(() => TrapTrigger.AllTraps.size == 1);
 		Trap trap = TrapTrigger.AllTraps[0].TrapInstance;
 		Assert.Equal(0, trap.ItemsCount);
 		Game.WaitUntil(() => trap.ItemsCount == 1, 500);
-		Assert.Equal(fish, Count(14));
+		Assert.Equal(fish, Game.Count(14));
 
 		UnityEngine.Hosting.Engine.PressKey(KeyCode.W);
-		Game.WaitUntil(() => Count(14) == fish + 1, 300);
+		Game.WaitUntil(() => Game.Count(14) == fish + 1, 300);
 		UnityEngine.Hosting.Engine.ReleaseKey(KeyCode.W);
 		Assert.Equal(0, trap.ItemsCount);
 	}
@@ -288,8 +286,8 @@ public class CraftTests
 	public void A_puddle_fills_an_empty_bottle()
 	{
 		Game.NewGame("Story", "Forest story2");
-		Give(23, 1);
-		int bottles = Count(23), water = Count(11);
+		Game.Give(23, 1);
+		int bottles = Game.Count(23), water = Game.Count(11);
 		FPSPlayer.Instance.CachedTransform.position = new Vector3(-12f, 1f, -12f);
 		FPSPlayer.Instance.TargetRayOrigins[0].GetComponent<SmoothMouseLook>().SetRotation(new Vector3(60f, 0f, 0f));
 		Game.WaitUntil(() => FPSPlayer.Instance.IsInPuddle && FPSPlayer.Instance.CanInteractWithPuddle());
@@ -297,8 +295,8 @@ public class CraftTests
 		Settle();
 		Assert.Contains("Gather water", Game.Screen());
 		Game.Click("Empty bottle");
-		Assert.Equal(bottles - 1, Count(23));
-		Assert.Equal(water + 1, Count(11));
+		Assert.Equal(bottles - 1, Game.Count(23));
+		Assert.Equal(water + 1, Game.Count(11));
 	}
 
 	// Job 32: a turret is placed by hand (Confirm), built, and shoots the monster that comes in range
@@ -306,7 +304,7 @@ public class CraftTests
 	public void A_turret_is_placed_by_hand_and_shoots_a_monster_in_range()
 	{
 		Start();
-		Give(22, 2); Give(4, 10);
+		Game.Give(22, 2); Game.Give(4, 10);
 		Game.WaitUntil(() => UnityEngine.Object.FindObjectsOfType<BetterAI>().Length > 0);
 		CharacterDamage zombie = UnityEngine.Object.FindObjectsOfType<BetterAI>().First().GetComponent<CharacterDamage>();
 		float hp = zombie.hitPoints;

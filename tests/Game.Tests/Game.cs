@@ -41,6 +41,23 @@ public static class Game
 		Do("click " + path, "wait 10");
 	}
 
+	// The text of the label of that name on the screen; null if none shows.
+	public static string Label(string name) =>
+		Screen().Split('\n').FirstOrDefault(l => l.Contains("/" + name + " | "))?.Split(" | ")[1].Trim();
+
+	// An item comes into the inventory as a picked up one does (Player.PickUpItem); gives the inventory's first of its kind.
+	public static Item Give(int itemID, int amount)
+	{
+		Item item = ShopsManager.S.GetAnyShopItem(itemID).Clone();
+		item.Amount = amount;
+		GameClient.player.PickUpItem(item, -1);
+		return GameClient.player.Inventory.GetItemsByID(itemID).FirstOrDefault();
+	}
+
+	// How many of the item the inventory holds, in all its stacks.
+	public static int Count(int itemID) =>
+		GameClient.player.Inventory.GetItemsListAccess().Where(i => i.ID == itemID).Sum(i => i.Amount);
+
 	public static void WaitUntil(Func<bool> done, int frames = 1000)
 	{
 		for (int i = 0; !done(); i++)
@@ -69,13 +86,15 @@ public static class Game
 		Click(mode);
 		if (!Screen().Contains("/CurrentModeLabel | " + map + "\n")) Click(map);
 		Do("click UI Root/UIGameMenu_PC(Clone)/LeftButton");
+		int settled = 0; // frames in play with no window: a quest's box may still come
 		WaitUntil(() =>
 		{
 			string screen = Screen();
 			if (screen.Contains("UIMessageBox(Clone)/RightButton")) Do("click UI Root/UIMessageBox(Clone)/RightButton", "wait 20");
 			else if (screen.Contains("StoryIntroWindow(Clone)")) Do("click UI Root/StoryIntroWindow(Clone)/CollisionControl", "wait 20");
 			else if (screen.Contains("UIInfoBox(Clone)/ActionButton")) Do("click UI Root/UIInfoBox(Clone)/ActionButton", "wait 20");
-			else return FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.IsStackEmpty;
+			else if (FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && UIWindowsManager.IsStackEmpty) return ++settled > 30;
+			settled = 0;
 			return false;
 		}, 2000);
 	}

@@ -38,13 +38,6 @@ public class InventoryTests
 
 	static int Amount(int itemID) => Player.Inventory.GetTotalAmount(itemID, true);
 
-	static void Give(int itemID, int amount)
-	{
-		Item item = ShopsManager.S.GetAnyShopItem(itemID).Clone();
-		item.Amount = amount;
-		Player.PickUpItem(item, -1);
-	}
-
 	// What a map holds (its scene is not here), put 2 m ahead of the player: a construction takes the item that the map
 	// sets in it.
 	static GameObject Place(string prefab, int constructionItemID = -1)
@@ -94,7 +87,7 @@ public class InventoryTests
 	public void A_firearm_takes_a_modifier_in_its_info_window_and_gives_it_back()
 	{
 		NewGame();
-		Give(68, 1);
+		Game.Give(68, 1);
 		Act("key I");
 		Tap(Inventory + "WeaponsSlotsGroup/SlotButton(Clone)[0]");
 		Tap(Inventory + "ActionButton");
@@ -157,7 +150,7 @@ public class InventoryTests
 		Tap("UI Root/ItemInfoWindow(Clone)/CloseButton");
 
 		// and with them, crafting begins and takes them
-		Give(21, 2);
+		Game.Give(21, 2);
 		Tap(ItemButton("Fishing rod"));
 		Tap("UI Root/ItemInfoWindow(Clone)/CraftItemButton");
 		Assert.True(Player.CraftedItemsMap.ContainsKey(recipe.ID));
@@ -185,7 +178,7 @@ public class InventoryTests
 		Assert.Equal(0, chest.Warehouse.GetTotalAmount(5, true));
 
 		// 30 kg of stones more than it holds
-		Give(22, 60);
+		Game.Give(22, 60);
 		Tap(Inventory + "WarehouseMoveAllToWarehouseButton");
 		Assert.Contains("Not enough space in the storage.", Game.Screen());
 		Assert.InRange(chest.Warehouse.CurrentWeight, 29500, 30000);
@@ -260,7 +253,7 @@ public class InventoryTests
 		Act("key E");
 		Assert.Contains("Required: key.", Game.Screen());
 		Tap("UI Root/UIMessageBox(Clone)/LeftButton");
-		Give(63, 1);
+		Game.Give(63, 1);
 		Act("key E");
 		Assert.Equal(0, Amount(63));
 		Assert.True(door == null);
@@ -289,8 +282,8 @@ public class InventoryTests
 	public void A_supply_pack_and_a_magic_box_open_into_items()
 	{
 		NewGame();
-		Give(65, 1);
-		Give(66, 1);
+		Game.Give(65, 1);
+		Game.Give(66, 1);
 		int before = Player.Inventory.GetItemsListAccess().Sum(i => i.Amount);
 		Act("key I");
 		Tap(ItemButton("Supply pack"));

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,8 +14,6 @@ public class ProgressTests
 	static int Amount(int itemID) => P.Inventory.GetTotalAmount(itemID);
 	static int[] QuestIDs() => Tasks.QuestTasks.Select(q => q.ID).OrderBy(id => id).ToArray();
 	static bool Shows(string text) => Game.Screen().Contains(text);
-	static string Label(string name) =>
-		Game.Screen().Split('\n').First(l => l.Contains("/" + name + " | ")).Split(" | ")[1].Trim();
 
 	// Clicks the control that shows the text once it shows and no window moves, then waits for the windows to stand still.
 	static void Press(string text)
@@ -68,7 +67,7 @@ public class ProgressTests
 		// the next story quest comes after a delay, on the HUD too
 		Game.WaitUntil(() => Shows("Kill the [FFFFFF]Zombie[-] that roams the forest."));
 		Assert.Equal(new[] { 2 }, QuestIDs());
-		Assert.Equal("0/1", Label("ActiveTaskProgressLabel_Standalone"));
+		Assert.Equal("0/1", Game.Label("ActiveTaskProgressLabel_Standalone"));
 		Assert.Equal(2, GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID);
 		Press("OK");
 
@@ -119,7 +118,7 @@ public class ProgressTests
 
 		Tasks.OnMobKilled(1, MobFamilyTypes.ZOMBIE);
 		Game.Do("wait 10");
-		Assert.Equal("Achievement: Kill 5 Zombie.", Label("InfoMessageLabel"));
+		Assert.Equal("Achievement: Kill 5 Zombie.", Game.Label("InfoMessageLabel"));
 		Assert.Equal(2, Amount(12) - medkits);
 		Assert.True(GlobalPlayerData.S.IsGlobalTaskCompleted(1));
 
@@ -142,6 +141,20 @@ public class ProgressTests
 		Assert.Empty(Tasks.ChallengeTasks);
 		Assert.True(P.PlayerData.IsChallengeTaskCompleted(1));
 		Assert.Equal((points + 2, cooked + 1), (P.PlayerData.PooledSkillPoints, Amount(15)));
+	}
+
+	// One that can't end early ends as the tasks refresh and pays the same; the fish counts with no HUD message showing
+	[Fact]
+	public void A_challenge_that_cannot_end_early_pays_out_once_its_count_is_reached()
+	{
+		Game.NewGame();
+		Game.WaitUntil(() => Tasks.ChallengeTasks.Count == 1 && !HUD.Instance.MessageLabel.Visible, 400);
+		Tasks.ChallengeTasks[0].CanBeCompletedPrematurely = false;
+		int points = P.PlayerData.PooledSkillPoints;
+		Give(14, 3);
+		Game.Do("wait 5");
+		Assert.Empty(Tasks.ChallengeTasks);
+		Assert.Equal(points + 2, P.PlayerData.PooledSkillPoints);
 	}
 
 	[Fact]
@@ -180,6 +193,32 @@ public class ProgressTests
 	}
 
 	[Fact]
+	public void A_level_s_item_rewards_go_to_the_inventory_as_its_window_closes()
+	{
+		Game.NewGame();
+		P.PlayerData.AddExperience(100);
+		Game.WaitUntil(() => Shows("LevelUpWindow(Clone)/LevelLabel | Level [FFEB04]2[-]"));
+		Press("OK");
+		P.PlayerData.AddExperience(200); // level 3, whose rewards are a drop list's items
+		Game.WaitUntil(() => Shows("LevelUpWindow(Clone)/LevelLabel | Level [FFEB04]3[-]"));
+		int items = P.Inventory.GetItemsListAccess().Sum(i => i.Amount);
+		Press("OK");
+		Assert.True(P.Inventory.GetItemsListAccess().Sum(i => i.Amount) > items);
+	}
+
+	// Job 57: a helper hint shows on the HUD once its conditions hold (once a profile: helperState.bin keeps it)
+	[Fact]
+	public void A_helper_hint_shows_when_the_player_is_badly_hurt()
+	{
+		Game.ToMenu();
+		File.Delete(Path.Combine(Game.DataFolder, FPSPlayer.helperStateName)); // a profile that has not seen it yet
+		Game.NewGame();
+		Assert.False(Shows("You are badly hurt."));
+		FPSPlayer.Instance.hitPoints = 30;
+		Game.WaitUntil(() => Shows("You are badly hurt."), 200);
+	}
+
+	[Fact]
 	public void A_skill_is_learned_with_skill_points_and_refused_without_them()
 	{
 		StoryAfterFirstQuest(); // the skills open with the first quest done
@@ -212,7 +251,7 @@ public class ProgressTests
 		Assert.Empty(ConstructionPlaceholderTrigger.AllPlaceholders);
 		Game.Do("key U", "wait 10");
 		Assert.Equal(GameSettings.S.NightMessageCampfireIdentifier, ConstructionPlaceholderTrigger.AllPlaceholders.Single().Placeholder.RecipeID);
-		Assert.Equal("campfire", Label("CurrentTargetLabel")); // in front of the player, to be built with E
+		Assert.Equal("campfire", Game.Label("CurrentTargetLabel")); // in front of the player, to be built with E
 	}
 
 	[Fact]
@@ -292,7 +331,7 @@ public class ProgressTests
 		Game.WaitUntil(() => Shows("You survived 2 days."));
 		Press("Accept fate");
 		Game.WaitUntil(() => Application.loadedLevelName == "purgatory" && Shows("UIPurgatory/PlaythroughPointsLabel"));
-		Assert.StartsWith("Survived days: [FFFFFF]2[-], skill points:", Label("PlaythroughPointsLabel"));
+		Assert.StartsWith("Survived days: [FFFFFF]2[-], skill points:", Game.Label("PlaythroughPointsLabel"));
 
 		Press("Return to game");
 		Press("Start next playthrough"); // skill points left to spend: the purgatory asks

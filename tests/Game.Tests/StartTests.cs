@@ -25,6 +25,15 @@ public class StartTests
 		Assert.NotEqual(time, Label(Game.Screen(), "AnomalyOutburstLabel"));
 	}
 
+	// on the second map too, where equipping the fishing rod looks through the player's camera
+	[Fact]
+	public void A_new_game_starts_with_every_default_item_of_its_location()
+	{
+		Game.NewGame("Story", "Forest story2");
+		foreach (PlayerItemData item in LocationsManager.S[GameClient.player.LoadedLocationID].DefaultPlayerItemsList)
+			Assert.True(GameClient.player.Inventory.GetTotalAmount(item.ItemID) > 0, "no item " + item.ItemID);
+	}
+
 	[Fact]
 	public void A_saved_game_continues_with_its_day_time_and_inventory()
 	{

@@ -7,26 +7,14 @@ using Xunit;
 public class StatsTests
 {
 	static PlayerData Data => GameClient.player.PlayerData;
-	static int Count(int id) => GameClient.player.Inventory.GetItemsListAccess().Where(i => i.ID == id).Sum(i => i.Amount);
 	static bool Has<T>() => Data.myDebuffsController.DebuffsList.ToArray().Any(d => d is T);
 
 	static bool DebuffShown => Object.FindObjectsOfType<UIDebuffButton>().Any(b => b.Visible);
-
-	static string Label(string name) =>
-		Game.Screen().Split('\n').FirstOrDefault(l => l.Contains("/" + name + " | "))?.Split(" | ")[1].Trim();
 
 	// Game time in frames of the same loop, not paced by the wall clock (for what the game times by Time.time only).
 	static void Skip(float seconds)
 	{
 		for (float t = 0; t < seconds; t += Engine.FrameTime) Engine.RunFrame();
-	}
-
-	static Item Give(int id, int amount)
-	{
-		Item item = ShopsManager.S.GetAnyShopItem(id).Clone();
-		item.Amount = amount;
-		GameClient.player.PickUpItem(item, -1);
-		return GameClient.player.Inventory.GetItemsByID(id)[0];
 	}
 
 	static void Start()
@@ -70,12 +58,12 @@ public class StatsTests
 		Skip(65);
 		Assert.InRange(Data.Satiation, 97, 98);
 		Assert.Equal(100, Data.Morale);
-		Assert.Equal(Data.Satiation.ToString(), Label("PlayerSatiationLabel"));
+		Assert.Equal(Data.Satiation.ToString(), Game.Label("PlayerSatiationLabel"));
 
 		Data.Day = 2;
 		Skip(80);
 		Assert.InRange(Data.Morale, 97, 98);
-		Assert.Equal(Data.Morale.ToString(), Label("PlayerMoraleLabel"));
+		Assert.Equal(Data.Morale.ToString(), Game.Label("PlayerMoraleLabel"));
 	}
 
 	[Fact]
@@ -101,9 +89,9 @@ public class StatsTests
 		Data.ChangeSatiation(-50, DeathReason.STARVATION);
 		UseFromInventory(SelectFirstBeltSlot);
 		Assert.Equal(80, Data.Satiation);
-		Assert.Equal(1, Count(10));
+		Assert.Equal(1, Game.Count(10));
 		CloseWindow();
-		Assert.Equal("80", Label("PlayerSatiationLabel"));
+		Assert.Equal("80", Game.Label("PlayerSatiationLabel"));
 	}
 
 	[Fact]
@@ -115,11 +103,11 @@ public class StatsTests
 		FPSPlayer.Instance.hitPoints = 40;
 
 		Game.Do("key F1", "wait 5");
-		Assert.Equal((80f, 1), (Data.Satiation, Count(10)));
+		Assert.Equal((80f, 1), (Data.Satiation, Game.Count(10)));
 		Game.Do("click UI Root/HUD(Clone)/MoraleInteractiveArea", "wait 5");
-		Assert.Equal((55f, 1), (Data.Morale, Count(11)));
+		Assert.Equal((55f, 1), (Data.Morale, Game.Count(11)));
 		Game.Do("click UI Root/HUD(Clone)/HealthInteractiveArea", "wait 5");
-		Assert.Equal(1, Count(13));
+		Assert.Equal(1, Game.Count(13));
 		Assert.True(Has<Debuffs.PeriodicHeal>());
 	}
 
@@ -129,33 +117,33 @@ public class StatsTests
 		Start();
 		Data.ChangeSatiation(-80, DeathReason.STARVATION);
 		Game.Do("key F1", "wait 10", "key F1", "wait 10");
-		Assert.Equal((50f, 1), (Data.Satiation, Count(10)));
+		Assert.Equal((50f, 1), (Data.Satiation, Game.Count(10)));
 
 		UseFromInventory(SelectFirstBeltSlot);
-		Assert.Equal("This item can't be used yet.", Label("MessageLabel"));
-		Assert.Equal(1, Count(10));
+		Assert.Equal("This item can't be used yet.", Game.Label("MessageLabel"));
+		Assert.Equal(1, Game.Count(10));
 		Answer("OK");
 		CloseWindow();
 
 		Skip(2);
 		Game.Do("key F1", "wait 10");
-		Assert.Equal((80f, 0), (Data.Satiation, Count(10)));
+		Assert.Equal((80f, 0), (Data.Satiation, Game.Count(10)));
 	}
 
 	[Fact]
 	public void Carrying_too_much_slows_the_player_until_the_load_is_dropped()
 	{
 		Start();
-		Item stones = Give(22, 42);
+		Item stones = Game.Give(22, 42);
 		Game.Do("wait 10");
 		Assert.True(FPSPlayer.Instance.IsOverweight());
 		Assert.True(Data.SlowdownMultiplier < 0.5f, "slowdown " + Data.SlowdownMultiplier);
-		Assert.Equal("27.9 / 20", Label("InventoryWeightLabel_Standalone"));
-		Assert.Equal("Overweight", Label("PopupLabel(Clone)/Label"));
+		Assert.Equal("27.9 / 20", Game.Label("InventoryWeightLabel_Standalone"));
+		Assert.Equal("Overweight", Game.Label("PopupLabel(Clone)/Label"));
 
 		Game.Do("click UI Root/HUD(Clone)/DebuffsGroup/DebuffButton(Clone)[0]", "wait 60");
-		Assert.Equal("Movement speed:", Label("ValueLabel"));
-		Assert.Equal("-57%[-]", Label("DebuffLabel"));
+		Assert.Equal("Movement speed:", Game.Label("ValueLabel"));
+		Assert.Equal("-57%[-]", Game.Label("DebuffLabel"));
 		Answer("OK");
 
 		stones.Amount = 2;
@@ -175,7 +163,7 @@ public class StatsTests
 		Assert.True(DebuffShown);
 
 		Game.Do("click UI Root/HUD(Clone)/DebuffsGroup/DebuffButton(Clone)[0]", "wait 60");
-		Assert.Equal("Healing over time", Label("MessageLabel"));
+		Assert.Equal("Healing over time", Game.Label("MessageLabel"));
 		Answer("OK");
 		Game.Do("wait 60");
 
@@ -189,13 +177,13 @@ public class StatsTests
 	public void Sleeping_in_a_bag_skips_hours_restores_the_player_and_must_wait_before_the_next_sleep()
 	{
 		Start();
-		SleepingBagItem bag = (SleepingBagItem)Give(31, 1);
+		SleepingBagItem bag = (SleepingBagItem)Game.Give(31, 1);
 		FPSPlayer.Instance.hitPoints = 40;
 		Data.ChangeMorale(-50, DeathReason.DEMORALIZATION);
 		float minutes = DayController.S.curMinutes;
 
 		UseFromInventory(() => Game.Click("Sleeping bag"));
-		Assert.Equal("Sleep for 8 hours?", Label("MessageLabel"));
+		Assert.Equal("Sleep for 8 hours?", Game.Label("MessageLabel"));
 		Answer("Yes");
 		Game.Do("wait 60");
 		Assert.InRange(DayController.S.curMinutes - minutes, 480, 490);
@@ -203,7 +191,7 @@ public class StatsTests
 		Assert.Equal(0.9f, bag.Durability, 3);
 
 		UseFromInventory(() => Game.Click("Sleeping bag"));
-		Assert.StartsWith("You can sleep again in 1", Label("MessageLabel"));
+		Assert.StartsWith("You can sleep again in 1", Game.Label("MessageLabel"));
 		Answer("OK");
 	}
 
@@ -215,7 +203,7 @@ public class StatsTests
 		Skip(260);
 		Assert.Equal(1, Debuffs.RadiationDamage.curRadationState);
 		Assert.Equal(0.9f, Data.SlowdownMultiplier, 3);
-		Assert.Equal((100 - Mathf.RoundToInt((Data.RadiationLevel - 250) / 250 * 100)).ToString(), Label("PlayerVirusLabel"));
+		Assert.Equal((100 - Mathf.RoundToInt((Data.RadiationLevel - 250) / 250 * 100)).ToString(), Game.Label("PlayerVirusLabel"));
 
 		GameObject shelter = new GameObject("Shelter", typeof(BoxCollider), typeof(RadiationShelter));
 		shelter.GetComponent<BoxCollider>().isTrigger = true;
@@ -228,9 +216,9 @@ public class StatsTests
 		Assert.InRange(Data.Morale, 59, 61);
 		Object.Destroy(shelter);
 
-		Give(16, 1);
+		Game.Give(16, 1);
 		Game.Do("wait 5", "click UI Root/HUD(Clone)/VirusInteractiveArea", "wait 10");
-		Assert.Equal((0, 1f, 0), (Debuffs.RadiationDamage.curRadationState, Data.SlowdownMultiplier, Count(16)));
-		Assert.Equal("100", Label("PlayerVirusLabel"));
+		Assert.Equal((0, 1f, 0), (Debuffs.RadiationDamage.curRadationState, Data.SlowdownMultiplier, Game.Count(16)));
+		Assert.Equal("100", Game.Label("PlayerVirusLabel"));
 	}
 }

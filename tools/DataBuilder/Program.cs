@@ -12,10 +12,10 @@ using System.Text.Json.Nodes;
 /// (src/Resources/Data unless given), the object that loads &lt;name&gt;.bytes (named by "$type") is created, its fields are
 /// set from the source by name, and its own Save writes the file, after the float header ("$header") that its loader checks.
 /// (Not &lt;name&gt;.json: Resources.Load("Data/&lt;name&gt;") could take it for the data file.)
-/// In a source: enums by name, lists and sets as arrays, dictionaries as objects (or as [key, value] pairs when the key
-/// is not a name or a number), nested objects as objects ("$type" where a field holds a subclass), unset fields keep
-/// the values that the class gives them. Scene objects (components) also take "transform": { "position": ... } and
-/// "$components" (their other components, such as a collider, by type name).
+/// In a source: enums by name, lists and sets as arrays, dictionaries as objects, nested objects as objects ("$type"
+/// where a field holds a subclass), unset fields keep the values that the class gives them. Scene objects (components)
+/// also take "transform": { "position": ... }, "$components" (their other components, such as a collider, by type name)
+/// and "$children" (components beneath them).
 /// </summary>
 static class DataBuilder
 {
@@ -54,7 +54,7 @@ static class DataBuilder
 		if (node == null)
 			return null;
 		if (type.IsEnum)
-			return node.GetValueKind() == JsonValueKind.String ? Enum.Parse(type, node.GetValue<string>()) : Enum.ToObject(type, node.GetValue<long>());
+			return Enum.Parse(type, node.GetValue<string>());
 		if (type.IsPrimitive || type == typeof(string))
 			return node.Deserialize(type);
 		if (type.IsArray)
@@ -65,8 +65,6 @@ static class DataBuilder
 				array.SetValue(Convert(items[i], type.GetElementType(), null), i);
 			return array;
 		}
-		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.KeyValuePair<,>))
-			return Activator.CreateInstance(type, Convert(node[0], type.GetGenericArguments()[0], null), Convert(node[1], type.GetGenericArguments()[1], null));
 
 		JsonNode subclass = node is JsonObject ? node["$type"] : null;
 		object result = subclass != null ? Create(gameType(subclass.GetValue<string>())) : current ?? Create(type);
@@ -74,12 +72,8 @@ static class DataBuilder
 		{
 			Type[] kv = map.GetType().GetGenericArguments();
 			map.Clear();
-			if (node is JsonObject entries)
-				foreach (var entry in entries)
-					map.Add(kv[0].IsEnum ? Enum.Parse(kv[0], entry.Key) : System.Convert.ChangeType(entry.Key, kv[0], CultureInfo.InvariantCulture), Convert(entry.Value, kv[1], null));
-			else
-				foreach (JsonNode pair in node.AsArray())
-					map.Add(Convert(pair[0], kv[0], null), Convert(pair[1], kv[1], null));
+			foreach (var entry in node.AsObject())
+				map.Add(kv[0].IsEnum ? Enum.Parse(kv[0], entry.Key) : System.Convert.ChangeType(entry.Key, kv[0], CultureInfo.InvariantCulture), Convert(entry.Value, kv[1], null));
 		}
 		else if (node is JsonArray items)
 		{
@@ -97,6 +91,19 @@ static class DataBuilder
 					Convert(component.Value, typeof(UnityEngine.Component), ((UnityEngine.Component)result).gameObject.AddComponent(gameType(component.Key)));
 			foreach (var member in node.AsObject().Where(m => !m.Key.StartsWith("$")))
 				set(result, member.Key, member.Value);
+			// its children, as "$children": [ components, each on an object beneath it ]; they count only in an active
+			// object, so it is made active with them, as in a scene (their Awake runs then)
+			if (node["$children"] is JsonArray children)
+			{
+				UnityEngine.Component parent = (UnityEngine.Component)result;
+				foreach (JsonNode child in children)
+				{
+					UnityEngine.Component component = (UnityEngine.Component)Convert(child, typeof(UnityEngine.Component), null);
+					component.transform.SetParent(parent.transform, false);
+					component.gameObject.SetActive(true);
+				}
+				parent.gameObject.SetActive(true);
+			}
 		}
 		return result;
 	}
@@ -137,11 +144,8 @@ static class DataBuilder
 			return gameObject.AddComponent(type);
 		}
 		ConstructorInfo constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-		                                  .OrderBy(c => c.GetParameters().Length).FirstOrDefault();
-		if (constructor == null)
-			return Activator.CreateInstance(type);
-		return constructor.Invoke(constructor.GetParameters().Select(p => p.HasDefaultValue && p.DefaultValue != null
-			? (p.ParameterType.IsEnum ? Enum.ToObject(p.ParameterType, p.DefaultValue) : p.DefaultValue)
+		                                  .OrderBy(c => c.GetParameters().Length).First();
+		return constructor.Invoke(constructor.GetParameters().Select(p => p.HasDefaultValue && p.DefaultValue != null ? p.DefaultValue
 			: (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null)).ToArray());
 	}
 }

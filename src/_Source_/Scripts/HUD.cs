@@ -72,6 +72,11 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad
 								messageHideTime = Time.time;
 								return;
 						}
+						else if (messageData.MessageSource is ChallengeTaskData)
+						{
+								messageHideTime = Time.time;
+								return;
+						}
 						else 
 						{
 								MessageLabel.text = messageData.bAlreadyLocalized ? (string) messageData.MessageSource : locale.Get((string) messageData.MessageSource);

@@ -2,9 +2,8 @@
 //
 // How to drive it: set DataPath (persistentDataPath) and, if needed, ResourcesPath; set SceneBuilder, which creates
 // the root objects of the scene it is given; call LoadScene("start") once; then RunFrame() for each frame (FrameTime
-// seconds of game time each). Between frames: PressKey/ReleaseKey/TapKey and MousePosition feed Input, RootObjects
-// lists the scene; QuitRequested tells that the game called Application.Quit, and Quit() then ends the run.
-// Reset() puts everything back as at start (for tests).
+// seconds of game time each). Between frames: PressKey/ReleaseKey/TapKey feed Input, RootObjects lists the scene;
+// QuitRequested tells that the game called Application.Quit, and Quit() then ends the run.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,9 +13,7 @@ namespace UnityEngine.Hosting
 {
 	public static class Engine
 	{
-		static readonly string DefaultResources = Path.Combine(AppContext.BaseDirectory, "Resources");
-		static readonly string DefaultData = Path.Combine(AppContext.BaseDirectory, "PersistentData");
-		static string s_DataPath = DefaultData;
+		static string s_DataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 
 		// Where Application.persistentDataPath points (created when asked for).
 		public static string DataPath
@@ -26,7 +23,7 @@ namespace UnityEngine.Hosting
 		}
 
 		// The folder that Resources.Load reads.
-		public static string ResourcesPath { get; set; } = DefaultResources;
+		public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		// Creates the root objects of the named scene; called by LoadScene and by Application.LoadLevel(Async).
 		public static Action<string> SceneBuilder { get; set; }
@@ -36,8 +33,6 @@ namespace UnityEngine.Hosting
 
 		// Set by Application.Quit.
 		public static bool QuitRequested { get; set; }
-
-		public static Vector3 MousePosition { get => Input.mousePosition; set => Input.mousePosition = value; }
 
 		// Key presses take effect at the start of the next frame (GetKeyDown true in it); a tap is released a frame later.
 		public static void PressKey(KeyCode key) => Input.Press(key, false);
@@ -58,7 +53,7 @@ namespace UnityEngine.Hosting
 		static int s_NextId;
 		static Dictionary<string, Type> s_Types;
 
-		// One frame: input, clock, Start, fixed steps (FixedUpdate, physics), Update, Invoke, coroutines, LateUpdate,
+		// One frame: input, clock, Start, fixed steps (FixedUpdate, physics), Update, coroutines, LateUpdate,
 		// end-of-frame coroutines, then the due Destroys and a scene load asked for during the frame.
 		public static void RunFrame()
 		{
@@ -82,7 +77,6 @@ namespace UnityEngine.Hosting
 				finally { Time.s_InFixedStep = false; }
 			}
 			Broadcast("Update");
-			MonoBehaviour.RunInvokes();
 			Coroutine.Resume(Coroutine.Wait.Frame);
 			Broadcast("LateUpdate");
 			Coroutine.Resume(Coroutine.Wait.EndOfFrame);
@@ -103,7 +97,6 @@ namespace UnityEngine.Hosting
 			foreach (GameObject root in RootObjects)
 				if (!root.m_DontDestroy) DestroyNow(root);
 			Application.loadedLevelName = name;
-			Time.s_LevelLoadTime = Time.s_Time;
 			if (SceneBuilder == null) Debug.LogError("No scene builder to load the scene " + name);
 			else
 			{
@@ -124,30 +117,6 @@ namespace UnityEngine.Hosting
 		{
 			Broadcast("OnApplicationQuit", null, false);
 			foreach (GameObject root in RootObjects) DestroyNow(root);
-		}
-
-		// Back to the start state: every object destroyed (with OnDisable/OnDestroy), clock, input, settings and loaded
-		// assets reset.
-		public static void Reset()
-		{
-			foreach (GameObject root in RootObjects) DestroyNow(root);
-			s_Objects.Clear(); s_Behaviours.Clear(); s_Colliders.Clear(); s_Bodies.Clear();
-			s_DestroyQueue.Clear(); s_LoadOps.Clear();
-			Coroutine.s_All.Clear();
-			MonoBehaviour.ClearInvokes();
-			s_PendingScene = null;
-			s_Building = false;
-			Time.Reset();
-			Input.Reset();
-			Screen.Reset();
-			Physics.Reset();
-			Resources.Reset();
-			Application.loadedLevelName = "";
-			s_DataPath = DefaultData;
-			ResourcesPath = DefaultResources;
-			SceneBuilder = null;
-			FrameTime = 0.02f;
-			QuitRequested = false;
 		}
 
 		internal static AsyncOperation RequestLoad(string name)
@@ -274,7 +243,7 @@ namespace UnityEngine.Hosting
 
 		static void Forget(Component c)
 		{
-			if (c is MonoBehaviour b) { s_Behaviours.Remove(b); b.CancelInvoke(); }
+			if (c is MonoBehaviour b) s_Behaviours.Remove(b);
 			else if (c is Collider col) s_Colliders.Remove(col);
 			else if (c is Rigidbody rb) s_Bodies.Remove(rb);
 			c.m_Destroyed = true;

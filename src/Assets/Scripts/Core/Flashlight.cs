@@ -1,16 +1,17 @@
 using UnityEngine;
 
 // The flashlight in the player's hands: while it is out, its item's durability (the battery) goes by the second, skipped time included.
+// Torchlight and TreasureDetector, spent the same way, derive from it.
 public class Flashlight : MonoBehaviour
 {
 	public static Flashlight Instance { get; private set; }
 
-	private void OnEnable()
+	protected virtual void OnEnable()
 	{
 		Instance = this;
 	}
 
-	private void OnDisable()
+	protected virtual void OnDisable()
 	{
 		if (Instance == this)
 			Instance = null;

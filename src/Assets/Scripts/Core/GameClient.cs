@@ -47,6 +47,7 @@ public class GameClient : MonoBehaviour
 	private Task checkpointWriting = Task.CompletedTask;
 	private bool bKeepPlayer;
 	private bool bSceneStarting;
+	private bool bGiveDefaultItems;
 	private float nextSaveTime;
 
 	#region Public members
@@ -150,7 +151,18 @@ public class GameClient : MonoBehaviour
 	void Update()
 	{
 		FPSPlayer fpsPlayer = FPSPlayer.Instance;
-		if (S != this || fpsPlayer == null || !fpsPlayer.IsInitialized)
+		if (S != this || fpsPlayer == null)
+			return;
+
+		// a new game's default items, once the scene's player started (equipping the fishing rod looks through its camera);
+		// its weapons then take them up, as they do when they start with them
+		if (bGiveDefaultItems)
+		{
+			bGiveDefaultItems = false;
+			player.GivePlayerDefaultItems(CurrentLocationID);
+			fpsPlayer.SynchronizeWeapons();
+		}
+		if (!fpsPlayer.IsInitialized)
 			return;
 
 		// the scene's first frame ran: its loading is over, the loading screen goes
@@ -171,11 +183,10 @@ public class GameClient : MonoBehaviour
 
 	#region Private methods
 	// A new scene's objects are about to wake: unless LoadScene kept the player, it is read again from the save
-	// (a new game's player, with its default items, if there is none).
+	// (a new game's player, given its default items once the scene started, if there is none).
 	private void onSceneAwake()
 	{
-		if (!bKeepPlayer && !readyPlayer())
-			player.GivePlayerDefaultItems(CurrentLocationID);
+		bGiveDefaultItems = !bKeepPlayer && !readyPlayer();
 		bKeepPlayer = false;
 	}
 

@@ -4114,7 +4114,7 @@ public class Player
 		});
 	}
 
-	private void ProcessGivingItems(ItemsStorage chest, bool bAllowDeactivation = false)
+	public void ProcessGivingItems(ItemsStorage chest, bool bAllowDeactivation = false)
 	{
 		if (chest != null)
 		{

@@ -56,10 +56,10 @@ public class Locale
 		return strings.ContainsKey(key);
 	}
 
-	// A missing key answers defaultValue, or the key itself when none is given.
+	// A missing key answers defaultValue, or an empty string when none is given (callers test the length: a quest without a delivery message).
 	public string Get(string key, string defaultValue = null)
 	{
 		string text;
-		return strings.TryGetValue(key, out text) ? text : (defaultValue ?? key);
+		return strings.TryGetValue(key, out text) ? text : (defaultValue ?? string.Empty);
 	}
 }

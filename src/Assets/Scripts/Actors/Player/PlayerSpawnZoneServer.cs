@@ -76,7 +76,7 @@ public class PlayerSpawnZoneServer : BaseSpawnZoneServer
 					bagPrefab.transform.position = positionForBag;
 					var playerBagComponent = bagPrefab.GetComponent<PlayerBag>();
 					playerBagComponent.DroppedInventory = droppedInventory;
-					playerBagComponent.LiquidationTime = GameSettings.S.PlayerBagRecoveryTime;    
+					playerBagComponent.LiquidationTime = Time.realtimeSinceStartup + GameSettings.S.PlayerBagRecoveryTime * 60f;    
 				}     
 			}    
 		}

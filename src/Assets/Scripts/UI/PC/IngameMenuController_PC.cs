@@ -86,7 +86,7 @@ public class IngameMenuController : CachedMonoBehaviour
 
 				case WindowTypes.SKILLS_WINDOW:
 				{
-					bAllow = !GlobalPlayerData.S.IsTutorialStoryMode() || GameClient.player.PlayerData.IsTutorialOver || GameClient.player.PlayerData.IsQuestTaskCompleted(GameSettings.S.StoryModeQuestRequiredToUnlockRecipes);
+					bAllow = !GlobalPlayerData.S.IsTutorialStoryMode() || GameClient.player.PlayerData.IsTutorialOver || GameClient.player.PlayerData.IsQuestTaskCompleted(GameSettings.S.StoryModeQuestRequiredToUnlockSkills);
 
 					if (bAllow)
 					{

@@ -24,7 +24,12 @@ public static class NewStringSaver
 
 	public static string Load(BinaryReader reader)
 	{
-		string value = reader.ReadString();
+		return Share(reader.ReadString());
+	}
+
+	// The equal string read before in these operations, else this one (ObsoleteStringSaver's too).
+	public static string Share(string value)
+	{
 		if (loadedStrings == null)
 			return value;
 

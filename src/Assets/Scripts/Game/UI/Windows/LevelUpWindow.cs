@@ -243,6 +243,7 @@ public class LevelUpWindow : UIWindow
 	
 	public override void Close(AnimationTypes animationType)
 	{
+		GameClient.player.ProcessGivingItems(ItemRewards);
 		if (OnClosed != null)
 		{
 			UIWindowsManager.OnAnimationsEnd = OnClosed;
