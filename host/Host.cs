@@ -1,10 +1,11 @@
 // The host: does Unity's part for the game, and no more. It sets the data folder, builds the scenes that the game
 // loads (for each, the root objects it must hold), runs the frame loop and delivers the commands it is given:
-// wait N, key K, click PATH, screen, quit (see README.md). Program.cs reads them from standard input; the tests
-// give them the same way.
+// wait N, key K, press K, release K, mouse DX DY, click PATH, screen, quit (see README.md). Program.cs reads them
+// from standard input; the tests give them the same way.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -95,6 +96,16 @@ public static class Host
 				return;
 			case "key":
 				Engine.TapKey(Enum.Parse<KeyCode>(arg, true));
+				return;
+			case "press":
+				Engine.PressKey(Enum.Parse<KeyCode>(arg, true));
+				return;
+			case "release":
+				Engine.ReleaseKey(Enum.Parse<KeyCode>(arg, true));
+				return;
+			case "mouse":
+				string[] move = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				Engine.MoveMouse(float.Parse(move[0], CultureInfo.InvariantCulture), float.Parse(move[1], CultureInfo.InvariantCulture));
 				return;
 			case "click":
 				GameObject target = Find(arg);

@@ -10,6 +10,8 @@ namespace UnityEngine
 		// Presses and releases the host asked for, applied at the start of the next frame.
 		static readonly List<(KeyCode key, bool press, bool tap)> s_Pending = new List<(KeyCode, bool, bool)>();
 		static readonly List<KeyCode> s_ReleaseNext = new List<KeyCode>();
+		// The mouse's move that the host asked for, read as the mouse axes in the next frame only.
+		static Vector2 s_MouseMove, s_PendingMouseMove;
 
 		// No mouse moves here: it stays at the screen's corner.
 		public static Vector3 mousePosition => Vector3.zero;
@@ -28,14 +30,16 @@ namespace UnityEngine
 
 		public static bool anyKeyDown => s_Down.Count > 0;
 
-		// Keyboard axes read from the keys (no smoothing); the mouse axes stay still.
+		// Keyboard axes read from the keys (no smoothing); the mouse axes give the host's move in this frame.
 		public static float GetAxis(string axisName)
 		{
 			switch (axisName)
 			{
 				case "Horizontal": return Axis(KeyCode.D, KeyCode.RightArrow, KeyCode.A, KeyCode.LeftArrow);
 				case "Vertical": return Axis(KeyCode.W, KeyCode.UpArrow, KeyCode.S, KeyCode.DownArrow);
-				case "Mouse X": case "Mouse Y": case "Mouse ScrollWheel": return 0f;
+				case "Mouse X": return s_MouseMove.x;
+				case "Mouse Y": return s_MouseMove.y;
+				case "Mouse ScrollWheel": return 0f;
 				default: throw new ArgumentException("Input Axis " + axisName + " is not setup.");
 			}
 		}
@@ -66,6 +70,7 @@ namespace UnityEngine
 
 		internal static void Press(KeyCode key, bool tap) => s_Pending.Add((key, true, tap));
 		internal static void Release(KeyCode key) => s_Pending.Add((key, false, false));
+		internal static void MoveMouse(float dx, float dy) => s_PendingMouseMove += new Vector2(dx, dy);
 
 		// At the start of a frame: the pending presses become "down", the releases "up".
 		internal static void BeginFrame()
@@ -84,6 +89,8 @@ namespace UnityEngine
 				else if (s_Held.Remove(key)) s_Up.Add(key);
 			}
 			s_Pending.Clear();
+			s_MouseMove = s_PendingMouseMove;
+			s_PendingMouseMove = Vector2.zero;
 		}
 	}
 }

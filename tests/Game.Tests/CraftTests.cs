@@ -275,21 +275,26 @@ public class CraftTests
 		Game.WaitUntil(() => trap.ItemsCount == 1, 500);
 		Assert.Equal(fish, Game.Count(14));
 
-		UnityEngine.Hosting.Engine.PressKey(KeyCode.W);
+		Game.Do("press W");
 		Game.WaitUntil(() => Game.Count(14) == fish + 1, 300);
-		UnityEngine.Hosting.Engine.ReleaseKey(KeyCode.W);
+		Game.Do("release W");
 		Assert.Equal(0, trap.ItemsCount);
 	}
 
-	// Job 31: standing in the puddle and looking down at the water, E offers to fill the empty bottle: it becomes water
+	// Job 31: the player turns to the puddle, walks into it and looks down at the water; E offers to fill the empty
+	// bottle of a new game: it becomes water
 	[Fact]
 	public void A_puddle_fills_an_empty_bottle()
 	{
 		Game.NewGame("Story", "Forest story2");
-		Game.Give(23, 1);
 		int bottles = Game.Count(23), water = Game.Count(11);
-		FPSPlayer.Instance.CachedTransform.position = new Vector3(-12f, 1f, -12f);
-		FPSPlayer.Instance.TargetRayOrigins[0].GetComponent<SmoothMouseLook>().SetRotation(new Vector3(60f, 0f, 0f));
+		Transform player = FPSPlayer.Instance.CachedTransform;
+		Vector3 puddle = new Vector3(-12f, player.position.y, -12f);
+		float turn = Mathf.DeltaAngle(player.eulerAngles.y, Quaternion.LookRotation(puddle - player.position).eulerAngles.y);
+		float sensitivity = GlobalPlayerData.S.Settings.MouseSensitivity;
+		Game.Do(FormattableString.Invariant($"mouse {turn / sensitivity} 0"), "wait 1", "press W");
+		Game.WaitUntil(() => Vector3.Distance(player.position, puddle) < 0.5f, 500);
+		Game.Do("release W", FormattableString.Invariant($"mouse 0 {-60f / sensitivity}"));
 		Game.WaitUntil(() => FPSPlayer.Instance.IsInPuddle && FPSPlayer.Instance.CanInteractWithPuddle());
 		Game.Do("key E", "wait 1");
 		Settle();

@@ -65,21 +65,18 @@ public class WorldTests
 
 	static bool Shows(string text) => Game.Screen().Contains("| " + text);
 
-	static void Hold(KeyCode key, int frames)
-	{
-		Engine.PressKey(key);
-		Game.Do("wait " + frames);
-		Engine.ReleaseKey(key);
-		Game.Do("wait 1");
-	}
+	static void Hold(string key, int frames) => Game.Do("press " + key, "wait " + frames, "release " + key, "wait 1");
 
 	[Fact]
 	public void The_player_walks_switches_weapons_and_strikes_a_monster()
 	{
 		Game.NewGame();
 		Vector3 start = Player.position;
-		Hold(KeyCode.W, 50);
+		Hold("W", 50);
 		Assert.InRange(Vector3.Distance(start, Player.position), 3f, 5f);
+		Vector3 forward = Player.forward;
+		Game.Do("mouse 45 0", "wait 2"); // 180 degrees at the first settings' sensitivity, 4
+		Assert.True(Vector3.Dot(forward, Player.forward) < -0.99f);
 
 		Game.Do("key Alpha3", "wait 30");
 		Assert.Equal(WeaponItem.Types.AXE, WeaponInHand.WeaponType);
@@ -124,7 +121,7 @@ public class WorldTests
 		Assert.True(zombie.Agression > 0f);
 		Assert.True(Vector3.Distance(zombie.AgressionProperties.GetTargetPosition().Value, Player.position) < 1f);
 		// enough shots make it come looking where it heard them
-		Hold(KeyCode.Mouse0, 50);
+		Hold("Mouse0", 50);
 		Game.WaitUntil(() => Vector3.Distance(zombie.navMeshAgent.steeringTarget, Player.position) < 1f, 100);
 	}
 

@@ -2,7 +2,7 @@
 //
 // How to drive it: set DataPath (persistentDataPath) and, if needed, ResourcesPath; set SceneBuilder, which creates
 // the root objects of the scene it is given; call LoadScene("start") once; then RunFrame() for each frame (FrameTime
-// seconds of game time each). Between frames: PressKey/ReleaseKey/TapKey feed Input, RootObjects lists the scene;
+// seconds of game time each). Between frames: PressKey/ReleaseKey/TapKey and MoveMouse feed Input, RootObjects lists the scene;
 // QuitRequested tells that the game called Application.Quit, and Quit() then ends the run.
 using System;
 using System.Collections.Generic;
@@ -38,6 +38,8 @@ namespace UnityEngine.Hosting
 		public static void PressKey(KeyCode key) => Input.Press(key, false);
 		public static void ReleaseKey(KeyCode key) => Input.Release(key);
 		public static void TapKey(KeyCode key) => Input.Press(key, true);
+		// The mouse moves by dx, dy: the mouse axes give it in the next frame.
+		public static void MoveMouse(float dx, float dy) => Input.MoveMouse(dx, dy);
 
 		// The scene's root objects, in the order they were made.
 		public static GameObject[] RootObjects => s_Objects.FindAll(go => go.transform.parent == null).ToArray();
