@@ -5,9 +5,9 @@ namespace UnityEngine
 	{
 		public int nameHash { get; internal set; }
 
-		// Nothing animates, so a state never advances and has no length.
-		public float normalizedTime => 0f;
-		public float length => 0f;
+		// The part of the state's clip played (1 a loop), and the clip's length in seconds.
+		public float normalizedTime { get; internal set; }
+		public float length { get; internal set; }
 
 		public bool IsName(string name) => Animator.StringToHash(name) == nameHash;
 	}

@@ -310,9 +310,6 @@ public class CraftTests
 	{
 		Start();
 		Game.Give(22, 2); Game.Give(4, 10);
-		Game.WaitUntil(() => UnityEngine.Object.FindObjectsOfType<BetterAI>().Length > 0);
-		CharacterDamage zombie = UnityEngine.Object.FindObjectsOfType<BetterAI>().First().GetComponent<CharacterDamage>();
-		float hp = zombie.hitPoints;
 		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
 		ClickRow("Turret");
 		Settle();
@@ -320,10 +317,17 @@ public class CraftTests
 		Game.WaitUntil(() => ConstructionPlaceholderTrigger.ManuallyPlacedPlaceholderPositionIsValid);
 		Game.Click("Confirm");
 		Assert.Null(PlaceholderPlacementController.Instance);
-		zombie.transform.position = ConstructionPlaceholderTrigger.AllPlaceholders.Single().CachedTransform.position + new Vector3(0f, 0f, 10f);
 		Interact();
 		Game.Click("Build");
 		Game.WaitUntil(() => Turret.AllTurrets.Count == 1);
-		Game.WaitUntil(() => zombie.hitPoints < hp, 300);
+		// the player draws a monster from its ground and leads it back to the turret
+		Vector3 turret = Turret.AllTurrets.Single().CachedTransform.position;
+		CharacterDamage zombie = Game.Lure().characterDamage;
+		float hp = zombie.hitPoints;
+		Game.TurnTo(turret);
+		Game.Do("press W");
+		Game.RunUntil(() => Vector3.Distance(FPSPlayer.Instance.CachedTransform.position, turret) < 5f, 1000);
+		Game.Do("release W");
+		Game.RunUntil(() => zombie.hitPoints < hp, 300);
 	}
 }

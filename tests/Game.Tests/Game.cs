@@ -4,6 +4,8 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Hosting;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -97,5 +99,75 @@ public static class Game
 			settled = 0;
 			return false;
 		}, 2000);
+	}
+
+	// The world's time and the player's moves
+
+	// Frames of the world's own time, unpaced (nothing in the world goes by the wall clock).
+	public static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++) Engine.RunFrame();
+	}
+
+	// A key pressed and released, then frames of the world's time.
+	public static void Tap(string key, int frames)
+	{
+		Do("key " + key);
+		Run(frames);
+	}
+
+	public static void RunUntil(System.Func<bool> done, int frames)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.RunFrame();
+		Assert.True(done(), "not within " + frames + " frames");
+	}
+
+	// A key held down for frames of the world's time.
+	public static void Hold(string key, int frames)
+	{
+		Do("press " + key);
+		Run(frames);
+		Do("release " + key);
+		Run(1);
+	}
+
+	static Transform PlayerTransform => FPSPlayer.Instance.CachedTransform;
+
+	public static float Distance(BetterAI zombie) => Vector3.Distance(zombie.CachedTransform.position, PlayerTransform.position);
+
+	// The player turns to face the point, looking level (the mouse, at the settings' sensitivity).
+	public static void TurnTo(Vector3 point)
+	{
+		float yaw = Quaternion.LookRotation(point - PlayerTransform.position).eulerAngles.y;
+		float pitch = Mathf.DeltaAngle(0f, Camera.main.transform.eulerAngles.x), sensitivity = GlobalPlayerData.S.Settings.MouseSensitivity;
+		Do(FormattableString.Invariant($"mouse {Mathf.DeltaAngle(PlayerTransform.eulerAngles.y, yaw) / sensitivity} {pitch / sensitivity}"));
+		Run(2);
+	}
+
+	// The player takes the pistol (its empty clip loads at the first press) and walks up to the nearest monster, to
+	// within its hearing.
+	public static BetterAI Approach()
+	{
+		Do("key Alpha4");
+		Run(30);
+		Tap("Mouse0", 100);
+		BetterAI zombie = Object.FindObjectsOfType<BetterAI>().OrderBy(Distance).First();
+		TurnTo(zombie.CachedTransform.position);
+		Do("press W");
+		RunUntil(() => Distance(zombie) < 20f, 1000);
+		Do("release W");
+		Run(1);
+		return zombie;
+	}
+
+	// ... and shoots: a monster hears it and comes to attack him. He faces it, the pistol in hand, once it is that near.
+	public static BetterAI Lure(float reach = 2f)
+	{
+		Approach();
+		Hold("Mouse0", 100);
+		BetterAI zombie = null;
+		RunUntil(() => (zombie = Object.FindObjectsOfType<BetterAI>().FirstOrDefault(z => z.State == MobState.Attacking && Distance(z) < reach)) != null, 1500);
+		TurnTo(zombie.CachedTransform.position);
+		return zombie;
 	}
 }

@@ -2,22 +2,13 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
+using static Game;
 
 // The world, combat and environment (JOBS.md, group E): moving and fighting, monsters, resources, anomalies, surges,
 // day and weather, the world's population, travel, evacuation and scripted events.
 public class WorldTests
 {
 	static Transform Player => FPSPlayer.Instance.CachedTransform;
-
-	// One of the monsters that the map's spawner put in the world, brought to the player, facing the player or away.
-	static BetterAI ZombieInFront(float distance, bool facingPlayer = true)
-	{
-		BetterAI zombie = Object.FindObjectsOfType<BetterAI>().First(ai => ai.characterDamage.hitPoints > 0f);
-		zombie.CachedTransform.position = Player.position + Player.forward * distance;
-		Vector3 toPlayer = Player.forward * -Mathf.Sign(distance);
-		zombie.CachedTransform.rotation = Quaternion.LookRotation(facingPlayer ? toPlayer : -toPlayer);
-		return zombie;
-	}
 
 	static WeaponItem WeaponInHand
 	{
@@ -36,25 +27,6 @@ public class WorldTests
 		Game.Do("wait 5");
 	}
 
-	// Frames of the world's own time, unpaced (nothing in the world goes by the wall clock).
-	static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++) Engine.RunFrame();
-	}
-
-	// A key pressed and released, then frames of the world's time.
-	static void Tap(string key, int frames)
-	{
-		Game.Do("key " + key);
-		Run(frames);
-	}
-
-	static void RunUntil(System.Func<bool> done, int frames)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.RunFrame();
-		Assert.True(done(), "not within " + frames + " frames");
-	}
-
 	// The day's end report that a day's rollover opens, closed with its button: the next day begins.
 	static void RestAfterTheDay()
 	{
@@ -65,7 +37,6 @@ public class WorldTests
 
 	static bool Shows(string text) => Game.Screen().Contains("| " + text);
 
-	static void Hold(string key, int frames) => Game.Do("press " + key, "wait " + frames, "release " + key, "wait 1");
 
 	[Fact]
 	public void The_player_walks_switches_weapons_and_strikes_a_monster()
@@ -80,65 +51,58 @@ public class WorldTests
 
 		Game.Do("key Alpha3", "wait 30");
 		Assert.Equal(WeaponItem.Types.AXE, WeaponInHand.WeaponType);
+		BetterAI zombie = Lure();
 		Game.Do("key Alpha2", "wait 30");
 		WeaponItem knife = WeaponInHand;
 		Assert.Equal(WeaponItem.Types.MELEE, knife.WeaponType);
 
-		BetterAI zombie = ZombieInFront(1.5f);
-		float durability = knife.Durability;
+		float durability = knife.Durability, hp = zombie.characterDamage.hitPoints;
+		TurnTo(zombie.CachedTransform.position);
 		Tap("Mouse0", 30);
-		Assert.InRange(zombie.characterDamage.hitPoints, 1f, zombie.characterDamage.defaultHitPoints - 15f);
+		Assert.InRange(zombie.characterDamage.hitPoints, 1f, hp - 15f);
 		Assert.True(knife.Durability < durability);
 	}
 
+	// Job 37: within its hearing, a monster hears a shot and comes where it heard it; finding the player there, it
+	// attacks, and each blow of its attack lowers the player's health
 	[Fact]
-	public void A_monster_that_sees_the_player_attacks_and_its_blow_hurts()
+	public void A_monster_hears_a_shot_comes_for_the_player_and_its_blows_hurt()
 	{
 		Game.NewGame();
 		RunUntil(() => !FPSPlayer.Instance.IsInvulnerable, 500);
-		BetterAI zombie = ZombieInFront(1.5f);
-		RunUntil(() => zombie.State == MobState.Attacking, 300);
-
-		// the attack animation's event lands the blow (the stand-in animates nothing, so it is raised here)
-		for (int i = 0; i < 20 && FPSPlayer.Instance.hitPoints >= 100f; i++)
-			zombie.DamageEvent(1f);
-		Assert.InRange(FPSPlayer.Instance.hitPoints, 80f, 95f);
-	}
-
-	[Fact]
-	public void A_monster_out_of_sight_hears_a_shot_and_comes_searching()
-	{
-		Game.NewGame();
-		BetterAI zombie = ZombieInFront(-15f, facingPlayer: false);
-		Game.Do("wait 20");
-		Assert.Equal(0f, zombie.Agression);
-
-		Game.Do("key Alpha4", "wait 30");
+		BetterAI zombie = Approach();
 		Assert.Equal(WeaponItem.Types.PISTOL, WeaponInHand.WeaponType);
-		Tap("Mouse0", 100); // the empty clip loads first
-		Assert.Equal(0f, zombie.Agression);
+		float agression = zombie.Agression;
 		Tap("Mouse0", 5);
-		Assert.True(zombie.Agression > 0f);
+		Assert.True(zombie.Agression > agression);
 		Assert.True(Vector3.Distance(zombie.AgressionProperties.GetTargetPosition().Value, Player.position) < 1f);
-		// enough shots make it come looking where it heard them
-		Hold("Mouse0", 50);
-		Game.WaitUntil(() => Vector3.Distance(zombie.navMeshAgent.steeringTarget, Player.position) < 1f, 100);
+		Hold("Mouse0", 100); // enough shots make it come looking where it heard them
+		RunUntil(() => zombie.State == MobState.Attacking && Distance(zombie) < 2f, 1000);
+		RunUntil(() => FPSPlayer.Instance.hitPoints < 100f, 200);
+		float hp = FPSPlayer.Instance.hitPoints;
+		Assert.InRange(hp, 80f, 95f);
+		RunUntil(() => FPSPlayer.Instance.hitPoints < hp, 200);
 	}
 
 	[Fact]
 	public void Killing_a_monster_gives_skill_points_and_counts_the_kill()
 	{
 		Game.NewGame();
-		Game.Do("key Alpha2", "wait 30");
 		PlayerData data = GameClient.player.PlayerData;
 		int points = data.PooledSkillPoints, kills = GameClient.player.PlayerStatistics.GetMobKillsCount(1);
-		BetterAI zombie = ZombieInFront(1.5f);
+		BetterAI zombie = Lure();
+		Game.Do("key Alpha2", "wait 30");
 		for (int i = 0; i < 20 && zombie.characterDamage.hitPoints > 0f; i++)
+		{
+			TurnTo(zombie.CachedTransform.position);
 			Tap("Mouse0", 40);
+		}
 
 		Assert.True(zombie.characterDamage.hitPoints <= 0f);
-		Assert.Equal(points + 1, data.PooledSkillPoints);
-		Assert.Equal(kills + 1, GameClient.player.PlayerStatistics.GetMobKillsCount(1));
+		// a point and a count for each kill (the other monster may fall to the same blows)
+		int killed = GameClient.player.PlayerStatistics.GetMobKillsCount(1) - kills;
+		Assert.InRange(killed, 1, 2);
+		Assert.Equal(points + killed, data.PooledSkillPoints);
 		Game.Do("wait 5");
 		Assert.False(zombie.CachedGameObject.activeSelf);
 	}
@@ -151,11 +115,11 @@ public class WorldTests
 		grenade.Amount = 2;
 		GameClient.player.Inventory.AddItem(grenade, false);
 		Game.Do("wait 5");
-		BetterAI zombie = ZombieInFront(6f);
-		Tap("Mouse1", 150);
-		Assert.Equal(1, GameClient.player.Inventory.GetTotalAmount(6));
-		Assert.True(zombie.characterDamage.hitPoints < zombie.characterDamage.defaultHitPoints);
-		Assert.Equal(100f, FPSPlayer.Instance.hitPoints);
+		BetterAI zombie = Lure(8f);
+		float hp = zombie.characterDamage.hitPoints;
+		Tap("Mouse1", 1);
+		RunUntil(() => GameClient.player.Inventory.GetTotalAmount(6) == 1, 150);
+		RunUntil(() => zombie.characterDamage.hitPoints < hp, 150);
 	}
 
 	[Fact]

@@ -48,6 +48,7 @@ namespace UnityEngine.Hosting
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Collider> s_Colliders = new List<Collider>();
 		internal static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
+		internal static readonly List<Animator> s_Animators = new List<Animator>();
 		static readonly List<(Object obj, double time)> s_DestroyQueue = new List<(Object, double)>();
 		static readonly List<AsyncOperation> s_LoadOps = new List<AsyncOperation>();
 		static string s_PendingScene;
@@ -55,7 +56,7 @@ namespace UnityEngine.Hosting
 		static int s_NextId;
 		static Dictionary<string, Type> s_Types;
 
-		// One frame: input, clock, Start, fixed steps (FixedUpdate, physics), Update, coroutines, LateUpdate,
+		// One frame: input, clock, Start, fixed steps (FixedUpdate, physics), Update, coroutines, the animators, LateUpdate,
 		// end-of-frame coroutines, then the due Destroys and a scene load asked for during the frame.
 		public static void RunFrame()
 		{
@@ -80,6 +81,7 @@ namespace UnityEngine.Hosting
 			}
 			Broadcast("Update");
 			Coroutine.Resume(Coroutine.Wait.Frame);
+			Animator.AnimateAll(Time.s_DeltaTime);
 			Broadcast("LateUpdate");
 			Coroutine.Resume(Coroutine.Wait.EndOfFrame);
 			foreach (var (obj, time) in s_DestroyQueue.ToArray())
@@ -154,6 +156,7 @@ namespace UnityEngine.Hosting
 			if (c is MonoBehaviour b) s_Behaviours.Add(b);
 			else if (c is Collider col) s_Colliders.Add(col);
 			else if (c is Rigidbody rb) s_Bodies.Add(rb);
+			else if (c is Animator a) s_Animators.Add(a);
 		}
 
 		// Brings the scripts of an object and its children in line with their active and enabled state:
@@ -248,6 +251,7 @@ namespace UnityEngine.Hosting
 			if (c is MonoBehaviour b) s_Behaviours.Remove(b);
 			else if (c is Collider col) s_Colliders.Remove(col);
 			else if (c is Rigidbody rb) s_Bodies.Remove(rb);
+			else if (c is Animator a) s_Animators.Remove(a);
 			c.m_Destroyed = true;
 		}
 
