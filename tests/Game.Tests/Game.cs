@@ -144,6 +144,22 @@ public static class Game
 		Run(2);
 	}
 
+	// The player walks to the point (its height aside): he turns to it and holds W until he is there, or until what
+	// he walks into (a trigger) has happened.
+	public static void WalkTo(Vector3 point, Func<bool> happened = null)
+	{
+		point.y = PlayerTransform.position.y;
+		TurnTo(point);
+		Do("press W");
+		try
+		{
+			RunUntil(() => happened?.Invoke() ?? Vector3.Distance(PlayerTransform.position, point) < 0.3f,
+				(int)(Vector3.Distance(PlayerTransform.position, point) * 20f) + 100);
+		}
+		finally { Do("release W"); }
+		Run(1);
+	}
+
 	// The player takes the pistol (its empty clip loads at the first press) and walks up to the nearest monster, to
 	// within its hearing.
 	public static BetterAI Approach()
@@ -163,8 +179,9 @@ public static class Game
 	// ... and shoots: a monster hears it and comes to attack him. He faces it, the pistol in hand, once it is that near.
 	public static BetterAI Lure(float reach = 2f)
 	{
-		Approach();
-		Hold("Mouse0", 100);
+		BetterAI nearest = Approach();
+		for (int i = 0; i < 5 && nearest.Agression < 2f * nearest.SearchingProperties.MinAgression; i++)
+			Hold("Mouse0", 50);
 		BetterAI zombie = null;
 		RunUntil(() => (zombie = Object.FindObjectsOfType<BetterAI>().FirstOrDefault(z => z.State == MobState.Attacking && Distance(z) < reach)) != null, 1500);
 		TurnTo(zombie.CachedTransform.position);

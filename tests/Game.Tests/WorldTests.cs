@@ -19,11 +19,11 @@ public class WorldTests
 		}
 	}
 
-	// The player stands at that point (on the ground), looking along the direction.
+	// The player walks to that point and looks along the direction.
 	static void StandAt(Vector3 point, Vector3 direction)
 	{
-		Player.position = new Vector3(point.x, 1f, point.z);
-		FPSPlayer.Instance.FPSWalkerComponent.SmoothMouseLookComponent.SetRotation(Quaternion.LookRotation(direction).eulerAngles);
+		WalkTo(point);
+		TurnTo(Player.position + direction);
 		Game.Do("wait 5");
 	}
 
@@ -220,6 +220,7 @@ public class WorldTests
 	{
 		Game.NewGame();
 		int discovered = MiniMapWindow.GetFOWDiscoveryPercent();
+		WalkTo(new Vector3(0f, 0f, -150f)); // round the evacuation zone
 		for (int i = 0; i < 4; i++)
 			StandAt(new Vector3(150f, 0f, -150f + 80f * i), Vector3.forward);
 		Assert.True(MiniMapWindow.GetFOWDiscoveryPercent() > discovered);
@@ -231,7 +232,7 @@ public class WorldTests
 
 		// the cave's entrance takes the player to its far exit
 		int teleports = GameClient.player.PlayerStatistics.TotalTeleportationsCount;
-		StandAt(new Vector3(25f, 0f, -10f), Vector3.forward);
+		WalkTo(new Vector3(25f, 0f, -10f), () => GameClient.player.PlayerStatistics.TotalTeleportationsCount > teleports);
 		Assert.True(Vector3.Distance(Player.position, new Vector3(-60f, 1f, -60f)) < 2f);
 		Assert.Equal(teleports + 1, GameClient.player.PlayerStatistics.TotalTeleportationsCount);
 	}
@@ -255,7 +256,7 @@ public class WorldTests
 	public void Entering_the_evacuation_zone_and_agreeing_takes_the_player_to_the_purgatory()
 	{
 		Game.NewGame();
-		StandAt(new Vector3(40f, 0f, -40f), Vector3.forward);
+		WalkTo(new Vector3(40f, 0f, -40f), () => Time.timeScale == 0f);
 		Game.WaitUntil(() => Shows("Evacuate from here?") && !UIWindowsManager.IsAnimating);
 		Game.Click("Yes");
 		Game.WaitUntil(() => Application.loadedLevelName == "purgatory", 600);
