@@ -18,9 +18,10 @@ public class ArtifactPickup : PickupObject
 		ArtId = item.ID;
 	}
 
+	// The picked artifact comes into the inventory, and the HUD's message offers to install it (HUD.onNightMessageButtonClick)
 	public override void PickUpItem()
 	{
-		GameClient.player.PickupArtifact(ArtId, delegate(ItemsStorage.AdditionStatus status)
+		Item artifact = GameClient.player.PickupArtifact(ArtId, delegate(ItemsStorage.AdditionStatus status)
 		{
 			if (status == ItemsStorage.AdditionStatus.NOT_ENOUGH_SPACE)
 			{
@@ -39,5 +40,9 @@ public class ArtifactPickup : PickupObject
 				Dispose();
 			}
 		});
+		if (artifact != null && HUD.Instance != null)
+		{
+			HUD.Instance.RegisterItemMessage(artifact);
+		}
 	}
 }

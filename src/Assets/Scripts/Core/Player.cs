@@ -4967,7 +4967,7 @@ public class Player
 				
 		Item reward = null;
 		
-		ItemsStorage.AdditionStatus status = Inventory.AddItem(itemDescriptor, out reward);
+		ItemsStorage.AdditionStatus status = Inventory.AddItem(itemDescriptor.Clone(), out reward);
 		
 		PickupArtifactCallback(itemDescriptor, status, soundCallback, false);
 
