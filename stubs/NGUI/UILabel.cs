@@ -23,6 +23,7 @@ public class UILabel : UIWidget
 		get => mText;
 		set
 		{
+			if (value == null) value = ""; // as NGUI's: a null text clears the label
 			if (mText == value) return;
 			mText = value;
 			if (OnTextChanged != null) OnTextChanged();
