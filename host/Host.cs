@@ -55,6 +55,10 @@ public static class Host
 			fpsPlayer.levelLoadFadeObj = Resources.Load<GameObject>("Scene/LevelLoadFade");
 			fpsPlayer.HorrorPlaceholder = Add("Horror Placeholder", player.transform).transform;
 			fpsPlayer.TargetRayOrigins = new[] { camera };
+			// the anomaly detector's beep, as near as the nearest anomaly is (the clips are blank)
+			AnomalyDetector detector = Add("AnomalyDetector", player.transform, typeof(AudioSource), typeof(AnomalyDetector)).GetComponent<AnomalyDetector>();
+			detector.FarAnomalyClip = Resources.Load<AudioClip>("Sounds/AnomalyDetectorFar");
+			detector.NearbyAnomalyClip = Resources.Load<AudioClip>("Sounds/AnomalyDetectorNear");
 			Add("MasterSpawner", null, typeof(MasterSpawner)).GetComponent<MasterSpawner>().MyPath = MasterSpawner.CurrentMapDescrition.SpawnerDataFile;
 			Object.Instantiate(Resources.Load<GameObject>("Scene/Outburst")).name = "Outburst"; // the surges (the first on the second night)
 			if (Useful.GetCurrentMapType() == MapTypes.SECONDARY)
