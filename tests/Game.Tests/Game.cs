@@ -160,12 +160,14 @@ public static class Game
 		Run(1);
 	}
 
-	// The player takes the pistol (its empty clip loads at the first press) and walks up to the nearest monster, to
-	// within its hearing.
+	// The player walks east of the tree (whose trigger takes the axe out) toward the monsters' ground, takes the pistol
+	// (its empty clip loads at the first press) and walks up to the nearest monster, to within its hearing.
 	public static BetterAI Approach()
 	{
-		Do("key Alpha4");
-		Run(30);
+		WalkTo(new Vector3(25f, 0f, 10f));
+		PlayerWeapons weapons = Object.FindObjectOfType<PlayerWeapons>();
+		for (int i = 0; i < 5 && weapons.weaponOrder[weapons.currentWeapon].WeaponItem?.WeaponType != WeaponItem.Types.PISTOL; i++)
+			Tap("Alpha4", 30);
 		Tap("Mouse0", 100);
 		BetterAI zombie = Object.FindObjectsOfType<BetterAI>().OrderBy(Distance).First();
 		TurnTo(zombie.CachedTransform.position);
@@ -177,13 +179,30 @@ public static class Game
 	}
 
 	// ... and shoots: a monster hears it and comes to attack him. He faces it, the pistol in hand, once it is that near.
-	public static BetterAI Lure(float reach = 2f)
+	public static BetterAI Lure(float reach = 2f, BetterAI nearest = null)
 	{
-		BetterAI nearest = Approach();
-		for (int i = 0; i < 5 && nearest.Agression < 2f * nearest.SearchingProperties.MinAgression; i++)
-			Hold("Mouse0", 50);
+		nearest ??= Approach();
 		BetterAI zombie = null;
-		RunUntil(() => (zombie = Object.FindObjectsOfType<BetterAI>().FirstOrDefault(z => z.State == MobState.Attacking && Distance(z) < reach)) != null, 1500);
+		for (int round = 0; round < 6 && zombie == null; round++)
+		{
+			TurnTo(2f * PlayerTransform.position - nearest.CachedTransform.position); // shots away from the monsters, not to kill them
+			Hold("Mouse0", 50);
+			for (int frame = 0; frame < 600 && zombie == null; frame++)
+			{
+				Run(1);
+				zombie = Object.FindObjectsOfType<BetterAI>().FirstOrDefault(z => z.State == MobState.Attacking && Distance(z) < reach);
+			}
+			if (zombie != null) break;
+			// none came (the monsters wander off, and forget): the player goes nearer to the nearest and shoots again
+			nearest = Object.FindObjectsOfType<BetterAI>().OrderBy(Distance).First();
+			TurnTo(nearest.CachedTransform.position);
+			Do("press W");
+			for (int frame = 0; frame < 400 && Distance(nearest) > 10f; frame++) Run(1);
+			Do("release W");
+			Run(1);
+		}
+		Assert.True(zombie != null, "no monster came to " + PlayerTransform.position + ": " + string.Join("; ", Object.FindObjectsOfType<BetterAI>()
+			.Select(z => z.CachedTransform.position + " aggression " + z.Agression + " " + z.State)));
 		TurnTo(zombie.CachedTransform.position);
 		return zombie;
 	}

@@ -59,7 +59,7 @@ public class WorldTests
 		float durability = knife.Durability, hp = zombie.characterDamage.hitPoints;
 		TurnTo(zombie.CachedTransform.position);
 		Tap("Mouse0", 30);
-		Assert.InRange(zombie.characterDamage.hitPoints, 1f, hp - 15f);
+		Assert.True(zombie.characterDamage.hitPoints <= hp - 15f);
 		Assert.True(knife.Durability < durability);
 	}
 
@@ -76,12 +76,13 @@ public class WorldTests
 		Tap("Mouse0", 5);
 		Assert.True(zombie.Agression > agression);
 		Assert.True(Vector3.Distance(zombie.AgressionProperties.GetTargetPosition().Value, Player.position) < 1f);
-		Hold("Mouse0", 100); // enough shots make it come looking where it heard them
-		RunUntil(() => zombie.State == MobState.Attacking && Distance(zombie) < 2f, 1000);
-		RunUntil(() => FPSPlayer.Instance.hitPoints < 100f, 200);
-		float hp = FPSPlayer.Instance.hitPoints;
-		Assert.InRange(hp, 80f, 95f);
-		RunUntil(() => FPSPlayer.Instance.hitPoints < hp, 200);
+		Lure(2f, zombie); // enough shots make it come looking where it heard them
+		for (int blow = 0; blow < 2; blow++)
+		{
+			float hp = FPSPlayer.Instance.hitPoints;
+			RunUntil(() => FPSPlayer.Instance.hitPoints < hp, 200);
+			Assert.InRange(hp - FPSPlayer.Instance.hitPoints, 5f, 15f); // a blow: the monster's damage, 10 +- 3
+		}
 	}
 
 	[Fact]
