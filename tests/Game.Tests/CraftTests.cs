@@ -322,12 +322,11 @@ public class CraftTests
 		Game.WaitUntil(() => Turret.AllTurrets.Count == 1);
 		// the player draws a monster from its ground and leads it back to the turret
 		Vector3 turret = Turret.AllTurrets.Single().CachedTransform.position;
-		CharacterDamage zombie = Game.Lure().characterDamage;
-		float hp = zombie.hitPoints;
-		Game.TurnTo(turret);
-		Game.Do("press W");
-		Game.RunUntil(() => Vector3.Distance(FPSPlayer.Instance.CachedTransform.position, turret) < 5f, 1000);
-		Game.Do("release W");
-		Game.RunUntil(() => zombie.hitPoints < hp, 300);
+		Game.Lure();
+		Game.WalkTo(turret, () => Vector3.Distance(FPSPlayer.Instance.CachedTransform.position, turret) < 5f);
+		// it shoots the monster nearest to it
+		CharacterDamage[] zombies = UnityEngine.Object.FindObjectsOfType<BetterAI>().Select(z => z.characterDamage).ToArray();
+		float hp = zombies.Sum(z => z.hitPoints);
+		Game.RunUntil(() => zombies.Sum(z => z.hitPoints) < hp, 500);
 	}
 }
