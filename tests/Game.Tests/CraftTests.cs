@@ -55,7 +55,7 @@ public class CraftTests
 
 	static Campfire BuildCampfire()
 	{
-		Game.Give(21, 3); Game.Give(22, 2);
+		Game.Give(21, 3); // the stones: a new game's two
 		Build("Campfire");
 		Game.WaitUntil(() => Campfire.AllCampfires.Count == 1);
 		return Campfire.AllCampfires.Single();
@@ -109,7 +109,7 @@ public class CraftTests
 	public void A_cancelled_craft_returns_the_ingredients_that_its_recipe_recovers()
 	{
 		Start();
-		Game.Give(21, 3); Game.Give(22, 1);
+		Game.Give(21, 3);
 		int stones = Game.Count(22);
 		Shop(ShopWindow.Filters.WEAPONS);
 		ClickRow("Knife");
@@ -137,7 +137,7 @@ public class CraftTests
 	public void A_failed_QTE_leaves_the_craft_to_the_progress_bar()
 	{
 		Start();
-		Game.Give(21, 1); Game.Give(22, 1);
+		Game.Give(21, 1);
 		int knives = Game.Count(1);
 		Shop(ShopWindow.Filters.WEAPONS);
 		ClickRow("Knife");
@@ -156,7 +156,7 @@ public class CraftTests
 	public void A_placed_construction_is_built_from_its_materials_and_kept_in_the_save()
 	{
 		Start();
-		Game.Give(21, 3); Game.Give(22, 2);
+		Game.Give(21, 3);
 		int stones = Game.Count(22);
 		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
 		ClickRow("Campfire");
@@ -240,7 +240,9 @@ public class CraftTests
 	public void A_workstation_crafts_its_recipes_once_built_and_near()
 	{
 		Start();
-		Game.Give(21, 1); Game.Give(22, 5);
+		Game.Give(21, 1);
+		Game.WalkTo(Game.Campsite); // four stones lie there: six with a new game's two, for the anvil's four and the axe's one
+		Assert.Equal(6, Game.Count(22));
 		int axes = Game.Count(2);
 		Shop(ShopWindow.Filters.ANVIL);
 		ClickRow("Axe");
@@ -309,7 +311,7 @@ public class CraftTests
 	public void A_turret_is_placed_by_hand_and_shoots_a_monster_in_range()
 	{
 		Start();
-		Game.Give(22, 2); Game.Give(4, 10);
+		Game.Give(4, 10);
 		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
 		ClickRow("Turret");
 		Settle();

@@ -87,7 +87,7 @@ public class InventoryTests
 	public void A_firearm_takes_a_modifier_in_its_info_window_and_gives_it_back()
 	{
 		NewGame();
-		Game.Give(68, 1);
+		Game.LootSupplyCrate(); // its silencer
 		Act("key I");
 		Tap(Inventory + "WeaponsSlotsGroup/SlotButton(Clone)[0]");
 		Tap(Inventory + "ActionButton");
@@ -282,8 +282,8 @@ public class InventoryTests
 	public void A_supply_pack_and_a_magic_box_open_into_items()
 	{
 		NewGame();
-		Game.Give(65, 1);
-		Game.Give(66, 1);
+		Game.WalkTo(Game.Campsite); // a supply pack and a magic box lie there
+		Assert.Equal((1, 1), (Amount(65), Amount(66)));
 		int before = Player.Inventory.GetItemsListAccess().Sum(i => i.Amount);
 		Act("key I");
 		Tap(ItemButton("Supply pack"));
@@ -302,7 +302,7 @@ public class InventoryTests
 	{
 		NewGame();
 		int points = Player.PlayerData.PooledSkillPoints;
-		Drop(64, 1);
+		Game.WalkTo(Game.Campsite); // a book lies there
 		Game.Do("wait 10");
 		Assert.Equal(1, Amount(64));
 		Assert.Equal(points + 1, Player.PlayerData.PooledSkillPoints);

@@ -279,9 +279,9 @@ public class ProgressTests
 		FPSPlayer.Instance.ApplyDamage(null, 20, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
 		float bare = 100 - FPSPlayer.Instance.hitPoints;
 
-		Give(30, 1);
-		ArmorItem jacket = (ArmorItem)P.Inventory.GetItemsByID(30)[0];
-		P.AutoEquipItem(jacket);
+		Game.LootSupplyCrate(); // its jacket, worn as it comes
+		ArmorItem jacket = (ArmorItem)P.InventorySlots.GetItemForSlot(InventorySlots.BodyArmorSlotID);
+		Assert.Equal(30, jacket.ID);
 		float hp = FPSPlayer.Instance.hitPoints;
 		FPSPlayer.Instance.ApplyDamage(null, 20, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
 		Assert.Equal(bare * 0.85f, hp - FPSPlayer.Instance.hitPoints, 3); // its 15 % against physical harm

@@ -177,20 +177,23 @@ public class StatsTests
 	public void Sleeping_in_a_bag_skips_hours_restores_the_player_and_must_wait_before_the_next_sleep()
 	{
 		Start();
-		SleepingBagItem bag = (SleepingBagItem)Game.Give(31, 1);
+		Game.LootSupplyCrate();
+		SleepingBagItem bag = (SleepingBagItem)GameClient.player.Inventory.GetItemsByID(31)[0];
 		FPSPlayer.Instance.hitPoints = 40;
 		Data.ChangeMorale(-50, DeathReason.DEMORALIZATION);
-		float minutes = DayController.S.curMinutes;
+		float minutes = DayController.S.curMinutes, satiation = Data.Satiation;
+		// it came into a belt slot
+		void SelectTheBag() => Game.Do("click UI Root/InventoryWindow(Clone)/BeltSlots/SlotButton(Clone)[" + (bag.SlotID - InventorySlots.FirstBeltItemSlotID) + "]");
 
-		UseFromInventory(() => Game.Click("Sleeping bag"));
+		UseFromInventory(SelectTheBag);
 		Assert.Equal("Sleep for 8 hours?", Game.Label("MessageLabel"));
 		Answer("Yes");
 		Game.Do("wait 60");
 		Assert.InRange(DayController.S.curMinutes - minutes, 480, 490);
-		Assert.Equal((70f, 70f, 85f), (FPSPlayer.Instance.hitPoints, Data.Morale, Data.Satiation));
+		Assert.Equal((70f, 70f, satiation - 15), (FPSPlayer.Instance.hitPoints, Data.Morale, Data.Satiation));
 		Assert.Equal(0.9f, bag.Durability, 3);
 
-		UseFromInventory(() => Game.Click("Sleeping bag"));
+		UseFromInventory(SelectTheBag);
 		Assert.StartsWith("You can sleep again in 1", Game.Label("MessageLabel"));
 		Answer("OK");
 	}
@@ -216,7 +219,7 @@ public class StatsTests
 		Assert.InRange(Data.Morale, 59, 61);
 		Object.Destroy(shelter);
 
-		Game.Give(16, 1);
+		Game.LootSupplyCrate(); // its antivirus
 		Game.Do("wait 5", "click UI Root/HUD(Clone)/VirusInteractiveArea", "wait 10");
 		Assert.Equal((0, 1f, 0), (Debuffs.RadiationDamage.curRadationState, Data.SlowdownMultiplier, Game.Count(16)));
 		Assert.Equal("100", Game.Label("PlayerVirusLabel"));

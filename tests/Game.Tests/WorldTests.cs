@@ -37,6 +37,17 @@ public class WorldTests
 
 	static bool Shows(string text) => Game.Screen().Contains("| " + text);
 
+	// The inventory (I) equips the item of that title with its button, and closes.
+	static void Equip(string title)
+	{
+		Game.Do("key I");
+		Game.WaitUntil(() => UIWindowsManager.TopWindow is InventoryWindow && !UIWindowsManager.IsAnimating);
+		Game.Do("click " + Game.Control(title) + "/ActionButton", "wait 5");
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+		Game.Do("key Escape");
+		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty && !UIWindowsManager.IsAnimating && Time.timeScale > 0f);
+	}
+
 
 	[Fact]
 	public void The_player_walks_switches_weapons_and_strikes_a_monster()
@@ -111,15 +122,92 @@ public class WorldTests
 	public void A_thrown_grenade_blows_up_at_the_monster()
 	{
 		Game.NewGame("Story", "Forest story2");
-		Item grenade = ShopsManager.S.GetAnyShopItem(6).Clone();
-		grenade.Amount = 2;
-		GameClient.player.Inventory.AddItem(grenade, false);
-		Game.Do("wait 5");
+		LootSupplyCrate(); // its two grenades
 		BetterAI zombie = Lure(8f);
 		float hp = zombie.characterDamage.hitPoints;
 		Tap("Mouse1", 1);
 		RunUntil(() => GameClient.player.Inventory.GetTotalAmount(6) == 1, 150);
 		RunUntil(() => zombie.characterDamage.hitPoints < hp, 150);
+	}
+
+	// Job 36: the supply crate's demolition charge is set from the construction yard and goes off after its countdown,
+	// far enough from the player who walked away; its mine, set from the belt, blows up before him and hurts him
+	[Fact]
+	public void A_found_demolition_charge_counts_down_and_goes_off_and_a_set_mine_blows_up()
+	{
+		Game.NewGame("Story", "Forest story2");
+		LootSupplyCrate();
+		RunUntil(() => !FPSPlayer.Instance.IsInvulnerable, 500);
+		Game.Do("key B", "wait 1");
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+		ShopWindow.Instance.SwitchToMode(ShopWindow.Filters.CONSTRUCTION_YARD);
+		Game.Do("wait 5", "click " + Game.Control("Demolition charge") + "/ActionButton", "wait 1");
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating && Time.timeScale > 0f && FPSPlayer.Instance.CanInteractWithConstruction(out _));
+		Game.Do("key E", "wait 1");
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+		Game.Click("Build");
+		DemolitionCharge charge = null;
+		Game.WaitUntil(() => (charge = Object.FindObjectOfType<DemolitionCharge>()) != null, 300);
+		Assert.Equal(0, GameClient.player.Inventory.GetTotalAmount(82));
+
+		Vector3 away = Player.position - charge.CachedTransform.position;
+		away.y = 0f;
+		WalkTo(Player.position + away.normalized * 12f);
+		Assert.Contains(Game.Screen().Split('\n'), l => l.Contains("/ThreeDimensionalLabel(Clone)") && l.TrimEnd().EndsWith("| 10")); // its countdown
+		RunUntil(() => charge == null, 1000);
+		Assert.Equal(100f, FPSPlayer.Instance.hitPoints);
+
+		Game.Do("key F7", "wait 5"); // the mine, on the belt
+		Assert.Equal(0, GameClient.player.Inventory.GetTotalAmount(83));
+		Assert.NotEmpty(Object.FindObjectsOfType<MineExplosion>());
+		RunUntil(() => Object.FindObjectsOfType<MineExplosion>().Length == 0, 500);
+		Game.Do("wait 5");
+		Assert.InRange(FPSPlayer.Instance.hitPoints, 1f, 99f);
+	}
+
+	// Job 35: the supply crate's flashlight, equipped in the knife's place and taken out, lights and spends its battery
+	// (its durability) while in hand, and no more once put away
+	[Fact]
+	public void A_found_flashlight_taken_out_spends_its_battery_until_put_away()
+	{
+		Game.NewGame();
+		LootSupplyCrate();
+		Equip("Flashlight");
+		Game.Do("key Alpha2", "wait 30");
+		Assert.Equal(WeaponItem.Types.FLASHLIGHT, WeaponInHand.WeaponType);
+		Assert.NotNull(Flashlight.Instance);
+		WeaponItem flashlight = WeaponInHand;
+		float battery = flashlight.Durability;
+		Run(500);
+		Assert.True(flashlight.Durability < battery);
+
+		Game.Do("key Alpha3", "wait 30");
+		Assert.Null(Flashlight.Instance);
+		battery = flashlight.Durability;
+		Run(500);
+		Assert.Equal(battery, flashlight.Durability);
+	}
+
+	// Job 48: the supply crate's treasure detector, in hand, shows the HUD's treasure indicator near a treasure; walking
+	// onto the treasure finds it: a stash comes out there, opened with E
+	[Fact]
+	public void A_treasure_detector_in_hand_finds_a_treasure()
+	{
+		Game.NewGame();
+		LootSupplyCrate();
+		Equip("Treasure detector");
+		Game.Do("key Alpha3", "wait 30");
+		Assert.True(HUD.IsTreasureDetectorAllowed);
+		Game.Do("wait 10");
+		Assert.True(HUD.Instance.TreasureIndicator.Visible);
+
+		WalkTo(Object.FindObjectOfType<Treasure>().CachedTransform.position);
+		Game.Do("wait 10");
+		Assert.Null(Object.FindObjectOfType<Treasure>());
+		RunUntil(() => Shows("You found a treasure!"), 1500); // after the crate's popups
+		int items = GameClient.player.Inventory.GetItemsListAccess().Sum(i => i.Amount);
+		Game.Do("key E", "wait 10");
+		Assert.True(GameClient.player.Inventory.GetItemsListAccess().Sum(i => i.Amount) > items);
 	}
 
 	[Fact]
@@ -295,10 +383,7 @@ public class WorldTests
 	public void The_first_story_keeps_throwing_locked_until_a_quest_allows_it()
 	{
 		Game.NewGame();
-		Item grenade = ShopsManager.S.GetAnyShopItem(6).Clone();
-		grenade.Amount = 2;
-		GameClient.player.Inventory.AddItem(grenade, false);
-		Game.Do("wait 5");
+		LootSupplyCrate(); // its two grenades
 		Tap("Mouse1", 100);
 		Assert.Equal(2, GameClient.player.Inventory.GetTotalAmount(6));
 
