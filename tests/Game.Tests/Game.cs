@@ -193,13 +193,11 @@ public static class Game
 	// stones, a book, a supply pack and a magic box lie on the ground.
 	public static readonly Vector3 SupplyCrate = new Vector3(-8f, 0f, 45f), Campsite = new Vector3(-40f, 0f, 12f);
 
-	// The player walks up to the supply crate and opens it with E: all it holds comes into the inventory.
+	// The player walks up to the supply crate, which opens as he comes: all it holds comes into the inventory.
 	public static void LootSupplyCrate()
 	{
 		int items = GameClient.player.Inventory.GetItemsListAccess().Count;
-		WalkTo(SupplyCrate);
-		Do("key E");
-		WaitUntil(() => GameClient.player.Inventory.GetItemsListAccess().Count > items);
+		WalkTo(SupplyCrate, () => GameClient.player.Inventory.GetItemsListAccess().Count > items);
 		Do("wait 10");
 	}
 }
