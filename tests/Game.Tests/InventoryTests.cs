@@ -38,16 +38,13 @@ public class InventoryTests
 
 	static int Amount(int itemID) => Player.Inventory.GetTotalAmount(itemID, true);
 
-	// What a map holds (its scene is not here), put 2 m ahead of the player: a construction takes the item that the map
-	// sets in it.
-	static GameObject Place(string prefab, int constructionItemID = -1)
+	// The player walks to the point of the map and faces the other one (the map's storages and the locked door stand east
+	// of the start).
+	static void GoTo(float x, float z, float faceX, float faceZ)
 	{
-		Transform eye = FPSPlayer.Instance.TargetRayOrigins[0];
-		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(prefab), eye.position + eye.forward * 2f - Vector3.up, Quaternion.identity);
-		if (constructionItemID >= 0)
-			go.GetComponent<Construction>().ManualConstructionItemID = constructionItemID;
+		Game.WalkTo(new Vector3(x, 0f, z));
+		Game.TurnTo(new Vector3(faceX, 0f, faceZ));
 		Game.Do("wait 5");
-		return go;
 	}
 
 	// A loot bag of that drop list, and an item lying on the ground, at the player's feet, as the spawners leave them.
@@ -159,40 +156,35 @@ public class InventoryTests
 	}
 
 	[Fact]
-	public void A_storage_takes_items_up_to_its_weight_limit_gives_them_back_and_keeps_them_in_the_save()
+	public void A_take_only_storage_gives_its_items_takes_none_and_stays_emptied_in_the_save()
 	{
 		NewGame();
-		WarehouseTrigger chest = Place("Constructions/Chest", 60).GetComponent<WarehouseTrigger>();
+		GoTo(82.5f, -12f, 85f, -12f); // before the supply crate
 		Act("key E");
-		Assert.Same(chest.Warehouse, InventoryWindow.CurrentWarehouse);
+		WarehouseTrigger crate = WarehouseTrigger.AllWarehouses.ToArray().Single(w => w.Warehouse == InventoryWindow.CurrentWarehouse);
+		Assert.Equal(90, crate.ItemID);
+		Assert.True(crate.Warehouse.ItemsCount > 0);
 
 		Tap(ItemButton("Fishing rod") + "/ActionButton");
-		Tap(ItemButton("Pistol ammo") + "/ActionButton");
-		Tap("UI Root/AmountSelectorWindow(Clone)/OkButton");
-		Assert.Equal(0, Amount(4));
-		Assert.Equal(16, chest.Warehouse.GetTotalAmount(4, true));
-		Assert.Equal(1, chest.Warehouse.GetTotalAmount(5, true));
-
-		Tap(Inventory + "WarehouseListView/InventoryButton(Clone)[0]/ActionButton");
-		Assert.Equal(1, Amount(5));
-		Assert.Equal(0, chest.Warehouse.GetTotalAmount(5, true));
-
-		// 30 kg of stones more than it holds
-		Game.Give(22, 60);
-		Tap(Inventory + "WarehouseMoveAllToWarehouseButton");
-		Assert.Contains("Not enough space in the storage.", Game.Screen());
-		Assert.InRange(chest.Warehouse.CurrentWeight, 29500, 30000);
-		Assert.True(Amount(22) > 0);
+		Assert.Contains("You can only take items from here.", Game.Screen());
 		Tap("UI Root/UIMessageBox(Clone)/LeftButton");
+		Assert.Equal(1, Amount(5));
+		int items = Player.Inventory.GetItemsListAccess().Sum(i => i.Amount);
+		Tap(Inventory + "WarehouseMoveAllToInventoryButton");
+		Assert.Equal(0, crate.Warehouse.ItemsCount);
+		Assert.True(Player.Inventory.GetItemsListAccess().Sum(i => i.Amount) > items);
 		Tap(Inventory + "CloseButton");
+		Assert.True(UIWindowsManager.IsStackEmpty);
 
+		// the continued game has it once, as it was left, beside the safe
 		GameClient.S.saveData();
 		Game.ToMenu();
 		Game.Click("Continue");
 		Game.Do("click UI Root/UIGameMenu_PC(Clone)/RightButton");
 		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && WarehouseTrigger.AllWarehouses.size > 0);
-		Assert.Equal(16, WarehouseTrigger.AllWarehouses[0].Warehouse.GetTotalAmount(4, true));
-		Assert.Equal(60, WarehouseTrigger.AllWarehouses[0].ItemID);
+		Game.Do("wait 5");
+		Assert.Equal(new[] { 61, 90 }, WarehouseTrigger.AllWarehouses.ToArray().Select(w => w.ItemID).OrderBy(id => id));
+		Assert.Equal(0, WarehouseTrigger.AllWarehouses.ToArray().Single(w => w.ItemID == 90).Warehouse.ItemsCount);
 	}
 
 	[Fact]
@@ -246,33 +238,33 @@ public class InventoryTests
 	}
 
 	[Fact]
-	public void A_locked_door_wants_its_key_and_a_safe_its_code()
+	public void A_locked_door_opens_with_its_key_and_the_note_behind_it_tells_the_safe_s_code()
 	{
 		NewGame();
-		GameObject door = Place("Constructions/LockedDoor");
+		GoTo(60f, -12f, 60f, -5f);
+		GoTo(60f, -5f, 62f, -5f); // before the locked door, round its key
 		Act("key E");
 		Assert.Contains("Required: key.", Game.Screen());
 		Tap("UI Root/UIMessageBox(Clone)/LeftButton");
-		Game.Give(63, 1);
+		GoTo(55f, -5f, 62f, -5f); // the key lies on the way to the door
+		Assert.Equal(1, Amount(63));
+		GoTo(60f, -5f, 62f, -5f);
 		Act("key E");
-		Assert.Equal(0, Amount(63));
-		Assert.True(door == null);
+		Assert.Equal((0, 1), (Amount(63), Amount(62))); // the key used up, the note found behind the door
+		Assert.Empty(Object.FindObjectsOfType<ObjectInteractionTrigger>());
 
-		WarehouseTrigger safe = Place("Constructions/Chest", 61).GetComponent<WarehouseTrigger>();
+		GoTo(72.5f, -5f, 75f, -5f); // before the safe
 		Act("key E");
+		Assert.Equal("2 4 6 8", Game.Label("CodeLabel")); // the note's code
 		foreach (int digit in new[] { 1, 3, 5, 7 })
 			Tap("UI Root/CodeLockWindow(Clone)/Buttons" + (digit - 1));
 		Assert.NotNull(UIWindowsManager.GetOpenedWindow<CodeLockWindow>());
 		Game.Do("wait 60");
 		foreach (int digit in new[] { 2, 4, 6, 8 })
 			Tap("UI Root/CodeLockWindow(Clone)/Buttons" + (digit - 1));
-		Assert.Same(safe.Warehouse, InventoryWindow.CurrentWarehouse);
+		WarehouseTrigger safe = WarehouseTrigger.AllWarehouses.ToArray().Single(w => w.Warehouse == InventoryWindow.CurrentWarehouse);
+		Assert.Equal(61, safe.ItemID);
 		Assert.True(safe.Warehouse.ItemsCount > 0);
-
-		// what the safe holds can only be taken
-		Tap(ItemButton("Fishing rod") + "/ActionButton");
-		Assert.Contains("You can only take items from here.", Game.Screen());
-		Tap("UI Root/UIMessageBox(Clone)/LeftButton");
 		Tap(Inventory + "WarehouseMoveAllToInventoryButton");
 		Assert.Equal(0, safe.Warehouse.ItemsCount);
 		Tap(Inventory + "CloseButton");

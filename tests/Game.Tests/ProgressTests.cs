@@ -81,30 +81,37 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void A_quest_giver_offers_a_quest_that_is_taken_with_U_and_done_with_its_reward()
+	public void The_fisherman_offers_his_quest_as_the_player_walks_up_taken_with_U_and_done_with_a_caught_fish()
 	{
-		StoryAfterFirstQuest();
-
-		// the world has no NPC: the fisherman stands where the player is
-		GameObject fisherman = new GameObject("Fisherman");
-		fisherman.transform.position = FPSPlayer.Instance.transform.position;
-		BoxCollider area = fisherman.AddComponent<BoxCollider>();
-		area.isTrigger = true;
-		area.size = Vector3.one * 4;
-		fisherman.AddComponent<QuestGiver>().QuestGiverID = 1;
-		Game.WaitUntil(() => Shows("New quest: A fish for the fisherman"));
-		Game.Do("key U", "wait 10");
+		StoryAfterFirstQuest(); // its sticks make a trap
+		Game.WalkTo(new Vector3(30f, 0f, -5f));
+		Game.WalkTo(new Vector3(60f, 0f, -20f), () => Shows("New quest: A fish for the fisherman"));
+		Game.Do("press U");
+		Game.RunUntil(() => QuestIDs().Length == 2, 100);
+		Game.Do("release U");
 		Assert.Equal(new[] { 2, 3 }, QuestIDs());
 
+		// a trap, built a little away from him, catches a fish that the player takes walking into it
+		Game.WalkTo(new Vector3(48f, 0f, -12f));
+		Game.Do("key B");
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating && ShopWindow.Instance != null);
+		ShopWindow.Instance.SwitchToMode(ShopWindow.Filters.CONSTRUCTION_YARD);
+		Game.Do("wait 5");
+		if (Game.Control("OK") != null) Press("OK"); // the construction yard's tip, the first time
+		Game.Do("click " + Game.Control("Trap") + "/ActionButton");
+		Game.WaitUntil(() => !UIWindowsManager.IsAnimating && Time.timeScale > 0f && FPSPlayer.Instance.CanInteractWithConstruction(out _));
+		Game.Do("key E");
+		Press("Build");
+		Game.WaitUntil(() => TrapTrigger.AllTraps.size == 1 && TrapTrigger.AllTraps[0].TrapInstance.ItemsCount == 1, 2000);
 		long gold = P.Account.Gold;
 		int points = P.PlayerData.PooledSkillPoints;
-		Give(14, 1);
-		Game.WaitUntil(() => !Tasks.IsQuestProcessed(3));
+		Game.Do("press W");
+		Game.WaitUntil(() => !Tasks.IsQuestProcessed(3), 300);
+		Game.Do("release W");
 		Assert.True(P.PlayerData.IsQuestTaskCompleted(3));
 		// the quest's 40 gold and skill point, and level 2's 50 gold and 2 points that its experience brings
 		Assert.Equal((gold + 90, points + 3, 0), (P.Account.Gold, P.PlayerData.PooledSkillPoints, Amount(14)));
 		Assert.Null(QuestGiver.GetAvailableQuestDescriptor(1, false)); // done once, the fisherman has nothing more
-		Object.Destroy(fisherman);
 	}
 
 	[Fact]
@@ -255,16 +262,19 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void A_killed_story_player_comes_back_with_half_health_and_worn_items()
+	public void A_story_player_killed_in_the_death_trap_comes_back_at_the_resurrection_zone_with_half_health_and_worn_items()
 	{
 		Game.NewGame();
 		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
 		WeaponItem spare = P.Inventory.GetItemsListAccess().OfType<WeaponItem>().First(w => w.SlotID == 0); // not in hand
 		float durability = spare.Durability;
 
-		FPSPlayer.Instance.ApplyDamage(null, 500, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
-		Game.WaitUntil(() => Shows("You were killed by a monster."));
+		Game.WalkTo(new Vector3(48f, 0f, -30f));
+		Game.WalkTo(new Vector3(108f, 0f, -30f));
+		Game.WalkTo(new Vector3(108f, 0f, -40f), () => FPSPlayer.Instance.hitPoints <= 0);
+		Game.WaitUntil(() => Shows("You fell to your death."));
 		Game.WaitUntil(() => FPSPlayer.Instance.hitPoints > 0);
+		Assert.True(Vector3.Distance(FPSPlayer.Instance.CachedTransform.position, new Vector3(15f, 1f, -2f)) < 0.5f);
 		Assert.Equal((50f, 50f, 50f), (FPSPlayer.Instance.hitPoints, P.PlayerData.Morale, P.PlayerData.Satiation));
 		Assert.True(FPSPlayer.Instance.IsInvulnerable);
 		Assert.Equal(1, GlobalPlayerData.S.Story1ModeCurrentDeathsCount);

@@ -67,7 +67,7 @@ public class StatsTests
 	}
 
 	[Fact]
-	public void A_starving_demoralised_player_loses_health_and_blacks_out()
+	public void A_starving_demoralised_player_loses_health_blacks_out_and_at_no_morale_wakes_up_in_the_insanity_zone()
 	{
 		Start();
 		Data.Day = 2;
@@ -80,6 +80,15 @@ public class StatsTests
 		Data.ChangeMorale(50, DeathReason.UNKNOWN);
 		Skip(40);
 		Assert.False(Has<Debuffs.BlackoutDebuff>());
+
+		// with no morale left, insanity seizes him (the morale check's odds: 5 % a check) and he comes to in the map's
+		// insanity zone
+		Data.ChangeMorale(-Data.Morale, DeathReason.DEMORALIZATION);
+		FPSPlayer.Instance.IsInsane = true;
+		Game.WaitUntil(() => Game.Label("MessageLabel") == "Insanity overwhelms you!");
+		Answer("OK");
+		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
+		Assert.True(Vector3.Distance(FPSPlayer.Instance.CachedTransform.position, new Vector3(90f, 1f, -60f)) < 3f);
 	}
 
 	[Fact]
@@ -196,25 +205,24 @@ public class StatsTests
 	}
 
 	[Fact]
-	public void The_virus_grows_on_the_second_map_a_shelter_halves_it_and_the_virus_icon_cures_it()
+	public void The_virus_grows_on_the_second_map_the_shelter_halves_it_and_the_virus_icon_cures_it()
 	{
 		Game.NewGame("Story", "Forest story2");
 		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
-		Skip(260);
+		Game.WalkTo(new Vector3(48f, 0f, -30f));
+		Game.WalkTo(new Vector3(96f, 0f, -28f)); // before the shelter
+		Skip(240);
 		Assert.Equal(1, Debuffs.RadiationDamage.curRadationState);
 		Assert.Equal(0.9f, Data.SlowdownMultiplier, 3);
 		Assert.Equal((100 - Mathf.RoundToInt((Data.RadiationLevel - 250) / 250 * 100)).ToString(), Game.Label("PlayerVirusLabel"));
 
-		GameObject shelter = new GameObject("Shelter", typeof(BoxCollider), typeof(RadiationShelter));
-		shelter.GetComponent<BoxCollider>().isTrigger = true;
-		shelter.GetComponent<BoxCollider>().size = new Vector3(10, 10, 10);
-		shelter.transform.position = FPSPlayer.Instance.transform.position;
+		Game.WalkTo(new Vector3(96f, 0f, -20f));
+		Assert.True(RadiationShelter.IsPlayerInsideShelter());
 		Data.ChangeMorale(-50, DeathReason.DEMORALIZATION);
 		float radiation = Data.RadiationLevel;
 		Skip(10);
 		Assert.InRange(Data.RadiationLevel - radiation, 4, 6);
 		Assert.InRange(Data.Morale, 59, 61);
-		Object.Destroy(shelter);
 
 		Game.Give(16, 1);
 		Game.Do("wait 5", "click UI Root/HUD(Clone)/VirusInteractiveArea", "wait 10");

@@ -123,7 +123,7 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void Walking_up_to_a_tree_takes_the_axe_and_chopping_fells_it_for_wood()
+	public void Walking_up_to_a_tree_takes_the_axe_chopping_fells_it_for_wood_and_a_bush_is_harvested()
 	{
 		Game.NewGame();
 		Game.Do("key Alpha2", "wait 30");
@@ -141,6 +141,15 @@ public class WorldTests
 		Game.WaitUntil(() => !tree.CachedGameObject.activeSelf, 100);
 		Assert.Equal(trees + 1, GameClient.player.PlayerStatistics.TotalChoppedTrees);
 		Assert.Contains(Object.FindObjectsOfType<FirewoodPickup>(), p => Vector3.Distance(p.CachedTransform.position, tree.CachedTransform.position) < 10f);
+
+		// the bush at the farmstead: a blow gives its sticks and harvests it
+		FarmingController bush = Object.FindObjectsOfType<FarmingController>().Single(f => f.Type == EntityController.EntityTypes.BUSH);
+		WalkTo(new Vector3(48f, 0f, -12f));
+		StandAt(bush.CachedTransform.position - Vector3.right * 2f, Vector3.right);
+		sticks = GameClient.player.Inventory.GetTotalAmount(21);
+		Tap("Mouse0", 60);
+		Assert.True(GameClient.player.Inventory.GetTotalAmount(21) > sticks);
+		RunUntil(() => bush.IsDisposed, 100);
 	}
 
 	[Fact]
@@ -196,15 +205,26 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void A_surge_is_announced_then_hurts_and_demoralizes_until_it_ends()
+	public void A_surge_is_announced_offers_a_sanctuary_and_hurts_and_demoralizes_in_the_shelter_until_it_ends()
 	{
 		Game.NewGame();
 		DayController.S.SkipHours(34); // to the second evening
 		RestAfterTheDay();
 		Assert.True(Shows("A surge is coming. Build a sanctuary!"));
 		Assert.Contains(Game.Screen().Split('\n'), l => l.Contains("| Surge in "));
-		float hp = FPSPlayer.Instance.hitPoints, morale = GameClient.player.PlayerData.Morale;
+		// U lays out the sanctuary in front of the player, to be built there from its materials
+		Game.Do("press U");
+		RunUntil(() => ConstructionPlaceholderTrigger.AllPlaceholders.Count == 1, 100);
+		Game.Do("release U");
+		Assert.Equal(GameSettings.S.OutburstMessageSanctuaryIdentifier, ConstructionPlaceholderTrigger.AllPlaceholders.Single().Placeholder.RecipeID);
+
+		// the player waits it out in the shelter, where it harms him half as much
+		WalkTo(new Vector3(48f, 0f, -30f));
+		WalkTo(new Vector3(108f, 0f, -30f));
+		WalkTo(new Vector3(108f, 0f, -20f));
 		OutburstController surge = OutburstController.S;
+		Assert.Equal(0.5f, surge.DamageMod);
+		float hp = FPSPlayer.Instance.hitPoints, morale = GameClient.player.PlayerData.Morale;
 		for (int i = 0; i < 30 && !surge.IsInOutburst; i++) Run(100);
 		Run(500);
 		Assert.True(surge.IsInOutburst);
@@ -216,7 +236,7 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void The_map_opens_with_M_and_walking_clears_its_fog()
+	public void The_map_opens_with_M_walking_clears_its_fog_and_discovers_a_mark_and_a_map_loader_loads_the_forest()
 	{
 		Game.NewGame();
 		int discovered = MiniMapWindow.GetFOWDiscoveryPercent();
@@ -235,6 +255,19 @@ public class WorldTests
 		WalkTo(new Vector3(25f, 0f, -10f), () => GameClient.player.PlayerStatistics.TotalTeleportationsCount > teleports);
 		Assert.True(Vector3.Distance(Player.position, new Vector3(-60f, 1f, -60f)) < 2f);
 		Assert.Equal(teleports + 1, GameClient.player.PlayerStatistics.TotalTeleportationsCount);
+
+		// the farmstead's mark is discovered walking by it; the map loader south of it loads the forest anew
+		WalkTo(new Vector3(84f, 0f, -20f));
+		Assert.Contains("Farmstead", GameClient.player.PlayerData.VisitedMapObjectNames);
+		WalkTo(new Vector3(84f, 0f, -30f));
+		WalkTo(new Vector3(48f, 0f, -30f));
+		WalkTo(new Vector3(48f, 0f, -50f));
+		MasterSpawner world = MasterSpawner.S;
+		WalkTo(new Vector3(60f, 0f, -60f), () => LoadingScreenController.Instance != null);
+		Game.WaitUntil(() => LoadingScreenController.Instance == null && FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized, 3000);
+		Assert.Equal("forest", Application.loadedLevelName);
+		Assert.True(world == null && MasterSpawner.S != null);
+		Assert.Contains("Farmstead", GameClient.player.PlayerData.VisitedMapObjectNames);
 	}
 
 	[Fact]
@@ -263,7 +296,7 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void A_story_message_shows_once_where_the_player_comes_upon_it()
+	public void A_story_message_shows_once_where_the_player_comes_upon_it_and_the_farmstead_s_traps_go_off()
 	{
 		Game.NewGame();
 		RunUntil(() => !HUD.Instance.IsInfoMessageBeingShown(), 1000);
@@ -274,6 +307,21 @@ public class WorldTests
 		StandAt(new Vector3(-40f, 0f, 0f), Vector3.forward);
 		Game.Do("wait 20");
 		Assert.False(Shows("Someone camped here once. The ashes are cold."));
+
+		// the farmstead's traps: a house trap shuts its door and brings a monster as the player steps away, so does a house
+		// spawner, an alarm goes off, and a monster trigger wakes its monster
+		WalkTo(new Vector3(48f, 0f, -34f));
+		WalkTo(new Vector3(60f, 0f, -34f));
+		WalkTo(new Vector3(60f, 0f, -40f)); // the house trap
+		Assert.Contains(Object.FindObjectsOfType<FarmingController>(), f => f.Type == EntityController.EntityTypes.DOOR);
+		WalkTo(new Vector3(72f, 0f, -35f));
+		WalkTo(new Vector3(72f, 0f, -40f)); // the house spawner
+		WalkTo(new Vector3(84f, 0f, -35f));
+		WalkTo(new Vector3(84f, 0f, -40f)); // the alarm
+		Assert.NotNull(SecuritySystemTrigger.ActiveSecuritySystem);
+		WalkTo(new Vector3(96f, 0f, -35f));
+		WalkTo(new Vector3(96f, 0f, -40f)); // the monster trigger
+		RunUntil(() => Object.FindObjectsOfType<BetterAI>().Count(z => z.CachedTransform.position.x > 50f && z.CachedTransform.position.z < -25f) == 3, 100);
 	}
 
 	[Fact]

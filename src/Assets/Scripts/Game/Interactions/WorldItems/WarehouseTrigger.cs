@@ -130,7 +130,8 @@ public class WarehouseTrigger : Construction
 			GameClient.player.tasksManager.OnPlayerOpenedLootBox(Type);
 		}
 		InventoryWindow.CurrentWarehouse = Warehouse;
-		UIWindowsManager.OpenWindow<InventoryWindow>(UIWindow.AnimationTypes.BOTTOM);
+		// through the HUD's inventory button, which the window's close button unchecks to close it
+		HUD.Instance.InventoryButton.IsChecked = true;
 	}
 
 	protected override void Awake()
@@ -141,6 +142,17 @@ public class WarehouseTrigger : Construction
 
 	protected override void Start()
 	{
+		// a storage that the map places comes back from the save of a continued game: the saved one stays
+		for (int i = 0; i < AllWarehouses.size && !bLoaded && ManualConstructionItemID >= 0; i++)
+		{
+			WarehouseTrigger w = AllWarehouses[i];
+			if (w.bLoaded && w.IsPlacedManually && w.ItemID == ManualConstructionItemID && (w.CachedTransform.position - CachedTransform.position).sqrMagnitude < 0.01f)
+			{
+				CachedGameObject.SetActive(false);
+				Destroy(CachedGameObject);
+				return;
+			}
+		}
 		base.Start();
 		if (!bLoaded)
 		{
