@@ -275,6 +275,7 @@ public class ProgressTests
 		Game.WaitUntil(() => Shows("You fell to your death."));
 		Game.WaitUntil(() => FPSPlayer.Instance.hitPoints > 0);
 		Assert.True(Vector3.Distance(FPSPlayer.Instance.CachedTransform.position, new Vector3(15f, 1f, -2f)) < 0.5f);
+		Assert.NotNull(Game.Label("PlayerHealthLabel")); // the HUD back
 		Assert.Equal((50f, 50f, 50f), (FPSPlayer.Instance.hitPoints, P.PlayerData.Morale, P.PlayerData.Satiation));
 		Assert.True(FPSPlayer.Instance.IsInvulnerable);
 		Assert.Equal(1, GlobalPlayerData.S.Story1ModeCurrentDeathsCount);

@@ -3387,7 +3387,7 @@ public class FPSPlayer : CachedMonoBehaviour
 				{
 					if (HUD.Instance != null)
 					{
-						HUD.Instance.Visible = false;
+						HUD.Instance.Visible = true;
 					}
 					resurrectionFade.FadeIn(0.12f);
 					resurrectionFade = null;
