@@ -435,11 +435,11 @@ public class WorldTests
 		Game.Do("key E", "wait 20");
 	}
 
-	// Job 41: the Burner leaves a flame stone; walking over it picks it up, the HUD's message (U) installs it in the
-	// artifact slot, where it halves the heat's harm and its indicator shows the Burner near; the detector from the
-	// cache beeps there
+	// Job 41: the Burner leaves a flame stone; walking over it picks it up, inactive: the HUD's message (U) opens the
+	// inventory, where it can't be installed before a lab bench activates it (CraftTests); the detector from the cache
+	// beeps there
 	[Fact]
-	public void The_Burner_leaves_an_artifact_that_the_player_picks_up_and_wears()
+	public void The_Burner_leaves_an_artifact_that_the_player_picks_up_inactive()
 	{
 		Game.NewGame();
 		TakeTheAnomalyCache();
@@ -451,11 +451,10 @@ public class WorldTests
 		Game.WaitUntil(() => Game.Label("NightMessageLabel")?.EndsWith("flame stone") == true, 100);
 		Assert.Equal("AnomalyDetectorNear", beep.clip.name);
 		Game.Do("key U", "wait 60");
-		Game.Click("Install artifact");
-		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
-		Assert.Equal(70, GameClient.player.InventorySlots.GetItemForSlot(InventorySlots.FirstArtifactSlotID).ID);
-		Assert.Equal(0.5f, GameClient.player.PlayerData.DamageModificators[Debuffs.DamageType.TERMAL]);
-		Assert.Contains(Object.FindObjectsOfType<UIArtifactIndicatorButton>(), b => b.Visible && b.Artifact?.ID == 70);
+		Assert.IsType<InventoryWindow>(UIWindowsManager.TopWindow);
+		Assert.Contains("| Flame stone\n", Game.Screen());
+		Assert.Null(Game.Control("Install artifact"));
+		Assert.Null(GameClient.player.InventorySlots.GetItemForSlot(InventorySlots.FirstArtifactSlotID));
 	}
 
 	// Job 34: bolts from the cache, thrown into the Forge, turn its craft circle to its mark, and the Forge leaves its
