@@ -264,40 +264,41 @@ public class CraftTests
 	}
 
 	// Job 30: on the second story's map the lab bench, built from the campsite's stones and a new game's empty bottle,
-	// researches the Burner's flame stone into notes (the stone stays), activates the stone, found inactive, and
-	// recharges the spent battery that lies west of the campsite; the active stone, installed from the inventory, halves
-	// the heat's harm and shows the Burner near
+	// researches the stone that the Forge leaves into notes (the stone stays), activates the stone, found inactive, and
+	// recharges the spent battery that lies west of the campsite; the woken stone, installed, halves the heat's harm
 	[Fact]
 	public void A_lab_bench_researches_activates_an_artifact_and_recharges_a_battery()
 	{
 		Game.NewGame("Story", "Forest story2");
-		Vector3 burner = UnityEngine.Object.FindObjectOfType<ArtifactPickup>().CachedTransform.position;
-		Game.WalkTo(burner, () => Game.Count(70) == 1);
+		Game.TakeTheAnomalyCache();
+		Game.FaceTheForge();
+		Game.Tap("Mouse1", 100);
+		Game.Tap("Mouse1", 100);
+		Game.WalkTo(UnityEngine.Object.FindObjectsOfType<ArtifactPickup>().First(p => p.ArtId == 73).CachedTransform.position, () => Game.Count(73) == 1);
 		Game.WalkTo(Game.Campsite);
 		Game.WalkTo(new Vector3(-55f, 0f, 30f), () => Game.Count(101) == 1);
-		Assert.True(P.Inventory.GetItemsByID(70).Single().RequiresActivation && P.Inventory.GetItemsByID(101).Single().RequiresActivation);
+		Assert.True(P.Inventory.GetItemsByID(73).Single().RequiresActivation && P.Inventory.GetItemsByID(101).Single().RequiresActivation);
 
 		Build("Lab bench");
 		Game.WaitUntil(() => LabBench.AllLabBenches.Count == 1 && P.PlayerData.IsNearLabBench);
 		Interact();
-		Game.Click("Flame stone notes");
-		Assert.Equal(1, Game.Count(70));
+		Game.Click("Forge stone notes");
+		Assert.Equal(1, Game.Count(73));
 		Game.Click("Activation recipe");
 		Game.Click("Recharge recipe");
-		Assert.Equal((0, 0), (Game.Count(70), Game.Count(101)));
+		Assert.Equal((0, 0), (Game.Count(73), Game.Count(101)));
 		Escape();
-		Game.WaitUntil(() => Game.Count(102) == 1 && Game.Count(70) == 1 && Game.Count(101) == 1);
-		Item stone = P.Inventory.GetItemsByID(70).Single(), battery = P.Inventory.GetItemsByID(101).Single();
+		Game.WaitUntil(() => Game.Count(102) == 1 && Game.Count(73) == 1 && Game.Count(101) == 1);
+		Item stone = P.Inventory.GetItemsByID(73).Single(), battery = P.Inventory.GetItemsByID(101).Single();
 		Assert.Equal((false, 1), (stone.RequiresActivation, stone.ActivationsCount));
 		Assert.Equal((false, 2), (battery.RequiresActivation, battery.ActivationsCount));
 
 		Game.Do("key I");
 		Game.WaitUntil(() => UIWindowsManager.TopWindow is InventoryWindow && !UIWindowsManager.IsAnimating);
-		Game.Do("click " + Game.Control("Flame stone") + "/ActionButton", "wait 5");
+		Game.Do("click " + Game.Control("Forge stone") + "/ActionButton", "wait 5");
 		Escape();
 		Assert.Equal(stone, P.InventorySlots.GetItemForSlot(InventorySlots.FirstArtifactSlotID));
 		Assert.Equal(0.5f, P.PlayerData.DamageModificators[Debuffs.DamageType.TERMAL]);
-		Game.WalkTo(burner, () => UnityEngine.Object.FindObjectsOfType<UIArtifactIndicatorButton>().Any(b => b.Visible && b.Artifact == stone));
 	}
 
 	// Job 32: a built trap catches what its drop list gives (a fish) in its own time; walking into it collects the catch

@@ -219,4 +219,24 @@ public static class Game
 		WalkTo(SupplyCrate, () => GameClient.player.Inventory.GetItemsListAccess().Count > items);
 		Do("wait 10");
 	}
+
+	// The anomaly cache south-west of the start, taken with E: the anomaly detector (worn at once) and three bolts.
+	public static void TakeTheAnomalyCache()
+	{
+		WalkTo(Object.FindObjectsOfType<LootPickup>().First(p => p.name.StartsWith("AnomalyCache")).CachedTransform.position);
+		Do("key E", "wait 20");
+	}
+
+	// The Forge, faced from 4 m south of it, the view tipped down at the ground below its centre, where a bolt thrown
+	// with Mouse1 falls.
+	public static Anomalies.RandomAnomaly FaceTheForge()
+	{
+		Anomalies.RandomAnomaly forge = Object.FindObjectsOfType<Anomalies.RandomAnomaly>().First(a => a.name == "Forge");
+		WalkTo(forge.CachedTransform.position - Vector3.forward * 4f);
+		TurnTo(PlayerTransform.position + Vector3.forward);
+		Do("wait 5");
+		float down = Mathf.Atan2(Camera.main.transform.position.y, 4f) * Mathf.Rad2Deg / GlobalPlayerData.S.Settings.MouseSensitivity;
+		Do(FormattableString.Invariant($"mouse 0 {-down}"), "wait 2");
+		return forge;
+	}
 }

@@ -11,9 +11,11 @@ public class StatsTests
 
 	static bool DebuffShown => Object.FindObjectsOfType<UIDebuffButton>().Any(b => b.Visible);
 
-	// Game time in frames of the same loop, not paced by the wall clock (for what the game times by Time.time only).
+	// Game time in frames of the same loop, not paced by the wall clock (for what the game times by Time.time only). The
+	// map's monsters, which roam and would come for the idle player, are taken away: these are the player's own rules.
 	static void Skip(float seconds)
 	{
+		foreach (BetterAI monster in Object.FindObjectsOfType<BetterAI>()) Object.Destroy(monster.gameObject);
 		for (float t = 0; t < seconds; t += Engine.FrameTime) Engine.RunFrame();
 	}
 
@@ -212,6 +214,7 @@ public class StatsTests
 	{
 		Game.NewGame("Story", "Forest story2");
 		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
+		Game.LootSupplyCrate(); // its antivirus
 		Game.WalkTo(new Vector3(48f, 0f, -30f));
 		Game.WalkTo(new Vector3(96f, 0f, -28f)); // before the shelter
 		Skip(240);
@@ -227,7 +230,6 @@ public class StatsTests
 		Assert.InRange(Data.RadiationLevel - radiation, 4, 6);
 		Assert.InRange(Data.Morale, 59, 61);
 
-		Game.LootSupplyCrate(); // its antivirus
 		Game.Do("wait 5", "click UI Root/HUD(Clone)/VirusInteractiveArea", "wait 10");
 		Assert.Equal((0, 1f, 0), (Debuffs.RadiationDamage.curRadationState, Data.SlowdownMultiplier, Game.Count(16)));
 		Assert.Equal("100", Game.Label("PlayerVirusLabel"));

@@ -428,18 +428,11 @@ public class WorldTests
 		Assert.Equal(hp, FPSPlayer.Instance.hitPoints);
 	}
 
-	// The anomaly cache south-west of the start, taken with E: the anomaly detector (worn at once) and three bolts.
-	static void TakeTheAnomalyCache()
-	{
-		WalkTo(Object.FindObjectsOfType<LootPickup>().First(p => p.name.StartsWith("AnomalyCache")).CachedTransform.position);
-		Game.Do("key E", "wait 20");
-	}
-
-	// Job 41: the Burner leaves a flame stone; walking over it picks it up, inactive: the HUD's message (U) opens the
-	// inventory, where it can't be installed before a lab bench activates it (CraftTests); the detector from the cache
-	// beeps there
+	// Job 41: the Burner leaves a flame stone; walking over it picks it up, the HUD's message (U) installs it in the
+	// artifact slot, where it halves the heat's harm and its indicator shows the Burner near; the detector from the
+	// cache beeps there
 	[Fact]
-	public void The_Burner_leaves_an_artifact_that_the_player_picks_up_inactive()
+	public void The_Burner_leaves_an_artifact_that_the_player_picks_up_and_wears()
 	{
 		Game.NewGame();
 		TakeTheAnomalyCache();
@@ -451,26 +444,23 @@ public class WorldTests
 		Game.WaitUntil(() => Game.Label("NightMessageLabel")?.EndsWith("flame stone") == true, 100);
 		Assert.Equal("AnomalyDetectorNear", beep.clip.name);
 		Game.Do("key U", "wait 60");
-		Assert.IsType<InventoryWindow>(UIWindowsManager.TopWindow);
-		Assert.Contains("| Flame stone\n", Game.Screen());
-		Assert.Null(Game.Control("Install artifact"));
-		Assert.Null(GameClient.player.InventorySlots.GetItemForSlot(InventorySlots.FirstArtifactSlotID));
+		Game.Click("Install artifact");
+		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
+		Assert.Equal(70, GameClient.player.InventorySlots.GetItemForSlot(InventorySlots.FirstArtifactSlotID).ID);
+		Assert.Equal(0.5f, GameClient.player.PlayerData.DamageModificators[Debuffs.DamageType.TERMAL]);
+		Assert.Contains(Object.FindObjectsOfType<UIArtifactIndicatorButton>(), b => b.Visible && b.Artifact?.ID == 70);
 	}
 
 	// Job 34: bolts from the cache, thrown into the Forge, turn its craft circle to its mark, and the Forge leaves its
-	// bonus, a flame stone (throwing is open on the second story's map)
+	// bonus, its stone (throwing is open on the second story's map)
 	[Fact]
-	public void Bolts_thrown_into_the_Forge_complete_its_circle_and_it_leaves_a_flame_stone()
+	public void Bolts_thrown_into_the_Forge_complete_its_circle_and_it_leaves_its_stone()
 	{
 		Game.NewGame("Story", "Forest story2");
 		TakeTheAnomalyCache();
-		Anomalies.RandomAnomaly forge = Object.FindObjectsOfType<Anomalies.RandomAnomaly>().First(a => a.name == "Forge");
+		Anomalies.RandomAnomaly forge = FaceTheForge();
 		Anomalies.AnomalyCraftCircle circle = forge.GetComponent<Anomalies.AnomalyConditionsController>().CraftCircles[0];
 		Vector3 center = forge.CachedTransform.position;
-		StandAt(center - Vector3.forward * 4f, Vector3.forward);
-		Vector3 eye = Camera.main.transform.position; // looking down at the ground below its centre
-		float down = Mathf.Atan2(eye.y, 4f) * Mathf.Rad2Deg / GlobalPlayerData.S.Settings.MouseSensitivity;
-		Game.Do(System.FormattableString.Invariant($"mouse 0 {-down}"), "wait 2");
 
 		Assert.Equal((3, 2), (Game.Count(71), circle.currentState));
 		Tap("Mouse1", 100);
@@ -478,7 +468,7 @@ public class WorldTests
 		Assert.DoesNotContain(Object.FindObjectsOfType<ArtifactPickup>(), p => Vector3.Distance(p.CachedTransform.position, center) < 3f);
 		Tap("Mouse1", 100);
 		Assert.Equal((1, 0), (Game.Count(71), circle.currentState));
-		Assert.Contains(Object.FindObjectsOfType<ArtifactPickup>(), p => Vector3.Distance(p.CachedTransform.position, center) < 3f);
+		Assert.Contains(Object.FindObjectsOfType<ArtifactPickup>(), p => p.ArtId == 73 && Vector3.Distance(p.CachedTransform.position, center) < 3f);
 	}
 
 	[Fact]
