@@ -143,6 +143,9 @@ public class CraftTests
 		ClickRow("Knife");
 		Game.WaitUntil(() => QTEController.Instance != null);
 		Assert.Contains("Crafting Knife", Game.Screen());
+		Game.WaitUntil(() => QTEController.Instance.ActionButton.Visible || QTEController.Instance.Label.Visible);
+		Game.Do("wait 10"); // the key or the swipe asked for stays for its time before it counts as missed
+		Assert.NotNull(QTEController.Instance);
 		Game.WaitUntil(() => CraftController.Instance != null);
 		Assert.Null(QTEController.Instance);
 		Game.WaitUntil(() => CraftController.Instance == null);
