@@ -168,6 +168,8 @@ public class ProgressTests
 		Assert.Contains("| Kill 5 Zombie.", Game.Screen());
 		Game.Click("Statistics");
 		Assert.Contains("| Game sessions", Game.Screen());
+		Game.Click("Quest tasks");
+		Assert.Contains("Progress 0 / 3", Game.Screen());
 		Game.Do("key Escape", "wait 60");
 
 		PickUp(21);
