@@ -238,6 +238,14 @@ public class WorldTests
 		sticks = GameClient.player.Inventory.GetTotalAmount(21);
 		Tap("Mouse0", 60);
 		Assert.True(GameClient.player.Inventory.GetTotalAmount(21) > sticks);
+		// the sticks may complete the first quest: its box and the new level's window hold the game's time until closed
+		RunUntil(() => bush.IsDisposed || !UIWindowsManager.IsStackEmpty, 100);
+		while (!UIWindowsManager.IsStackEmpty)
+		{
+			Game.WaitUntil(() => !UIWindowsManager.IsAnimating && Game.Control("OK") != null);
+			Game.Click("OK");
+			Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
+		}
 		RunUntil(() => bush.IsDisposed, 100);
 	}
 
