@@ -246,7 +246,7 @@ public class CraftTests
 		Game.Give(21, 1);
 		Game.WalkTo(Game.Campsite); // four stones lie there: six with a new game's two, for the anvil's four and the axe's one
 		Assert.Equal(6, Game.Count(22));
-		int axes = Game.Count(2);
+		int axes = Game.Count(2), sticks = Game.Count(21); // with those that the way past the sticks may give
 		Shop(ShopWindow.Filters.ANVIL);
 		ClickRow("Axe");
 		Settle();
@@ -263,7 +263,7 @@ public class CraftTests
 		Game.WaitUntil(() => CraftController.Instance != null);
 		Game.WaitUntil(() => CraftController.Instance == null);
 		Assert.Equal(axes + 1, Game.Count(2));
-		Assert.Equal(0, Game.Count(21));
+		Assert.Equal(sticks - 1, Game.Count(21));
 	}
 
 	// Job 30: on the second story's map the lab bench, built from the campsite's stones and a new game's empty bottle,
