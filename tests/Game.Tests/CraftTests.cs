@@ -42,9 +42,11 @@ public class CraftTests
 	}
 
 	// Places a construction from the construction yard in front of the player and builds it there (E, Build)
-	static void Build(string title)
+	internal static void Build(string title)
 	{
 		Shop(ShopWindow.Filters.CONSTRUCTION_YARD);
+		if (Game.Control("OK") != null) Game.Click("OK"); // the construction yard's tip, the first time
+		Settle();
 		ClickRow(title);
 		Settle();
 		Interact();

@@ -156,6 +156,50 @@ public class InventoryTests
 	}
 
 	[Fact]
+	public void A_built_chest_takes_items_up_to_its_weight_limit_gives_them_back_and_keeps_them_in_the_save()
+	{
+		NewGame();
+		Player.PlayerData.RegisterCompletedQuestTask(GameSettings.S.StoryModeQuestRequiredToUnlockCraft, true);
+		Game.WalkTo(Game.Campsite); // its book teaches the chest, its stones build it with the sticks
+		Game.Do("wait 10");
+		Act("key U");
+		Tap("UI Root/BookWindow(Clone)/ActionButton");
+		Game.Give(21, 4);
+		Game.WalkTo(Game.Campsite + Vector3.right * 12f); // clear of the campsite's things
+		CraftTests.Build("Chest");
+		WarehouseTrigger chest = WarehouseTrigger.AllWarehouses.ToArray().Single(w => w.ItemID == 60);
+		Act("key E");
+		Assert.Same(chest.Warehouse, InventoryWindow.CurrentWarehouse);
+
+		Tap(ItemButton("Fishing rod") + "/ActionButton");
+		Tap(ItemButton("Pistol ammo") + "/ActionButton");
+		Tap("UI Root/AmountSelectorWindow(Clone)/OkButton");
+		Assert.Equal(0, Amount(4));
+		Assert.Equal(16, chest.Warehouse.GetTotalAmount(4, true));
+		Assert.Equal(1, chest.Warehouse.GetTotalAmount(5, true));
+
+		Tap(Inventory + "WarehouseListView/InventoryButton(Clone)[0]/ActionButton");
+		Assert.Equal(1, Amount(5));
+		Assert.Equal(0, chest.Warehouse.GetTotalAmount(5, true));
+
+		// 30 kg of stones more than it holds
+		Game.Give(22, 60);
+		Tap(Inventory + "WarehouseMoveAllToWarehouseButton");
+		Assert.Contains("Not enough space in the storage.", Game.Screen());
+		Assert.InRange(chest.Warehouse.CurrentWeight, 29500, 30000);
+		Assert.True(Amount(22) > 0);
+		Tap("UI Root/UIMessageBox(Clone)/LeftButton");
+		Tap(Inventory + "CloseButton");
+
+		GameClient.S.saveData();
+		Game.ToMenu();
+		Game.Click("Continue");
+		Game.Do("click UI Root/UIGameMenu_PC(Clone)/RightButton");
+		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized && WarehouseTrigger.AllWarehouses.size > 0);
+		Assert.Equal(16, WarehouseTrigger.AllWarehouses.ToArray().Single(w => w.ItemID == 60).Warehouse.GetTotalAmount(4, true));
+	}
+
+	[Fact]
 	public void A_take_only_storage_gives_its_items_takes_none_and_stays_emptied_in_the_save()
 	{
 		NewGame();
