@@ -342,10 +342,17 @@ public class WorldTests
 			StandAt(new Vector3(150f, 0f, -150f + 80f * i), Vector3.forward);
 		Assert.True(MiniMapWindow.GetFOWDiscoveryPercent() > discovered);
 
-		Game.Do("key M");
-		Game.WaitUntil(() => UIWindowsManager.TopWindow is MiniMapWindow && !UIWindowsManager.IsAnimating);
-		Game.Do("key Escape");
-		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
+		// the map (M) shows the farmstead's mark once the player has walked into it
+		bool FarmsteadOnTheMap()
+		{
+			Game.Do("key M");
+			Game.WaitUntil(() => UIWindowsManager.TopWindow is MiniMapWindow && !UIWindowsManager.IsAnimating);
+			bool shown = Shows("Farmstead");
+			Game.Do("key Escape");
+			Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
+			return shown;
+		}
+		Assert.False(FarmsteadOnTheMap());
 
 		// the cave's entrance takes the player to its far exit
 		int teleports = GameClient.player.PlayerStatistics.TotalTeleportationsCount;
@@ -356,6 +363,7 @@ public class WorldTests
 		// the farmstead's mark is discovered walking by it; the map loader south of it loads the forest anew
 		WalkTo(new Vector3(84f, 0f, -20f));
 		Assert.Contains("Farmstead", GameClient.player.PlayerData.VisitedMapObjectNames);
+		Assert.True(FarmsteadOnTheMap());
 		WalkTo(new Vector3(84f, 0f, -30f));
 		WalkTo(new Vector3(48f, 0f, -30f));
 		WalkTo(new Vector3(48f, 0f, -50f));
@@ -365,6 +373,16 @@ public class WorldTests
 		Assert.Equal("forest", Application.loadedLevelName);
 		Assert.True(world == null && MasterSpawner.S != null);
 		Assert.Contains("Farmstead", GameClient.player.PlayerData.VisitedMapObjectNames);
+
+		// and in the saved game, continued
+		GameClient.S.saveData();
+		Game.ToMenu();
+		Game.Click("Continue");
+		Game.Do("click UI Root/UIGameMenu_PC(Clone)/RightButton");
+		Game.WaitUntil(() => UIWindowsManager.TopWindow is UIInfoBox && !UIWindowsManager.IsAnimating);
+		Game.Click("OK"); // the quest's box
+		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty);
+		Assert.True(FarmsteadOnTheMap());
 	}
 
 	[Fact]

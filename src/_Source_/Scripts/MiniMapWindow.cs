@@ -7,6 +7,9 @@ using UnityEngine;
 /// walked through yet. The maps of a location are MapDataManager's MapData of the current map (one for each zone); the
 /// fog is kept for each of them, cleared around the player as the player moves, and saved for the game mode and map in
 /// "[mode]_[mapID]_fogOfWar.bin" (read again after ResetFOWTextures, as long as that game's save is there).
+/// The marks of the player's map are notes (NotePrefab), kept up to date while the window is open: the map icons that
+/// the player has visited or that an active quest links to, the evacuation zones, the monsters, the backpacks, the items
+/// that a quest points to, the placeholders and the sanctuaries.
 /// </summary>
 public class MiniMapWindow : UIWindow
 {
@@ -15,6 +18,7 @@ public class MiniMapWindow : UIWindow
 	public UITexture MapTexture;
 	public UITexture FogTexture;
 	public UISprite PlayerIcon;
+	public GameObject NotePrefab;
 
 	public static LocationData Location = null;
 
@@ -31,6 +35,9 @@ public class MiniMapWindow : UIWindow
 	private int shownFogRevision = -1;
 	private int shownMapIndex = -1;
 	private float nextHotKeyTime = -1.0f;
+	private List<UIMiniMapNote> notes = new List<UIMiniMapNote>();
+	private int shownNotesCount;
+	private BetterList<Vector3> positions = new BetterList<Vector3>();
 
 	private static string FogFileName
 	{
@@ -209,6 +216,7 @@ public class MiniMapWindow : UIWindow
 				shownFogRevision = fogRevision;
 			}
 		}
+		showNotes(map, mapIndex);
 
 		if (nextHotKeyTime == -1.0f && !IsAnimating)
 		{
@@ -220,6 +228,94 @@ public class MiniMapWindow : UIWindow
 			onCloseButtonClick(CloseButton);
 			nextHotKeyTime = float.MaxValue;
 		}
+	}
+
+	// A note for each mark on the player's map (none off it), the notes left over hidden.
+	private void showNotes(MapData map, int mapIndex)
+	{
+		shownNotesCount = 0;
+		if (map != null)
+		{
+			PlayerData playerData = GameClient.player.PlayerData;
+			foreach (MapIconObject icon in MapIconObject.MapIconObjects)
+			{
+				if (playerData.VisitedMapObjectNames.Contains(icon.name) || icon.LinkedQuestID >= 0 && playerData.IsQuestActive(icon.LinkedQuestID))
+				{
+					UIMiniMapNote note = showNote(map, mapIndex, icon.CachedTransform.position, icon.name);
+					if (note != null)
+					{
+						note.Icon.spriteName = icon.GetIconName();
+						note.Icon.cachedTransform.localScale = new Vector3(icon.ScaleVector.x, icon.ScaleVector.y, 1.0f);
+					}
+				}
+			}
+
+			PlayerEvacuationZone.GetMiniMapEvacuationZonePositions(ref positions);
+			for (int i = 0; i < positions.size; ++i)
+			{
+				showNote(map, mapIndex, positions[i], "EvacuationZone");
+			}
+
+			AI.GetMiniMapNPCPositions(ref positions, false);
+			BetterAI.GetMiniMapNPCPositions(ref positions, false);
+			for (int i = 0; i < positions.size; ++i)
+			{
+				BetterAI npc = BetterAI.GetClosestNPC(positions[i], 0.0f);
+				showNote(map, mapIndex, positions[i], npc != null ? Locale.Instance.Get("ID/" + MobIdentifiers.S.GetValue(npc.characterDamage.ID)) : string.Empty);
+			}
+
+			TaskMarkers.GetMiniMapBackpackPositions(ref positions);
+			for (int i = 0; i < positions.size; ++i)
+			{
+				showNote(map, mapIndex, positions[i], Locale.Instance.Get("UI/Slots/Backpack"));
+			}
+
+			for (int i = 0; i < SpawnRandomizerServer.MarkeredItems.size; ++i)
+			{
+				Transform item = SpawnRandomizerServer.MarkeredItems[i];
+				if (item != null)
+				{
+					showNote(map, mapIndex, item.position, item.GetComponent<PickupObject>().GetItemData().Title);
+				}
+			}
+
+			foreach (ConstructionPlaceholderTrigger placeholder in ConstructionPlaceholderTrigger.AllPlaceholders)
+			{
+				showNote(map, mapIndex, placeholder.CachedTransform.position, ShopsManager.S.GetAnyShopItem(placeholder.Placeholder.Recipe.ResultingItemID).Title);
+			}
+
+			foreach (Sanctuary sanctuary in Sanctuary.AllSanctuaries)
+			{
+				showNote(map, mapIndex, sanctuary.CachedTransform.position, ShopsManager.S.GetAnyShopItem(sanctuary.ItemID).Title);
+			}
+		}
+
+		for (int i = shownNotesCount; i < notes.Count; ++i)
+		{
+			notes[i].Visible = false;
+		}
+	}
+
+	// The next note (made once, then reused) placed at the position as the player's mark is, or null for a position
+	// off the player's map.
+	private UIMiniMapNote showNote(MapData map, int mapIndex, Vector3 position, string label)
+	{
+		int positionMapIndex;
+		GetCurrentMapData(position, out positionMapIndex);
+		if (positionMapIndex != mapIndex) { return null; }
+
+		if (shownNotesCount == notes.Count)
+		{
+			notes.Add(UI.AddUIObject<UIMiniMapNote>(CachedGameObject, NotePrefab));
+		}
+		UIMiniMapNote note = notes[shownNotesCount++];
+		note.Visible = true;
+		note.Label.text = label;
+		note.Icon.spriteName = string.Empty;
+		note.Icon.cachedTransform.localScale = Vector3.one;
+		Useful.RepositionXY(note.CachedTransform, ((position.x - map.Min.x) / map.Width - 0.5f) * MapTexture.width,
+		                    ((position.z - map.Min.z) / map.Height - 0.5f) * MapTexture.height, true);
+		return note;
 	}
 
 	// The fog texture: opaque over the cells not cleared yet.
