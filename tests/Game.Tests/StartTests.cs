@@ -35,10 +35,13 @@ public class StartTests
 	}
 
 	[Fact]
-	public void A_saved_game_continues_with_its_day_time_and_inventory()
+	public void A_saved_game_continues_with_its_day_time_health_and_inventory()
 	{
 		Game.NewGame();
-		Game.Do("wait 100");
+		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
+		FPSPlayer.Instance.ApplyDamage(null, 30, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
+		float health = FPSPlayer.Instance.hitPoints;
+		Assert.True(health < 100f);
 		GameClient.player.PlayerData.Day = 3;
 		GameClient.player.Inventory.RemoveItem(GameClient.player.Inventory[0]);
 		string[] inventory = GameClient.player.Inventory.GetItemsListAccess().Select(i => i.ID + "x" + i.Amount).ToArray();
@@ -51,6 +54,7 @@ public class StartTests
 		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
 
 		Assert.Equal(3, GameClient.player.PlayerData.Day);
+		Assert.InRange(FPSPlayer.Instance.hitPoints, health - 1f, health + 1f);
 		Assert.Equal(inventory, GameClient.player.Inventory.GetItemsListAccess().Select(i => i.ID + "x" + i.Amount).ToArray());
 		Assert.InRange(DayController.S.curMinutes, minutes, minutes + 5);
 	}

@@ -313,9 +313,11 @@ public class GameClient : MonoBehaviour
 		}
 	}
 
-	// Without a game scene (purgatory) the scene part is kept as the save holds it.
+	// The player's health goes into the save; without a game scene (purgatory) the scene part is kept as the save holds it.
 	private byte[] serializeGame()
 	{
+		if (FPSPlayer.Instance != null)
+			player.PlayerData.SavedHitPoints = FPSPlayer.Instance.hitPoints;
 		if (MasterSpawner.S != null && DayController.S != null)
 			sceneData = serialize(writeScene);
 		return serialize(writeGame);
