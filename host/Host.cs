@@ -115,7 +115,7 @@ public static class Host
 				GameObject target = Find(arg);
 				if (target == null) output.WriteLine("no object " + arg);
 				else
-					try { UICamera.Click(target); }
+					try { if (!UICamera.Click(target)) output.WriteLine("the click falls on nothing: no player's click reaches " + arg); }
 					catch (Exception e) { Debug.LogException(e); }
 				return;
 			case "screen":

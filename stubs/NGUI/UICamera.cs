@@ -1,4 +1,5 @@
-// Stands in for NGUI: UICamera, which delivers the interface's input events (sent by the host here).
+// Stands in for NGUI: UICamera, which delivers the interface's input events: the host's clicks, and the left mouse
+// button's press, drags and release.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,6 +31,12 @@ public class UICamera : MonoBehaviour
 	static readonly Dictionary<GameObject, IEventsListener> listeners = new Dictionary<GameObject, IEventsListener>(ReferenceEqualityComparer.Instance);
 	static readonly List<Action<UIEventType, GameObject, object>> globalCallbacks = new List<Action<UIEventType, GameObject, object>>();
 
+	// Screen pixels for one unit of the mouse axes (Unity's mouse axes give the mouse's move in pixels times 0.1).
+	const float PixelsPerMouseUnit = 10f;
+
+	// What the held left button pressed, until its release.
+	static GameObject pressed;
+
 	int screenWidth, screenHeight;
 
 	public GameObject CachedGameObject => gameObject;
@@ -50,7 +57,9 @@ public class UICamera : MonoBehaviour
 
 	void Update()
 	{
-		if (list[0] != this || (Screen.width == screenWidth && Screen.height == screenHeight)) return;
+		if (list[0] != this) return;
+		processMouse();
+		if (Screen.width == screenWidth && Screen.height == screenHeight) return;
 		screenWidth = Screen.width;
 		screenHeight = Screen.height;
 		if (onScreenResize != null) onScreenResize();
@@ -70,15 +79,50 @@ public class UICamera : MonoBehaviour
 		foreach (Action<UIEventType, GameObject, object> callback in globalCallbacks.ToArray()) callback(eventType, go, data);
 	}
 
-	// The host's entry point: a left click on an object (null: on no object): press, release, click.
-	public static void Click(GameObject go)
+	// The host's entry point: a left click on an object (null: on no object): press, release, click. A click that no
+	// player's click could reach (see CanBeHit) falls on no object; false then.
+	public static bool Click(GameObject go)
 	{
-		go = touch(go);
+		bool reached = go == null || CanBeHit(go);
+		go = touch(reached ? go : null);
 		press(go, true);
 		press(go, false);
 		ProcessGlobalEvent(UIEventType.ON_CLICK, go, null);
 		IEventsListener listener = listenerOf(go);
 		if (listener != null && !listener.IsInputBlocked) listener.onClick();
+		return reached;
+	}
+
+	// Whether a player's click can reach the object: it is active, and its collider is enabled and has a size.
+	public static bool CanBeHit(GameObject go)
+	{
+		if (go == null || !go.activeInHierarchy) return false;
+		Collider2D collider2D = go.GetComponent<Collider2D>();
+		if (collider2D != null) return collider2D.enabled && (!(collider2D is BoxCollider2D box2D) || (box2D.size.x > 0f && box2D.size.y > 0f));
+		Collider collider = go.GetComponent<Collider>();
+		return collider != null && collider.enabled && (!(collider is BoxCollider box) || (box.size.x > 0f && box.size.y > 0f));
+	}
+
+	// The left mouse button: its press on what is under the pointer (the object that the last click reached, while a
+	// click can reach it), its drags to the pressed object as the mouse moves, and its release.
+	static void processMouse()
+	{
+		if (Input.GetMouseButtonDown(0)) press(pressed = touch(CanBeHit(hoveredObject) ? hoveredObject : null), true);
+		Vector2 delta = new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y")) * PixelsPerMouseUnit;
+		if (Input.GetMouseButton(0) && delta != Vector2.zero)
+		{
+			currentKey = KeyCode.Mouse0;
+			lastTouchPosition += delta;
+			ProcessGlobalEvent(UIEventType.ON_DRAG, pressed, delta);
+			IEventsListener listener = listenerOf(pressed);
+			if (listener != null && !listener.IsInputBlocked) listener.DragAndDropEventsListener.onDrag(pressed, delta);
+		}
+		if (Input.GetMouseButtonUp(0))
+		{
+			currentKey = KeyCode.Mouse0;
+			press(pressed, false);
+			pressed = null;
+		}
 	}
 
 	// A new touch of the left button on the object, at the object's place on the screen.

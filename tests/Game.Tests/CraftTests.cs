@@ -134,25 +134,44 @@ public class CraftTests
 		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
 	}
 
-	// Job 27: a QTE recipe crafts under the QTE; missing it hands the craft back to the progress bar, which finishes it
+	// Job 27: a QTE recipe crafts under the QTE, which asks at random for clicks on its button or for swipes (a knife is
+	// crafted until it asks for swipes). Its button takes no click while hidden; a swipe the way it asks, made with the
+	// left button held, wins it and the knife comes; a missed QTE hands the craft to the progress bar, which finishes it.
 	[Fact]
-	public void A_failed_QTE_leaves_the_craft_to_the_progress_bar()
+	public void A_QTE_is_won_by_a_swipe_the_way_it_asks_and_a_missed_one_leaves_the_craft_to_the_progress_bar()
 	{
 		Start();
-		Game.Give(21, 1);
-		int knives = Game.Count(1);
-		Shop(ShopWindow.Filters.WEAPONS);
-		ClickRow("Knife");
-		Game.WaitUntil(() => QTEController.Instance != null);
-		Assert.Contains("Crafting Knife", Game.Screen());
-		Game.WaitUntil(() => QTEController.Instance.ActionButton.Visible || QTEController.Instance.Label.Visible);
-		Game.Do("wait 10"); // the key or the swipe asked for stays for its time before it counts as missed
-		Assert.NotNull(QTEController.Instance);
-		Game.WaitUntil(() => CraftController.Instance != null);
-		Assert.Null(QTEController.Instance);
-		Game.WaitUntil(() => CraftController.Instance == null);
-		Assert.Equal(knives + 1, Game.Count(1));
-		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		bool swiped = false;
+		for (int round = 0; round < 10 && !swiped; round++)
+		{
+			Game.Give(21, 1);
+			Game.Give(22, 1);
+			int knives = Game.Count(1);
+			Shop(ShopWindow.Filters.WEAPONS);
+			ClickRow("Knife");
+			Game.WaitUntil(() => QTEController.Instance != null);
+			QTEController qte = QTEController.Instance;
+			Assert.Contains("Crafting Knife", Game.Screen());
+			Assert.Contains("the click falls on nothing", Game.Do("click UI Root/QTEController(Clone)/ActionButton"));
+			Game.WaitUntil(() => QTEController.Instance == null || qte.ActionButton.Visible || qte.Label.Visible);
+			if (QTEController.Instance != null && qte.Label.Visible)
+			{
+				string move = qte.Label.text switch { "Swipe left" => "-15 0", "Swipe right" => "15 0", "Swipe up" => "0 15", _ => "0 -15" };
+				Game.Do("press Mouse0", "wait 1", "mouse " + move, "wait 1", "release Mouse0", "wait 1");
+				Assert.Null(CraftController.Instance);
+				swiped = true;
+			}
+			else
+			{
+				Game.Do("wait 10"); // the key asked for stays for its time before it counts as missed
+				Game.WaitUntil(() => CraftController.Instance != null);
+			}
+			Game.WaitUntil(() => Game.Count(1) == knives + 1);
+			Assert.Null(QTEController.Instance);
+			Game.WaitUntil(() => CraftController.Instance == null);
+			Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		}
+		Assert.True(swiped);
 	}
 
 	// Job 28: the construction yard places a campfire; E at it and Build put the materials in and build it under the

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // Tasks and progression, and death (jobs 49 to 61): the story's quests, a quest giver's quest, global and challenge
-// tasks, the quest log, experience and levels, skills, night messages; dying and coming back, restarting the story,
-// the survival's purgatory and a new playthrough, the adventure's end.
+// tasks, the quest log, experience and levels, skills, night messages; dying and coming back, restarting the story.
+// No player's path on the PC reaches a survival or adventure game (see README), so none is tested here.
 public class ProgressTests
 {
 	static Player P => GameClient.player;
@@ -330,59 +330,5 @@ public class ProgressTests
 		Press("From scratch");
 		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
 		Assert.Equal(1, P.PlayerData.Day);
-	}
-
-	[Fact]
-	public void A_survival_death_leads_through_purgatory_to_a_new_playthrough()
-	{
-		NewGameOf("Survival", "Forest survival", GameModes.SURVIVAL);
-		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
-		P.PlayerData.Day = 3;
-		Give(14, 2);
-
-		FPSPlayer.Instance.ApplyDamage(null, 500, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
-		Game.WaitUntil(() => Shows("You survived 2 days."));
-		Press("Accept fate");
-		Game.WaitUntil(() => Application.loadedLevelName == "purgatory" && Shows("UIPurgatory/PlaythroughPointsLabel"));
-		Assert.StartsWith("Survived days: [FFFFFF]2[-], skill points:", Game.Label("PlaythroughPointsLabel"));
-
-		Press("Return to game");
-		Press("Start next playthrough"); // skill points left to spend: the purgatory asks
-		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
-		Assert.Equal((1, 0, 1), (P.PlayerData.Day, Amount(14), P.PlayerStatistics.TotalDeathsCount));
-	}
-
-	// Nothing unlocks the adventure mode yet (the menu asks for days survived) and the PC menu has no button to pay the maps'
-	// skill points: their hidden New game button is clicked as Game.NewGame does.
-	static void NewGameOf(string mode, string map, GameModes gameMode)
-	{
-		Game.NewGame(mode, map);
-		Assert.Equal(gameMode, GlobalPlayerData.S.CurrentGameMode);
-	}
-
-	static void NewAdventure()
-	{
-		NewGameOf("Adventure", "Forest adventure", GameModes.ADVENTURE);
-	}
-
-	[Fact]
-	public void An_adventure_ends_in_the_menu_when_lost_or_won_with_its_points()
-	{
-		NewAdventure();
-		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
-		FPSPlayer.Instance.ApplyDamage(null, 500, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
-		Press("Accept fate");
-		Game.WaitUntil(() => Application.loadedLevelName == "start" && UIGameMenu.Instance != null);
-
-		NewAdventure();
-		int points = GlobalPlayerData.S.AdventurePoints;
-		Assert.Equal(new[] { 4 }, QuestIDs());
-		PickUp(21);
-		Press("OK");
-		Assert.Contains("Adventure completed!", Game.Screen());
-		Assert.Equal(points + 10, GlobalPlayerData.S.AdventurePoints);
-		Assert.True(GlobalPlayerData.S.IsAdventureCompleted(4));
-		Press("OK");
-		Game.WaitUntil(() => Application.loadedLevelName == "start" && UIGameMenu.Instance != null);
 	}
 }
