@@ -80,10 +80,10 @@ public class UICamera : MonoBehaviour
 	}
 
 	// The host's entry point: a left click on an object (null: on no object): press, release, click. A click that no
-	// player's click could reach (see CanBeHit) falls on no object; false then.
+	// player's click could reach (see canBeHit) falls on no object; false then.
 	public static bool Click(GameObject go)
 	{
-		bool reached = go == null || CanBeHit(go);
+		bool reached = go == null || canBeHit(go);
 		go = touch(reached ? go : null);
 		press(go, true);
 		press(go, false);
@@ -94,7 +94,7 @@ public class UICamera : MonoBehaviour
 	}
 
 	// Whether a player's click can reach the object: it is active, and its collider is enabled and has a size.
-	public static bool CanBeHit(GameObject go)
+	static bool canBeHit(GameObject go)
 	{
 		if (go == null || !go.activeInHierarchy) return false;
 		Collider2D collider2D = go.GetComponent<Collider2D>();
@@ -107,7 +107,7 @@ public class UICamera : MonoBehaviour
 	// click can reach it), its drags to the pressed object as the mouse moves, and its release.
 	static void processMouse()
 	{
-		if (Input.GetMouseButtonDown(0)) press(pressed = touch(CanBeHit(hoveredObject) ? hoveredObject : null), true);
+		if (Input.GetMouseButtonDown(0)) press(pressed = touch(canBeHit(hoveredObject) ? hoveredObject : null), true);
 		Vector2 delta = new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y")) * PixelsPerMouseUnit;
 		if (Input.GetMouseButton(0) && delta != Vector2.zero)
 		{
