@@ -206,8 +206,7 @@ public class MiniMapWindow : UIWindow
 		FogTexture.Visible = map != null;
 		if (map != null)
 		{
-			UI.RepositionXY(PlayerIcon, ((player.position.x - map.Min.x) / map.Width - 0.5f) * MapTexture.width,
-			                ((player.position.z - map.Min.z) / map.Height - 0.5f) * MapTexture.height);
+			placeOnMap(PlayerIcon.cachedTransform, map, player.position);
 			PlayerIcon.cachedTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, -player.eulerAngles.y);
 			if (mapIndex != shownMapIndex || fogRevision != shownFogRevision)
 			{
@@ -296,7 +295,7 @@ public class MiniMapWindow : UIWindow
 		}
 	}
 
-	// The next note (made once, then reused) placed at the position as the player's mark is, or null for a position
+	// The next note (made once, then reused) placed at the position, or null for a position
 	// off the player's map.
 	private UIMiniMapNote showNote(MapData map, int mapIndex, Vector3 position, string label)
 	{
@@ -313,9 +312,15 @@ public class MiniMapWindow : UIWindow
 		note.Label.text = label;
 		note.Icon.spriteName = string.Empty;
 		note.Icon.cachedTransform.localScale = Vector3.one;
-		Useful.RepositionXY(note.CachedTransform, ((position.x - map.Min.x) / map.Width - 0.5f) * MapTexture.width,
-		                    ((position.z - map.Min.z) / map.Height - 0.5f) * MapTexture.height, true);
+		placeOnMap(note.CachedTransform, map, position);
 		return note;
+	}
+
+	// A mark placed on the map texture where the position lies in the map's bounds.
+	private void placeOnMap(Transform mark, MapData map, Vector3 position)
+	{
+		Useful.RepositionXY(mark, ((position.x - map.Min.x) / map.Width - 0.5f) * MapTexture.width,
+		                    ((position.z - map.Min.z) / map.Height - 0.5f) * MapTexture.height, true);
 	}
 
 	// The fog texture: opaque over the cells not cleared yet.
