@@ -48,21 +48,18 @@ namespace Helper
 			if (ConditionsList.Count < 2)
 				return firstResult;
 
-			//Now calculate results for all other conditions and combine each with the previous one; if the operation gives false, return that, otherwise
+			//Now calculate results for all other conditions and combine each with the accumulated result, then
 			//Go to the next condition
 			var secondResult = false;
 			for (var i = 1; i < ConditionsList.Count; i++)
 			{
 				secondResult = ConditionsList[i].GetEvaluationResult();
 
-				if (HelperData.Compare(firstResult, secondResult, Operation) == false)
-					return false;
-
-				firstResult = secondResult;
+				firstResult = HelperData.Compare(firstResult, secondResult, Operation);
 			}
 
-			//We are done, all pairs passed
-			return true;
+			//We are done, return the combined result
+			return firstResult;
 		}
 
 		/// <summary>
