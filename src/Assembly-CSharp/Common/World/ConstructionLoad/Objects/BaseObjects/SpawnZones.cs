@@ -179,7 +179,9 @@ public class SpawnZone : ISerializable
                     }
                     else if (pos.type == ObjectType.SPAWNZONE)
                     {
-                        result.AddRange(SpawnZonesDescriptions.S.GenerateAsList(pos.id, myid));
+                        List<SpawnZonePosition> nested = SpawnZonesDescriptions.S.GenerateAsList(pos.id, myid);
+                        if (nested != null)
+                            result.AddRange(nested);
                     }
                     else
                         result.Add(pos.Clone());
