@@ -4051,7 +4051,7 @@ public class Player
 		{
 			TaskData data = tasksManager.contractsBoard[i];
 
-			if (data.ServerID == taskServerID)
+			if (data != null && data.ServerID == taskServerID)
 			{
 				tasksManager.AddTask(data);
 

@@ -25,7 +25,7 @@ public class ContractsBoardLocationData : ISerializable
 	{
 		get
 		{
-			if (index < 0 || index >= this.ContractsLimit)
+			if (index < 0 || index >= this.ContractsLimit || index >= this.takenTasksList.size + this.generatedTasksList.size)
 			{
 				return null;
 			}
