@@ -181,6 +181,7 @@ namespace Anomalies
                 {
                     //zero-ing nuts
                     Nuts.Clear();
+                    OriginalVel.Clear();
                 }
             }
         }
