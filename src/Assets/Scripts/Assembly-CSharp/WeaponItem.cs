@@ -425,7 +425,7 @@ public class WeaponItem : Item
 			foreach (KeyValuePair<WeaponModifierItem.Types, WeaponModifierItem> modifiers in ModifiersMap)
 			{
 				WeaponModifierItem value = modifiers.Value;
-				if (value.Type != selectedModifier.Type)
+				if (value.ModifierType != selectedModifier.ModifierType)
 				{
 					num += value.ExtraBulletsCount;
 					num2 += value.ExtraShotSoundRange;
