@@ -395,7 +395,7 @@ public class LaboratoryWindow : UIWindow
 
 		bool bFoundSelectedItemData = ((CheckedButton == null) || (CheckedButton is UITransmuteSlotButton));
 
-		if(FilterGroup == FilterGroups.ALL || FilterGroup == FilterGroups.SCIENTIST)
+		if((FilterGroup == FilterGroups.ALL || FilterGroup == FilterGroups.SCIENTIST) && Mode == Modes.ARTIFACT_ACTIVATION)
 		{
 			addArtifacts(GameClient.player.Warehouse, bWarehouse : true, bScientist : true, bFoundSelectedItemData : ref bFoundSelectedItemData);
 		}
