@@ -1710,7 +1710,10 @@ public class Player
 
 			CraftedItemsMap.Remove(recipeID);
 
-			PlayerData.MovementBlocksCount--;
+			if (recipe.IsBlockingCraft)
+			{
+				PlayerData.MovementBlocksCount--;
+			}
 		}
 	}
 
@@ -3764,7 +3767,7 @@ public class Player
             {
                 List<Item> items = Inventory.GetItemsByID(item.ID);
 
-                if (items.Count > 0)
+                if (items != null && items.Count > 0)
                 {
                     Item existingItem = items[0];
 
@@ -3783,7 +3786,7 @@ public class Player
 
                 List<Item> items = Inventory.GetItemsByID(item.ID);
 
-                if (items.Count > 0)
+                if (items != null && items.Count > 0)
                 {
                     BackpackItem backpack = (BackpackItem)items[0];
 
@@ -3930,7 +3933,7 @@ public class Player
 
         List<Item> items = Inventory.GetItemsByID(item.ID);
 
-        if (items.Count > 0)
+        if (items != null && items.Count > 0)
         {
             Item newItem = items[0];
 
@@ -4210,6 +4213,8 @@ public class Player
 
 		for (int i = 0; i < dropList.Count; i++)
 		{
+			mandatoryResult.Clear();
+
 			LootGroup group = LootGroupsManager.S.GetLootGroup(dropList[i]);
 
 			if (group == null)
@@ -4374,6 +4379,8 @@ public class Player
 		    		Debug.LogError("Invalid artifact item " + variant.EntityID + " in loot group " + dropListID + "!!!");
 		    		return null;
 		    	}
+		    	
+		    	item = item.Clone();
 		    	
 		    	// Ensure item won't be removed on crafting
 		    	item.sourceType = LootGroupVariant.SourceTypes.ARTIFACTS;
