@@ -417,7 +417,7 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 		{
 			MessageTriggers.Add (MessageTrigger.Load(reader));
 		}
-		if (version >= 5)
+		if (oldVersion >= 5)
 		{
 			WaterFreeZoneTriggers.Clear();
 			co = reader.ReadInt32();
@@ -426,7 +426,7 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 				WaterFreeZoneTriggers.Add (WaterFreeZoneTrigger.Load(reader));
 			}
 		}
-		if (version < 3)
+		if (oldVersion < 3)
 		{
 			co = reader.ReadInt32();
 			for (int i = 0; i < co; i++)
@@ -471,6 +471,9 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 				}
 			}
 
+			DescribedTypes.Clear();
+			Restrictions.Clear();
+			Weights.Clear();
 			co = reader.ReadInt32();
 			for (int i = 0; i < co; i++)
 			{
@@ -966,6 +969,11 @@ public class MasterSpawner : CachedMonoBehaviour, ISerializable
 		{
 			var matchingZoneIndex = matchingZoneIndices[Random.Range(0, matchingZoneIndices.Count)];
 			return InsanitySpawners[matchingZoneIndex];	
+		}
+		
+		if (minDistanceZoneIndex < 0)
+		{
+			return null;
 		}
 		
 		return InsanitySpawners[minDistanceZoneIndex];
