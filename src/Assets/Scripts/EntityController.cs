@@ -281,7 +281,7 @@ public abstract class EntityController : RespawnableObject, IInteractiveEntity, 
                 if (bProgressBarIsActive && progress != null)
                 {
                     bool lineOfSightVisibility = true;
-                    progress.Visible = !lineOfSightVisibility;
+                    progress.Visible = lineOfSightVisibility;
                 }
             if (Time.time >= nextVisibilityCheckTime)
             {
@@ -372,7 +372,7 @@ public abstract class EntityController : RespawnableObject, IInteractiveEntity, 
     public override bool IsInteractiveEntity(out EntityTypes entityType)
     {
         entityType = Type;
-        return false;
+        return true;
     }
     
     public virtual void OnTimeSkipped(float seconds)
