@@ -29,7 +29,7 @@ public class FlyingSaucer : CachedMonoBehaviour
         }
 
         Direction = MapBounds.center - CachedTransform.position;
-        Direction.y = CachedTransform.position.y;
+        Direction.y = 0f;
         Direction = Quaternion.AngleAxis(Random.Range(-MaxErrorAngle, MaxErrorAngle), Vector3.up) * Direction;
         Direction.Normalize();
 	}
