@@ -287,8 +287,10 @@ public class CharacterDamage : RespawnableObject, ISupportDebuffs, IUITarget
 			BotsMap.Add(-1, wholeWorldBots);
 		}
 
-		sameIDBots.Add(this);
-		wholeWorldBots.Add(this);
+		if (!sameIDBots.Contains(this))
+			sameIDBots.Add(this);
+		if (!wholeWorldBots.Contains(this))
+			wholeWorldBots.Add(this);
 	}
 
 	protected override void OnDestroy()
