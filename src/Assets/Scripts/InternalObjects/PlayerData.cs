@@ -1074,7 +1074,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
             AnomalyDetectorItem detectorItemInHands = (AnomalyDetectorItem)Owner.InventorySlots.GetItemForSlot(InventorySlots.AnomaliesDetectorSlotID);
             if (detectorItemInHands != null)
             {
-                bAnomalyDetectorResistsInterference = detectorItemInHands.DoesResistInterference = true;
+                bAnomalyDetectorResistsInterference = detectorItemInHands.DoesResistInterference;
             }
         }
     }
@@ -1570,13 +1570,14 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
                 // Level down
 
                 LevelData levelPrev = LevelupData.S[Level - 1];
-                if (levelPrev != null)
+                LevelData levelCur = LevelupData.S[Level];
+                if (levelPrev != null && levelCur != null)
                 {
-                    if ((Experience < levelPrev.NeededExperience) || (Experience == 0))
+                    if ((Experience < levelCur.NeededExperience) || (Experience == 0))
                     {
                         Level--;
 
-                        AddSkillPoints(-levelPrev.SkillPoints, true, true);
+                        AddSkillPoints(-levelCur.SkillPoints, true, true);
 
                         if (this.onLevelDown != null)
                         {
@@ -2779,6 +2780,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
 
         int oldPlasmaAmount = CurrentPlasm;
         int newPlasmaAmount = CurrentPlasm;
+        int plasmPicks = CurPlasmPicks;
 
         while (initialAmount > 0)
         {
@@ -2787,7 +2789,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
             {
                 // no plasma pickup multiplier up to ten
                 // first number: 150
-                newPlasmaAmount += Mathf.FloorToInt(1000 * Mathf.Pow(PlasmMultiplier, CurPlasmPicks));
+                newPlasmaAmount += Mathf.FloorToInt(1000 * Mathf.Pow(PlasmMultiplier, plasmPicks));
             }
             else
             {
@@ -2805,7 +2807,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
                 // keep going
                 newPlasmaAmount = Mathf.Min(newPlasmaAmount, MaxPlasm);
                 --initialAmount;
-                ++CurPlasmPicks;
+                ++plasmPicks;
             }
         }
 
@@ -3347,6 +3349,7 @@ public class PlayerData : Debuffs.ISupportDebuffs, ISerializable
 
     public void Load(BinaryReader reader)
     {
+        DamageModificators.Clear();
         InitPlayer();
 
         MaxPlasm = GameSettings.S.DefaultPlasmMax;
