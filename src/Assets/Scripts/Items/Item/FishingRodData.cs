@@ -52,7 +52,7 @@ public class FishingRodData : ISerializable
         FishBiteProbability = reader.ReadInt32();
         PoisonousFishProbability = reader.ReadInt32();
         LargeFishProbability = reader.ReadInt32();
-        if (version >= 0)
+        if (version >= 1)
         {
             WeedProbability = reader.ReadInt32();
         }
