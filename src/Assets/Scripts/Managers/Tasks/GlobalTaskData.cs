@@ -112,7 +112,7 @@ public class GlobalTaskData:BaseTaskData
 		writer.Write(RewardItemAmountOverride);
 
 		writer.Write(RewardsChest!=null?RewardsChest.ItemsCount:0);
-		if(RewardsChest!=null)
+		if(RewardsChest!=null && RewardsChest.ItemsCount>0)
 			RewardsChest.Save(writer);
 	}
 	public override void Load(BinaryReader reader)
