@@ -392,7 +392,7 @@ public class QuestTaskData:BaseTaskData
 			writer.Write(CompletionTime-Time.time);
 
 		writer.Write(RewardsChest!=null?RewardsChest.ItemsCount:0);
-		if(RewardsChest!=null)
+		if(RewardsChest!=null && RewardsChest.ItemsCount>0)
 			RewardsChest.Save(writer);
 		
 		writer.Write(UnlockedRecipeIDsList.Count);
