@@ -921,6 +921,12 @@ public class AI : CachedMonoBehaviour
 			if (isSleeping)
 			{
 				attackRange = wakeupRange;
+				if (shouldSaveCenter)
+				{
+					savedCenter = controller.center;
+					disappearedCenter = new Vector3(savedCenter.x, savedCenter.y - disappearedOffset, savedCenter.z);
+					shouldSaveCenter = false;
+				}
 				controller.center = disappearedCenter;
 				currentIdleAnimation = getRandomAnimation(ref SleepingAnimations);
 			}
@@ -1108,6 +1114,7 @@ public class AI : CachedMonoBehaviour
 	
 	void requestReturnToSpawnPoint(float returnSpeed, Action onReturned = null)
 	{
+		bReturnToSpawnPosition = true;
 		bStuckingCheck = false;
 		stuckCheckTime = 0;
 		AntiSnipingAttackRangeMod = 1;
@@ -1406,6 +1413,8 @@ public class AI : CachedMonoBehaviour
 			}
 			clickerAttack = true;
 		}
+		if (target == null)
+			return false;
 		Vector3 ray = target.position - myTransform.position;
 		ray.y = 0;
 		var distanceTarget = ray.sqrMagnitude;
@@ -1699,7 +1708,7 @@ public class AI : CachedMonoBehaviour
 						{
 							SetSpeed(0f);
 						}
-						else
+						else if (navMeshAgent != null)
 							navMeshAgent.stoppingDistance = FollowDistance;
 						isShooting = false;
 						if(Invisible.IsInvisible)
