@@ -176,7 +176,10 @@ public class G : MonoBehaviour
 
 	public void SetObserverModeFactor(float factor)
 	{
-		viewPortPlaneMaterial.SetFloat(grayscaleFactorPropertyID, Mathf.Clamp01(factor));
+		if (bAllowColorCorrection)
+		{
+			viewPortPlaneMaterial.SetFloat(grayscaleFactorPropertyID, Mathf.Clamp01(factor));
+		}
 	}
 
 	public void OnObserverModeChanged()
