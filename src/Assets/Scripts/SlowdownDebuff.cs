@@ -213,6 +213,7 @@ namespace Debuffs {
 		public override void Clear (ISupportDebuffs victim) {
 			TimeLeft = -1;
 			victim.StaminaMultiplier = victim.StaminaMultiplier / realMultiplicator;
+			realMultiplicator = 1;
 			isActive = false;
 		}
 
