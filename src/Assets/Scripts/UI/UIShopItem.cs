@@ -289,8 +289,8 @@ public class UIShopItem : UIControl
 						GameClient.player.HasPlayerBuiltRequiredConstruction(Recipe, false) : 
 						false;
 
-					bool bIsPlayerNearRequiredConstruction = bRequiredConstructionIsBuidlt && Recipe != null ?
-						GameClient.player.IsPlayerNearRequiredConstruction(Recipe): false;
+					bool bIsPlayerNearRequiredConstruction = Recipe != null ?
+						bRequiredConstructionIsBuidlt && GameClient.player.IsPlayerNearRequiredConstruction(Recipe) : true;
 					
 					bItemIsUnavailable = !bIsPlayerNearRequiredConstruction || !GameClient.player.DoesPlayerHaveEnoughCollectiblesForPurchase(currentItem,
 						Recipe, out hasToDisplayRegularIcon);
