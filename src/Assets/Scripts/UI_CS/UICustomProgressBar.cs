@@ -234,7 +234,8 @@ public class UICustomProgressBar : UIControl
         }
 
         bool bNeedAnimation = true;
-        bool bBarAppear = bNeedAnimation && this.AnimatedBar != null && this.value < progress;
+        float startPoint = this.IsAnimating ? this.interpolator.GetValue(0.0f) : this.value;
+        bool bBarAppear = bNeedAnimation && this.AnimatedBar != null && startPoint < progress;
         float previousValue = this.value;
         this.minValue = min;
         this.maxValue = max;
