@@ -363,6 +363,10 @@ public class OutburstController : MonoBehaviour
             Descr.Add(d);
         }
         CurDamage = Descr[0];
+        if (IsInOutburst)
+        {
+            OutburstTime = CurDamage.LengthHours * DayController.S.DayLength / 24f;
+        }
     }
 
     #endregion
