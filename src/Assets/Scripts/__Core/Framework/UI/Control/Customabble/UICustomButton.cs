@@ -475,7 +475,7 @@ public class UICustomButton : UIControl
 	{
 		if (BoxCollision != null)
 		{
-			defaultBoxColliderSize = BoxCollision.size;
+			defaultBoxColliderSize = Visible ? BoxCollision.size : actualBoxColliderSize;
 			defaultBoxColliderSize.x = newWidth;
 			if (Visible)
 			{
@@ -520,7 +520,7 @@ public class UICustomButton : UIControl
 		
 		if (BoxCollision != null)
 		{
-			defaultBoxColliderSize = BoxCollision.size;
+			defaultBoxColliderSize = Visible ? BoxCollision.size : actualBoxColliderSize;
 			defaultBoxColliderSize.x *= widthScaleFactor;
 			defaultBoxColliderSize.y *= heightScaleFactor;
 			if (Visible)
