@@ -222,7 +222,8 @@ public class DemolitionCharge : CachedMonoBehaviour, IInteractiveEntity
 		charge.ExplosionRadius = reader.ReadSingle();
 		charge.ExplosionDamage = reader.ReadSingle();
 		charge.detonationTime = Time.time + reader.ReadSingle();
-		charge.destructionTime = Time.time + reader.ReadSingle();
+		float destructionRemaining = reader.ReadSingle();
+		charge.destructionTime = (destructionRemaining >= 0) ? (Time.time + destructionRemaining) : 0;
 		if(charge.destructionTime > 0)
 		{
 			charge.meshRenderer.enabled = false;
