@@ -180,6 +180,7 @@ namespace AIHelpers
 						if (stuff == null)
 						{
 							canDoStuff = false;
+							curState = WanderingStates.Standing;
 						}
 						else
 							wanderingTargetPos = stuff.position;
