@@ -128,7 +128,6 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
         if (SelectedZone != -1 && !SpawnZonesDescriptions.S.Descriptions.ContainsKey(SelectedZone))
         {
             Debug.LogError("Spawn zone id " + SelectedZone + " is unknown at " + this.name);
-            return;
         }
 
 		writer.Write(SelectedZone);
@@ -137,7 +136,7 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
 		writer.Write((byte)SpawnType);
 		writer.Write(MinLevel);
 		writer.Write(MaxLevel);
-		bool isStaic = SelectedZone == -1 ? false : SpawnZonesDescriptions.S.Descriptions[SelectedZone].IsStatic;
+		bool isStaic = SelectedZone == -1 || !SpawnZonesDescriptions.S.Descriptions.ContainsKey(SelectedZone) ? false : SpawnZonesDescriptions.S.Descriptions[SelectedZone].IsStatic;
 		UsefulServer.SerializeBoolsToByte(writer, isStaic, DestroyOffTime, IsPrefabbedSpawner, NoSave,
 			RotateYAxis, SpawnOffChunks, IsAroundPlayer, JustSpawnItThere);
 		writer.Write(ForbidSpawnInHouses);
@@ -190,7 +189,6 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
         if (SelectedZone != -1 && !SpawnZonesDescriptions.S.Descriptions.ContainsKey(SelectedZone))
         {
             Debug.LogError("Spawn zone id " + SelectedZone + " is unknown at " + this.name);
-            return;
         }
 
 		RequiredQuestTaskID = reader.ReadInt32();
@@ -624,7 +622,10 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
 								item = template.GenerateItem(GameClient.player);
 								break;
 						}
-						item.Amount = obj.Amount;
+						if (item != null)
+						{
+							item.Amount = obj.Amount;
+						}
 						if (obj.sourceType == LootGroupVariant.SourceTypes.ARTIFACTS)
 						{
 							ArtifactPickup artPickup = complete.GetComponent<ArtifactPickup>();
@@ -992,7 +993,7 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
 
 		bool setSeed = false;
 		int curSeed = 0;
-		if (SpawnZonesDescriptions.S.Descriptions[SelectedZone].IsStatic && this.IsSetStatic)
+		if (SpawnZonesDescriptions.S.Descriptions.ContainsKey(SelectedZone) && SpawnZonesDescriptions.S.Descriptions[SelectedZone].IsStatic && this.IsSetStatic)
 		{
 			setSeed = true;
 			curSeed = UnityEngine.Random.seed;
@@ -1102,7 +1103,7 @@ public class SpawnRandomizerServer : BaseSpawnZoneServer
 						int curX = strObj.Xs[j];
 						int curZ = strObj.Zs[j];
 
-						for (int k = 0; (k < ActiveChunks.size && SpawnLimit > 0 || forceSpawn) && !created; k++)
+						for (int k = 0; (k < ActiveChunks.size && SpawnLimit > 0 || forceSpawn && k == 0) && !created; k++)
 						{
 							TwoInts curChunk = null;
 							if (k < ActiveChunks.size)
