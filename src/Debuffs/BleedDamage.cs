@@ -99,7 +99,7 @@ namespace Debuffs {
 					damageReason = DeathReason.UNKNOWN;
 					break;
 			}
-			victim.ChangeMaxHP(-_BleedAmount, damageReason);
+			victim.ChangeMaxHP(-prevBleedAmount, damageReason);
 			_BleedAmount = 0;
 			prevBleedAmount = 0;
 			isActive = false;
