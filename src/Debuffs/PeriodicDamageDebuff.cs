@@ -15,6 +15,7 @@ namespace Debuffs {
 			Color? painColor = null, float delay = 0, float duration = 0, float tick = 1, bool activated = false) : base(duration, delay, tick, painColor, activated) {
 			MinDamage = minDamage;
 			MaxDamage = maxDamage == null ? minDamage : maxDamage.Value;
+			_damageType = damageType;
 		}
 
 		public virtual DamageType damageType {
