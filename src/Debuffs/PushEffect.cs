@@ -97,6 +97,8 @@ namespace Debuffs
             AddDirectionVector = par.AddDirectionVector;
             RelDirectionMul = par.RelDirectionMul;
             UseRelDirection = par.UseRelDirection;
+            Radius = par.Radius;
+            TangentMul = par.TangentMul;
         }
 
         public override void FromCurvyParams(AllDebuffCurvyParameters par, float t, float damageMod)
@@ -109,6 +111,8 @@ namespace Debuffs
             AddDirectionVector = par.AddDirectionVector;
             RelDirectionMul = par.RelDirectionMul.Evaluate(t);
             UseRelDirection = par.UseRelDirection;
+            Radius = par.Radius;
+            TangentMul = par.TangentMul.Evaluate(t);
         }
 
         public override AllDebuffParameters ToParams(AllDebuffParameters par)
@@ -120,6 +124,8 @@ namespace Debuffs
             par.AddDirectionVector = AddDirectionVector;
             par.RelDirectionMul = RelDirectionMul;
             par.UseRelDirection = UseRelDirection;
+            par.Radius = Radius;
+            par.TangentMul = TangentMul;
             return base.ToParams(par);
         }
 
