@@ -181,7 +181,7 @@ namespace Debuffs
         public override void Clear(ISupportDebuffs victim)
         {
             base.Clear(victim);
-            RadiationsAmount--;
+            if (CurRadiationApplied) RadiationsAmount--;
             if (RadiationsAmount == 0)
             {
                 curRadationState = 0;
