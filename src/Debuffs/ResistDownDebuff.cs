@@ -143,11 +143,11 @@ namespace Debuffs
             ItemCharacteristic resCurve = new ItemCharacteristic();
             resCurve.Title = Locale.Instance.Get("UI/Characteristics/Debuffs/" + type + "Noun") + " " +
                              Locale.Instance.Get("UI/Characteristics/Debuffs/" + ResistType + "Resistance");
-            var val = isBuff? Mathf.RoundToInt((SlowMultiplicator - 1)*100f):Mathf.RoundToInt((1 - SlowMultiplicator)*100f);
+            var val = Mathf.RoundToInt((1 - SlowMultiplicator)*100f);
             resCurve.OldValue = val>0?"+" +val : val.ToString();
             if (newAmount.HasValue)
             {
-                var val2 = isBuff ? Mathf.RoundToInt((newAmount.Value - 1)*100f) : Mathf.RoundToInt((1 - newAmount.Value)*100f);
+                var val2 = Mathf.RoundToInt((1 - newAmount.Value)*100f);
                 resCurve.Value = val2 > 0 ? "+" + val2 : val2.ToString();
             }
             else
