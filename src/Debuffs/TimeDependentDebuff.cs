@@ -111,9 +111,9 @@ namespace Debuffs {
 					expirationTime = nextTickTime + Duration;
 				} else if (activated) {
 					OnDeactivation();
-					nextTickTime = expirationTime + 100;
+					nextTickTime = Mathf.Max(expirationTime, Time.time) + 100;
 					expirationTime = Time.time - 1;
-					LastingForever = false;
+					_LastingForever = false;
 				}
 			}
 		}
