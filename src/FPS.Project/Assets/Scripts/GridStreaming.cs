@@ -929,9 +929,9 @@ public class GridStreaming : CachedMonoBehaviour
             List<GameObject> affectedObjects = new List<GameObject>();
 
             // определяем в какой чанк попала декаль и создаем для этих чанков и соседних декали
-            for (int i = -1; i < 1; i++)
+            for (int i = -1; i <= 1; i++)
             {
-                for (int j = -1; j < 1; j++)
+                for (int j = -1; j <= 1; j++)
                 {
                     int x = decal.x + i;
                     int z = decal.z + j;
