@@ -58,7 +58,7 @@ namespace Debuffs
         public override void AddParamsCurvy(AllDebuffCurvyParameters par, float t, float DamageMod)
         {
             base.AddParamsCurvy(par, t, DamageMod);
-            SlowMultiplicator = par.VitMultiplicator.Evaluate(t);
+            SlowMultiplicator = par.SlowMultiplicator.Evaluate(t);
         }
 
         public override float GetCurrentMult()
