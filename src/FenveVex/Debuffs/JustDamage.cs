@@ -113,6 +113,7 @@ namespace Debuffs
             base.AddParams(par);
             DamageLimit = par.DamageLimit;
             MinHP = par.MinHP;
+            useDamageLimit = DamageLimit > 0;
         }
 
         public override void AddParamsCurvy(AllDebuffCurvyParameters par, float t, float DamageMod)
@@ -120,6 +121,7 @@ namespace Debuffs
             base.AddParamsCurvy(par, t, DamageMod);
             DamageLimit = par.DamageLimit.Evaluate(t) * DamageMod;
             MinHP = par.MinHP.Evaluate(t);
+            useDamageLimit = DamageLimit > 0;
         }
 
         public override void GetCharacteristics(ref BetterList<ItemCharacteristic> characteristicsList)
