@@ -19,6 +19,7 @@ public class LogWindow : UIWindow
 		base.Awake();
 		
 		entriesList = new UIList<UILogItem, LogEntriesListConfigurator>(EntriesListView);
+		animationTickCount = 0;
 		
 		CloseButton.onClickAction = onCloseButtonClick;
 		
