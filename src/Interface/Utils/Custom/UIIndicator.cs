@@ -63,9 +63,9 @@ public class UIIndicator : CachedMonoBehaviour
 				bVisible = value;
 
 				this.ArrowIndicator.Visible = bVisible;
-				this.Background.Visible = bVisible;
-				this.Circle.Visible = bVisible;
-				this.DynamicTexture.Visible = bVisible && DynamicTexture.mainTexture != null;
+				if (this.Background != null) this.Background.Visible = bVisible;
+				if (this.Circle != null) this.Circle.Visible = bVisible;
+				if (this.DynamicTexture != null) this.DynamicTexture.Visible = bVisible && DynamicTexture.mainTexture != null;
 				if (CollisionControl != null)
 				{
 					CollisionControl.BoxCollision.enabled = bVisible;
@@ -103,7 +103,7 @@ public class UIIndicator : CachedMonoBehaviour
 		scaleSprite(ArrowIndicator, widthScaleFactor, heightScaleFactor);
 		scaleSprite(Background, widthScaleFactor, heightScaleFactor);
 		scaleSprite(Circle, widthScaleFactor, heightScaleFactor);
-		UI.ScaleWidget(DynamicTexture, widthScaleFactor, heightScaleFactor);
+		if (DynamicTexture != null) UI.ScaleWidget(DynamicTexture, widthScaleFactor, heightScaleFactor);
 		if (CollisionControl != null && CollisionControl.BoxCollision != null)
 		{
 			Vector2 newColliderSize = CollisionControl.BoxCollision.size;
@@ -115,7 +115,7 @@ public class UIIndicator : CachedMonoBehaviour
 
 	private void scaleSprite(UISprite sprite, float widthScaleFactor, float heightScaleFactor)
 	{
-		if (sprite.type != UISprite.Type.Sliced)
+		if (sprite == null || sprite.type != UISprite.Type.Sliced)
 		{
 			return;
 		}
