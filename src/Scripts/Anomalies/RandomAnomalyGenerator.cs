@@ -285,7 +285,6 @@ namespace Anomalies
                         {
                             myConditions.SlotAgression[keyPair.Key.itemID] = toAdd + (keyPair.Value * addMe.AgressionWeight);
                         }
-                        break;
                     }
                 }
             }
