@@ -223,7 +223,6 @@ namespace AIHelpers
 				if(currentState == FlyingState.Landing)
 				{
 					currentState = FlyingState.TakingOff;
-					myTransform.Rotate(-properites.TakeOffAngle, 0, 0);
 					nextStateChange = Time.time - 1;
 				}
 				if(currentState == FlyingState.TakingOff)
