@@ -154,7 +154,7 @@ public class ItemsStorage : ISerializable
         PropertiesMask = 0;
         for (int i = 0; i < Properties.Count; i++)
         {
-            long propMask = 1 << Properties[i];
+            long propMask = 1L << Properties[i];
             PropertiesMask += propMask;
         }
     }
@@ -420,7 +420,7 @@ public class ItemsStorage : ISerializable
         clonedInventory.bReportChanges = false;
         int itemsCount = this.itemsList.Count;
         for (int i = 0; i < itemsCount; i ++)
-            clonedInventory.AddItem(this.itemsList[i], false);
+            clonedInventory.AddItem(this.itemsList[i].Clone(), false);
         clonedInventory.bReportChanges = true;
         clonedInventory.reportChanges();
     }
