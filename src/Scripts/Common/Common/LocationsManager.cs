@@ -96,7 +96,7 @@ public class LocationsManager : ISerializable
             LocationData locData = new LocationData();
             locData.Load(reader);
             LocationsMap.Add(locData.ID, locData);
-            LocationNamesMap.Add(locData.SceneName, locData);
+            LocationNamesMap.Add(locData.SceneName.ToLower(), locData);
         }
     }
 
