@@ -114,7 +114,38 @@ public class DynamicDecal : MonoBehaviour
 			}
 			
 		}
+		for (int axis = 0; axis < 3; axis++) 
+		{
+			for (int c = 0; c < 4; c++) 
+			{
+				Vector3 a = Vector3.zero;
+				a[(axis + 1) % 3] = (c & 1) == 0 ? -0.5f : 0.5f;
+				a[(axis + 2) % 3] = (c & 2) == 0 ? -0.5f : 0.5f;
+				Vector3 b = a;
+				a[axis] = -0.5f;
+				b[axis] = 0.5f;
+				if (SegmentHitsTriangle(a, b, vertices))
+					return true;
+			}
+		}
 		return false;
+	}
+	
+	private static bool SegmentHitsTriangle(Vector3 a, Vector3 b, Vector3[] tri) 
+	{
+		Vector3 n = Vector3.Cross(tri[1] - tri[0], tri[2] - tri[0]);
+		float da = Vector3.Dot(n, a - tri[0]);
+		float db = Vector3.Dot(n, b - tri[0]);
+		if ((da > 0) == (db > 0) || da == db)
+			return false;
+		Vector3 p = a + (b - a) * (da / (da - db));
+		for (int k = 0; k < 3; k++) 
+		{
+			int next = (k + 1) % 3;
+			if (Vector3.Dot(Vector3.Cross(tri[next] - tri[k], p - tri[k]), n) < 0)
+				return false;
+		}
+		return true;
 	}
 	
 	public void CreateDecal() 
