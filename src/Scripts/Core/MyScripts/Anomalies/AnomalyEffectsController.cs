@@ -270,7 +270,8 @@ namespace Anomalies
 						
 						Rigidbody rb = trans.rigidbody;
 						StartCoroutine(ParticlePlayer(go.gameObject, rb, deb.EmitLength));
-						Nuts.Add(rb);
+						if(!Nuts.Contains(rb))
+							Nuts.Add(rb);
 						
 						isNeedToEatIt = true;
 					}
