@@ -74,6 +74,7 @@ namespace Anomalies
 		public void OnEnable()
 		{
 			isMoving = false;
+			isReallyFollowing = false;
 		}
 		
 		public void EnemyDied(GameObject go)
