@@ -251,8 +251,8 @@ public class ArtifactItem : Item
     public ArtifactItem Transmutate(ArtifactItem anotherArtifact)
     {
         ArtifactItem clone = (ArtifactItem)this.Clone();
-        this.BasePrice = 0;
-        this.ActivationPeriod = 0;
+        clone.BasePrice = 0;
+        clone.ActivationPeriod = 0;
         for (int i  = 0; i < MyEffects.DebuffsList.Count;i++)
             clone.UpgradeItem(i, anotherArtifact);
 
