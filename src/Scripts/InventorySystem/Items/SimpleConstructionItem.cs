@@ -20,6 +20,7 @@ public class SimpleConstructionItem : Item
 
 		SimpleConstructionItem item = new SimpleConstructionItem();
 		item.ActivationTime = ActivationTime;
+		item.LinkedQuestID = LinkedQuestID;
 		return item;
     }
 	
