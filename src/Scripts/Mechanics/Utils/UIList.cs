@@ -1035,7 +1035,7 @@ public class UIList<Control, ItemConfigurator> : IList, IListViewOwner
                 }
                 else
                 {
-                    newScrollPosition = offset*Mathf.Floor((float) index/(m_FullyVisibleColumnsPerRow*m_View.Rows));
+                    newScrollPosition = offset*(m_View.Rows == 2 ? index % m_RowItemIndexMultiplier : index);
                 }
                 SetScrollPos(Mathf.Clamp(newScrollPosition, 0, m_MaxScrollPos));
                 break;
