@@ -200,7 +200,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 			UIDebuffButton notification = clickerNotificationsList.buffer[i];
 
 			float elapsedTime = Time.time - notification.ClickerSoundStartTime;
-			if (elapsedTime <= 0f) {
+			if (elapsedTime >= notification.ClickerSoundPeriod) {
 				notification.MobController = null;
 				notification.Alpha = 1f;
 				notification.Visible = false;
@@ -370,7 +370,7 @@ public partial class HUD : CachedMonoBehaviour, ISupportGamePad {
 					int itemType = activeTask.TargetID;
 
                     Item shopItem = shopManager.GetAnyShopItem(itemType);
-                    Item item = shopManager.GetAnyShopItem(itemType);
+                    Item item = shopItem ?? artifactsDescriptions.GetItemByID(itemType);
                     if (activeTask.Type == TaskTypes.SLEEP && shopItem != null && shopItem.Type == Item.Types.SANCTUARY) {
 						foreach (Sanctuary sanctuary in Sanctuary.AllSanctuaries) {
 							if (sanctuary.ItemID == itemType) {
