@@ -193,11 +193,11 @@ public class CustomInterpolator
 
             if (TargetValue == StartValue)
             {
-                Value = StartValue + curve.Evaluate(tPassed + timeDelta);
+                Value = StartValue + curve.Evaluate(tPassed);
             }
             else
             {
-                Value = StartValue + curve.Evaluate(tPassed + timeDelta) * (TargetValue - StartValue);
+                Value = StartValue + curve.Evaluate(tPassed) * (TargetValue - StartValue);
             }
         }
         else
@@ -205,7 +205,7 @@ public class CustomInterpolator
             Value = StartValue + ((tPassed + timeDelta) * ((TargetValue - StartValue) / Duration));
         }
 
-        if (curve == null && (IsTargetReached || tPassed > Duration) || (curve != null && tPassed >= curveDuration))
+        if (curve == null && (IsTargetReached || tPassed > Duration) || (curve != null && tPassed >= 1f))
         {
             Value = TargetValue;
             IsActive = false;
