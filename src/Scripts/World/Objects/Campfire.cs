@@ -576,6 +576,7 @@ public class Campfire : Construction, ICampfireConstruction
 				if (item.Type == Item.Types.SPECIAL)
 				{
 					GameClient.player.AddSpecialItem(item);
+					item.Amount = 0;
 				}
 				else
 				{
