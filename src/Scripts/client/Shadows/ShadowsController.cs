@@ -112,6 +112,7 @@ public class ShadowsController : CachedMonoBehaviour {
 	
 	void OnDestroy(){
 		_S = null;
+		isSet = false;
 	}
 	
 	
@@ -250,6 +251,8 @@ public class ShadowsController : CachedMonoBehaviour {
 						calcZ += shadowsTexSize;
 
 					index = calcX  + calcZ * shadowsTexSize;
+					if (index >= UsedBytes.Length)
+						continue;
 
 					var toDraw = UsedBytes[index];
 					toDraw = toDraw + col;
@@ -302,6 +305,8 @@ public class ShadowsController : CachedMonoBehaviour {
 						calcZ += shadowsTexSize;
 					
 					index = calcX  + calcZ * shadowsTexSize;
+					if (index >= UsedBytes.Length)
+						continue;
 					var toDraw = UsedBytes[index];
 					col.a = 0;
 					toDraw = toDraw - col;
