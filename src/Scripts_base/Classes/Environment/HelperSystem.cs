@@ -385,6 +385,12 @@ public class HelperSystem : CachedMonoBehaviour, ISerializable
 		GroupsMap.Clear();
 		GroupIdsMap.Clear();
 		
+		Helper.HelperGroup[] oldGroups = GetComponentsInChildren<Helper.HelperGroup>(true);
+		for (int i = 0; i < oldGroups.Length; i++)
+		{
+			Object.DestroyImmediate(oldGroups[i].gameObject);
+		}
+		
 		byte savedVersion = reader.ReadByte();
 		
 		UpdateDelay = reader.ReadSingle();
