@@ -21,7 +21,7 @@ public class HelperGroupState : ISerializable
 	{
 		byte savedVersion = reader.ReadByte();
 		
-		TriggerTime = Time.time + reader.ReadSingle();
+		TriggerTime = Time.time - reader.ReadSingle();
 		TriggerCounter = reader.ReadInt32();
 	}
 }
