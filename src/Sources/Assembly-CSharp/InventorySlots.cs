@@ -118,7 +118,7 @@ public class InventorySlots
 		PropertiesMask = 0;
 		for (int i = 0; i < Properties.Count; ++i)
 		{
-			long bit = 1 << Properties[i];
+			long bit = 1L << Properties[i];
 			PropertiesMask += bit;
 		}
 	}
@@ -150,7 +150,7 @@ public class InventorySlots
 				weaponIndex = 0;
 			}
 			WeaponItem weapon = (WeaponItem)Weapons[weaponIndex];
-			if ((weapon != null && weapon.WeaponType != WeaponItem.Types.FISHING_ROD) || fishingAllowed || (weaponIndex == WeaponSlots.Length - 1)) //Unarmed
+			if ((weapon != null && (weapon.WeaponType != WeaponItem.Types.FISHING_ROD || fishingAllowed)) || (weaponIndex == WeaponSlots.Length - 1)) //Unarmed
 			{
 				WeaponIndex = weaponIndex;
 				break;
@@ -176,7 +176,7 @@ public class InventorySlots
 				weaponIndex = WeaponSlots.Length - 1;
 			}
 			WeaponItem weapon = (WeaponItem)Weapons[weaponIndex];
-			if ((weapon != null && weapon.WeaponType != WeaponItem.Types.FISHING_ROD) || fishingAllowed || (weaponIndex == WeaponSlots.Length - 1)) //Unarmed
+			if ((weapon != null && (weapon.WeaponType != WeaponItem.Types.FISHING_ROD || fishingAllowed)) || (weaponIndex == WeaponSlots.Length - 1)) //Unarmed
 			{
 				WeaponIndex = weaponIndex;
 				break;
