@@ -452,7 +452,7 @@ public class BetterAI : CachedMonoBehaviour
 				continue;
 			}
 			RaycastHit hitInfo;
-			Vector3 end = candidate.myTransform.position + candidate.myTransform.up * (candidate.characterController.height * 0.5f + candidate.characterController.center.y);
+			Vector3 end = candidate.myTransform.position + ((candidate.characterController == null) ? Vector3.zero : candidate.myTransform.up * (candidate.characterController.height * 0.5f + candidate.characterController.center.y));
 			if (!Physics.Linecast(position, end, out hitInfo, layerMask.value))
 			{
 				if (closest == null || sqrMagnitude < closestSqrDistance)
