@@ -84,6 +84,7 @@ public class GlobalTasksWindow : UIWindow
 		base.Awake();
 
 		player = GameClient.player;
+		animationTickCount = 0;
 
 		HeaderLabel.text = Locale.Instance.Get("UI/Tasks/Header");
 		NoItemsLabel.text = Locale.Instance.Get("UI/Tasks/NoQuests");
