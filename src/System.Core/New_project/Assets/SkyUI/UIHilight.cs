@@ -228,7 +228,7 @@ public class UIHilight : CachedMonoBehaviour
   
   private void onSelfDestruct()
   {
-    if (linkedControl != null)
+    if (Instance == this && linkedControl != null)
     {
       linkedControl.OnClicked -= Instance.onLinkedControlClick;
       linkedControl.OnBecameInvisible -= Instance.onLinkedControlBecameInvisible;
@@ -237,6 +237,6 @@ public class UIHilight : CachedMonoBehaviour
       
     UITexturesManager.Unload(DynamicTexture);
 
-    Instance = null;
+    if (Instance == this) Instance = null;
   }
 }
