@@ -291,7 +291,7 @@ public abstract class Item : ISerializable
 				}
 				else
 				{
-					cost = CurrentDurabilityFactor;
+					cost = (Expires && !bActivated) ? 1.0f : CurrentDurabilityFactor;
 				}
 				return Mathf.Max(Mathf.RoundToInt(BaseCost * cost), 1);
 			}
