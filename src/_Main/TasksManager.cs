@@ -157,6 +157,8 @@ public class TasksManager: ISerializable
         globalTaskIDs.Clear();
         questTasksSet.Clear();
         questTaskIDs.Clear();
+        delayedChallengeTasksMap.Clear();
+        generatedQuestsMap.Clear();
         bPlayerShouldReturnToBase = false;
         completedFetchTasks = 0;
         nextQuestTasksRefreshTime = 0f;
@@ -230,7 +232,8 @@ public class TasksManager: ISerializable
         contractsBoard.Load(reader);
 
         completedFetchTasks = reader.ReadInt32();
-        nextQuestTasksRefreshTime = Time.time + reader.ReadSingle();
+        float questsRefreshDelay = reader.ReadSingle();
+        nextQuestTasksRefreshTime = questsRefreshDelay > 0f ? Time.time + questsRefreshDelay : 0f;
         ShouldPlayerReturnToBase = completedFetchTasks > 0;
 
         contractsBoard.ClearTakenTasks();
@@ -1355,7 +1358,7 @@ public class TasksManager: ISerializable
     /// </summary>
     public void RevokeTask(TaskData task)
     {
-        if (task.IsFetchTask)
+        if (task.State == BaseTaskData.States.COMPLETED && task.IsFetchTask)
         {
             completedFetchTasks--;
             if (completedFetchTasks <= 0)
