@@ -155,6 +155,9 @@ public class MobInfoWindow : UIWindow
 
     void Start()
     {
+        if (mobDescriptor == null)
+            return;
+
         // attack range
         string attackRange = mobDescriptor.AttackRange.GetValue(GameClient.player.Account.Level, GameClient.S.SceneStartTime).ToString();
         string damage = mobDescriptor.Damage.GetValue(GameClient.player.Account.Level, GameClient.S.SceneStartTime).ToString();
