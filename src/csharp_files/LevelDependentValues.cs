@@ -29,7 +29,7 @@ public abstract class LevelDependentValue<T1, T2> where T2 : TimeDependentValue<
         T1 result = DefaultValue;
         for (int i = 0; i < Value.Count; ++i)
         {
-            if (StartLevel[i] <= level && level < EndLevel[i])
+            if (StartLevel[i] <= level && level <= EndLevel[i])
             {
                 result = Value[i];
             }
