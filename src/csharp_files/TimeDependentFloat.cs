@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 
 public class TimeDependentFloat : TimeDependentValue<float>
@@ -11,7 +12,7 @@ public class TimeDependentFloat : TimeDependentValue<float>
 
     public override bool TryParse(string val, out float res)
     {
-        return float.TryParse(val, out res);
+        return float.TryParse(val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out res);
     }
 
     public override void WriteValue(float val, BinaryWriter writer)
