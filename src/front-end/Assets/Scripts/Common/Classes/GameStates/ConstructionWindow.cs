@@ -343,6 +343,8 @@ public class ConstructionWindow : UIWindow
 
         if (notEnoughIngredients)
         {
+            bBlockInput = false;
+
             UI.ShowNotEnoughIngredientsMessageBox(tempRequirementsMap, recipe.ResultingItemID);
         }
     }
