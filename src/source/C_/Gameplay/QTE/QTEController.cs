@@ -380,7 +380,8 @@ private static QTEModes Mode;
 				if (eventType == UICamera.UIEventType.ON_CLICK
 					&& go != Instance.ActionButton.CachedGameObject
 					&& go != Instance.QTECancelButton.CachedGameObject
-					&& Instance.bActionProcessed == false) {
+					&& Instance.bActionProcessed == false
+					&& Instance.state == QTEStates.ACTIVE_PHASE) {
 					this.onFailedAction();
 				}
 				break;
