@@ -64,7 +64,11 @@ public static class UsefulServer
         int num2 = reader.ReadInt32();
         if (num2 == 0)
         {
-            return new AnimationCurve();
+            return new AnimationCurve
+            {
+                preWrapMode = (WrapMode)reader.ReadByte(),
+                postWrapMode = (WrapMode)reader.ReadByte()
+            };
         }
         Keyframe[] array = new Keyframe[num2];
         for (int i = 0; i < num2; i++)
