@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Debuffs;
 using System.IO;
 
@@ -163,7 +164,7 @@ public class LevelDependentFloat : LevelDependentValue<float, TimeDependentFloat
 
     public override bool TryParse(string val, out float res)
     {
-        return float.TryParse(val, out res);
+        return float.TryParse(val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out res);
     }
 
     public override float Multiply(float a, float b)
