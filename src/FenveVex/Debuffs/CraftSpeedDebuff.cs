@@ -56,6 +56,7 @@ namespace Debuffs
         {
             TimeLeft = -1f;
             victim.CraftSpeedMultiplier = victim.CraftSpeedMultiplier / realMultiplicator;
+            realMultiplicator = 1;
             isActive = false;
         }
 
