@@ -226,6 +226,7 @@ namespace Debuffs
 				UseTangent=UseTangent,
 				TangentMul = TangentMul.Evaluate(place),
 				AddDirectionVector = AddDirectionVector,
+				Radius = Radius,
 				SoundData = SoundData.Evaluate(place),
 				BlackoutPower = BlackoutPower.Evaluate(place),
 			};
