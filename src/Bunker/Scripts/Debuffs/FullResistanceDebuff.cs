@@ -87,11 +87,11 @@ namespace Debuffs
         {
             var characteristic = new ItemCharacteristic();
             characteristic.Title = Locale.Instance.Get("UI/Characteristics/Debuffs/" + type.ToString() + "Noun");
-            int oldValue = isBuff ? Mathf.RoundToInt((SlowMultiplicator - 1f) * 100f) : Mathf.RoundToInt((1f - SlowMultiplicator) * 100f);
+            int oldValue = Mathf.RoundToInt((1f - SlowMultiplicator) * 100f);
             characteristic.OldValue = oldValue > 0 ? "+" + oldValue : oldValue.ToString();
             if(newAmount.HasValue)
             {
-                int newValue = isBuff ? Mathf.RoundToInt((newAmount.Value - 1f) * 100f) : Mathf.RoundToInt((1f - newAmount.Value) * 100f);
+                int newValue = Mathf.RoundToInt((1f - newAmount.Value) * 100f);
                 characteristic.Value = newValue > 0 ? "+" + newValue : newValue.ToString();
             }
             else
