@@ -137,6 +137,7 @@ public class InteractionWindow : UIWindow
 		PlaceholderTrigger = null;
 		
 		Instance = null;
+		animationTickCount = 0;
 	}
 	
 	protected override void tickAnimation()
