@@ -155,7 +155,20 @@ public class WorldTests
 		away.y = 0f;
 		WalkTo(Player.position + away.normalized * 12f);
 		Assert.Contains(Game.Screen().Split('\n'), l => l.Contains("/ThreeDimensionalLabel(Clone)") && l.TrimEnd().EndsWith("| 10")); // its countdown
+
+		// saved while it counts down, it counts on in the continued game
+		GameClient.S.saveData();
+		Game.ToMenu();
+		Game.Click("Continue");
+		Game.Do("click UI Root/UIGameMenu_PC(Clone)/RightButton");
+		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
+		Assert.NotNull(charge = Object.FindObjectOfType<DemolitionCharge>());
+		int blown = 0;
+		System.Action<int> count = id => blown++;
+		DemolitionCharge.OnDetonation += count;
 		RunUntil(() => charge == null, 1000);
+		DemolitionCharge.OnDetonation -= count;
+		Assert.Equal(1, blown);
 		Assert.Equal(100f, FPSPlayer.Instance.hitPoints);
 
 		Game.Do("key F7", "wait 5"); // the mine, on the belt
@@ -224,6 +237,7 @@ public class WorldTests
 		int sticks = GameClient.player.Inventory.GetTotalAmount(21), trees = GameClient.player.PlayerStatistics.TotalChoppedTrees;
 		Tap("Mouse0", 60);
 		Assert.True(tree.HP < tree.MaxHP);
+		Assert.Contains(Object.FindObjectsOfType<ThreeDimensionalProgress>(), p => p.Visible && p.ProgressLabel.text != ""); // its progress bar
 		Assert.True(GameClient.player.Inventory.GetTotalAmount(21) > sticks);
 		for (int i = 0; i < 10 && tree.HP > 0f; i++)
 			Tap("Mouse0", 60);
@@ -398,6 +412,7 @@ public class WorldTests
 		StandAt(home, Vector3.forward);
 		Game.Do("wait 20");
 		Assert.All(zombies, z => Assert.True(z.CachedGameObject.activeSelf));
+		Assert.All(zombies, z => Assert.Single(CharacterDamage.BotsMap[-1], b => b.gameObject == z.CachedGameObject)); // listed once
 	}
 
 	[Fact]
