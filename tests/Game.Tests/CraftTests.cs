@@ -5,14 +5,14 @@ using Xunit;
 
 public class CraftTests
 {
-	static Player P => GameClient.player;
+	static Player Player => GameClient.player;
 	static void Settle() => Game.WaitUntil(() => !UIWindowsManager.IsAnimating);
 
 	// A story game past the quest that unlocks craft
 	static void Start()
 	{
 		Game.NewGame();
-		P.PlayerData.RegisterCompletedQuestTask(GameSettings.S.StoryModeQuestRequiredToUnlockCraft, true);
+		Player.PlayerData.RegisterCompletedQuestTask(GameSettings.S.StoryModeQuestRequiredToUnlockCraft, true);
 	}
 
 	// Escape closes the top window, once the last one has settled
@@ -31,8 +31,7 @@ public class CraftTests
 		Settle();
 	}
 
-	// A new game on the secondary map (story2), as Game.NewGame starts one, but without clicking the map when the list
-	// comes with it already checked (it does once the tutorial was skipped, and a click would uncheck it)
+	// B opens the shop, switched to that filter's mode
 	static void Shop(ShopWindow.Filters filter)
 	{
 		Game.Do("key B", "wait 1");
@@ -71,7 +70,7 @@ public class CraftTests
 		Game.Do("click " + row + "/ActionButton", "wait 1");
 	}
 
-	// Job 26/27: B opens the recipes; Craft takes the ingredients and blocks the player under a progress bar until the
+	// B opens the recipes; Craft takes the ingredients and blocks the player under a progress bar until the
 	// item is made
 	[Fact]
 	public void A_recipe_crafted_from_the_shop_turns_its_ingredients_into_the_item()
@@ -83,15 +82,15 @@ public class CraftTests
 		ClickRow("Fishing rod");
 		Game.WaitUntil(() => CraftController.Instance != null);
 		Assert.Equal(0, Game.Count(21));
-		Assert.True(P.PlayerData.MovementBlocksCount > 0);
+		Assert.True(Player.PlayerData.MovementBlocksCount > 0);
 		Assert.Contains("Fishing rod", Game.Screen());
 
 		Game.WaitUntil(() => CraftController.Instance == null);
 		Assert.Equal(rods + 1, Game.Count(5));
-		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		Assert.Equal(0, Player.PlayerData.MovementBlocksCount);
 	}
 
-	// Job 26: without the ingredients the recipe shows what it needs and nothing is crafted
+	// Without the ingredients the recipe shows what it needs and nothing is crafted
 	[Fact]
 	public void A_recipe_without_its_ingredients_is_refused()
 	{
@@ -101,12 +100,12 @@ public class CraftTests
 		Settle();
 		Assert.Contains("Ingredients for Fishing rod", Game.Screen());
 		Assert.Contains("Sticks x 2", Game.Screen());
-		Assert.Empty(P.CraftedItemsMap);
-		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		Assert.Empty(Player.CraftedItemsMap);
+		Assert.Equal(0, Player.PlayerData.MovementBlocksCount);
 		Game.Click("OK");
 	}
 
-	// Job 27: cancelling gives back what the recipe's recovery chance gives back (the knife's all, the rod's nothing)
+	// Cancelling gives back what the recipe's recovery chance gives back (the knife's all, the rod's nothing)
 	[Fact]
 	public void A_cancelled_craft_returns_the_ingredients_that_its_recipe_recovers()
 	{
@@ -130,11 +129,11 @@ public class CraftTests
 		Assert.Null(CraftController.Instance);
 		Assert.Equal(1, Game.Count(21));
 		Assert.Equal(rods, Game.Count(5));
-		Assert.Empty(P.CraftedItemsMap);
-		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		Assert.Empty(Player.CraftedItemsMap);
+		Assert.Equal(0, Player.PlayerData.MovementBlocksCount);
 	}
 
-	// Job 27: a QTE recipe crafts under the QTE, which asks at random for clicks on its button or for swipes (a knife is
+	// A QTE recipe crafts under the QTE, which asks at random for clicks on its button or for swipes (a knife is
 	// crafted until it asks for swipes). Its button takes no click while hidden; a swipe the way it asks, made with the
 	// left button held, wins it and the knife comes; a missed QTE hands the craft to the progress bar, which finishes it.
 	[Fact]
@@ -169,12 +168,12 @@ public class CraftTests
 			Game.WaitUntil(() => Game.Count(1) == knives + 1);
 			Assert.Null(QTEController.Instance);
 			Game.WaitUntil(() => CraftController.Instance == null);
-			Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+			Assert.Equal(0, Player.PlayerData.MovementBlocksCount);
 		}
 		Assert.True(swiped);
 	}
 
-	// Job 28: the construction yard places a campfire; E at it and Build put the materials in and build it under the
+	// The construction yard places a campfire; E at it and Build put the materials in and build it under the
 	// progress bar, which C pauses and E resumes; the campfire stands where it was placed and stays in the save
 	[Fact]
 	public void A_placed_construction_is_built_from_its_materials_and_kept_in_the_save()
@@ -199,13 +198,13 @@ public class CraftTests
 		Game.Do("key C", "wait 5");
 		Assert.Null(CraftController.Instance);
 		Assert.True(placeholder.Placeholder.IsCraftPaused);
-		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		Assert.Equal(0, Player.PlayerData.MovementBlocksCount);
 
 		Interact();
 		Game.WaitUntil(() => Campfire.AllCampfires.Count > 0 && CraftController.Instance == null);
 		Assert.Empty(ConstructionPlaceholderTrigger.AllPlaceholders);
 		Assert.Equal(place, Campfire.AllCampfires.Single().CachedTransform.position);
-		Assert.Equal(0, P.PlayerData.MovementBlocksCount);
+		Assert.Equal(0, Player.PlayerData.MovementBlocksCount);
 
 		GameClient.S.saveData();
 		Game.ToMenu();
@@ -216,17 +215,17 @@ public class CraftTests
 		Assert.True(Campfire.AllCampfires.Single().TTL > 0);
 	}
 
-	// Job 29: by a burning campfire the player is in camp (morale rises); E opens it: raw fish cooks there while the
+	// By a burning campfire the player is in camp (morale rises); E opens it: raw fish cooks there while the
 	// game runs and comes to the player, a stick feeds the fire, rain shortens it, and a fire too low to cook refuses
 	[Fact]
 	public void A_campfire_cooks_keeps_burning_on_fuel_and_refuses_to_cook_when_too_low()
 	{
 		Start();
 		Campfire fire = BuildCampfire();
-		P.PlayerData.Morale = 50;
+		Player.PlayerData.Morale = 50;
 		Game.Do("wait 50");
-		Assert.True(P.PlayerData.IsAroundCamp);
-		Assert.True(P.PlayerData.Morale > 50);
+		Assert.True(Player.PlayerData.IsAroundCamp);
+		Assert.True(Player.PlayerData.Morale > 50);
 
 		Game.Give(14, 1);
 		int cooked = Game.Count(15);
@@ -255,10 +254,10 @@ public class CraftTests
 		Game.Click("Cooked fish");
 		Assert.Contains("You need a burning campfire.", Game.Screen());
 		Assert.Equal(1, Game.Count(14));
-		Assert.Empty(P.CraftedItemsMap);
+		Assert.Empty(Player.CraftedItemsMap);
 	}
 
-	// Job 30: a station's recipe needs the station: refused before the anvil is built, crafted at it after (E, the
+	// A station's recipe needs the station: refused before the anvil is built, crafted at it after (E, the
 	// recipe)
 	[Fact]
 	public void A_workstation_crafts_its_recipes_once_built_and_near()
@@ -273,12 +272,12 @@ public class CraftTests
 		Settle();
 		Assert.Contains("Can't craft", Game.Screen());
 		Assert.Contains("Requires: [B2B2CC]Anvil", Game.Screen());
-		Assert.Empty(P.CraftedItemsMap);
+		Assert.Empty(Player.CraftedItemsMap);
 		Game.Click("OK");
 		Escape();
 
 		Build("Anvil");
-		Game.WaitUntil(() => Anvil.AllAnvils.Count == 1 && P.PlayerData.IsNearAnvil);
+		Game.WaitUntil(() => Anvil.AllAnvils.Count == 1 && Player.PlayerData.IsNearAnvil);
 		Interact();
 		Game.Click("Axe");
 		Game.WaitUntil(() => CraftController.Instance != null);
@@ -287,7 +286,7 @@ public class CraftTests
 		Assert.Equal(sticks - 1, Game.Count(21));
 	}
 
-	// Job 30: on the second story's map the lab bench, built from the campsite's stones and a new game's empty bottle,
+	// On the second story's map the lab bench, built from the campsite's stones and a new game's empty bottle,
 	// researches the stone that the Forge leaves into notes (the stone stays), activates the stone, found inactive, and
 	// recharges the spent battery that lies west of the campsite; the woken stone, installed, halves the heat's harm
 	[Fact]
@@ -301,10 +300,10 @@ public class CraftTests
 		Game.WalkTo(UnityEngine.Object.FindObjectsOfType<ArtifactPickup>().First(p => p.ArtId == 73).CachedTransform.position, () => Game.Count(73) == 1);
 		Game.WalkTo(Game.Campsite);
 		Game.WalkTo(new Vector3(-55f, 0f, 30f), () => Game.Count(101) == 1);
-		Assert.True(P.Inventory.GetItemsByID(73).Single().RequiresActivation && P.Inventory.GetItemsByID(101).Single().RequiresActivation);
+		Assert.True(Player.Inventory.GetItemsByID(73).Single().RequiresActivation && Player.Inventory.GetItemsByID(101).Single().RequiresActivation);
 
 		Build("Lab bench");
-		Game.WaitUntil(() => LabBench.AllLabBenches.Count == 1 && P.PlayerData.IsNearLabBench);
+		Game.WaitUntil(() => LabBench.AllLabBenches.Count == 1 && Player.PlayerData.IsNearLabBench);
 		Interact();
 		Game.Click("Forge stone notes");
 		Assert.Equal(1, Game.Count(73));
@@ -313,7 +312,7 @@ public class CraftTests
 		Assert.Equal((0, 0), (Game.Count(73), Game.Count(101)));
 		Escape();
 		Game.WaitUntil(() => Game.Count(102) == 1 && Game.Count(73) == 1 && Game.Count(101) == 1);
-		Item stone = P.Inventory.GetItemsByID(73).Single(), battery = P.Inventory.GetItemsByID(101).Single();
+		Item stone = Player.Inventory.GetItemsByID(73).Single(), battery = Player.Inventory.GetItemsByID(101).Single();
 		Assert.Equal((false, 1), (stone.RequiresActivation, stone.ActivationsCount));
 		Assert.Equal((false, 2), (battery.RequiresActivation, battery.ActivationsCount));
 
@@ -321,11 +320,11 @@ public class CraftTests
 		Game.WaitUntil(() => UIWindowsManager.TopWindow is InventoryWindow && !UIWindowsManager.IsAnimating);
 		Game.Do("click " + Game.Control("Forge stone") + "/ActionButton", "wait 5");
 		Escape();
-		Assert.Equal(stone, P.InventorySlots.GetItemForSlot(InventorySlots.FirstArtifactSlotID));
-		Assert.Equal(0.5f, P.PlayerData.DamageModificators[Debuffs.DamageType.TERMAL]);
+		Assert.Equal(stone, Player.InventorySlots.GetItemForSlot(InventorySlots.FirstArtifactSlotID));
+		Assert.Equal(0.5f, Player.PlayerData.DamageModificators[Debuffs.DamageType.TERMAL]);
 	}
 
-	// Job 32: a built trap catches what its drop list gives (a fish) in its own time; walking into it collects the catch
+	// A built trap catches what its drop list gives (a fish) in its own time; walking into it collects the catch
 	[Fact]
 	public void A_trap_catches_in_time_and_gives_its_catch_to_the_player_walking_in()
 	{
@@ -345,7 +344,7 @@ public class CraftTests
 		Assert.Equal(0, trap.ItemsCount);
 	}
 
-	// Job 31: the player turns to the puddle, walks into it and looks down at the water; E offers to fill the empty
+	// The player turns to the puddle, walks into it and looks down at the water; E offers to fill the empty
 	// bottle of a new game: it becomes water
 	[Fact]
 	public void A_puddle_fills_an_empty_bottle()
@@ -368,7 +367,7 @@ public class CraftTests
 		Assert.Equal(water + 1, Game.Count(11));
 	}
 
-	// Job 32: a turret is placed by hand (Confirm), built, and shoots the monster that comes in range
+	// A turret is placed by hand (Confirm), built, and shoots the monster that comes in range
 	[Fact]
 	public void A_turret_is_placed_by_hand_and_shoots_a_monster_in_range()
 	{

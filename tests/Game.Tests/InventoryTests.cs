@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Inventory and items (jobs 17 to 25): the inventory window, throwing away, storages, pickups, loot, locks, packed items,
+// Inventory and items: the inventory window, throwing away, storages, pickups, loot, locks, packed items,
 // books and blueprints, item info.
 public class InventoryTests
 {

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Menu, persistence and options (jobs 4 to 9): saves and checkpoints, the pause menu, settings, hot keys, help.
+// Menu, persistence and options: saves and checkpoints, the pause menu, settings, hot keys, help.
 public class MenuTests
 {
 	const string Menu = "UI Root/UIGameMenu_PC(Clone)/";

@@ -3,15 +3,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Tasks and progression, and death (jobs 49 to 61): the story's quests, a quest giver's quest, global and challenge
+// Tasks and progression, and death: the story's quests, a quest giver's quest, global and challenge
 // tasks, the quest log, experience and levels, skills, night messages; dying and coming back, restarting the story.
 // No player's path on the PC reaches a survival or adventure game (see README), so none is tested here.
 public class ProgressTests
 {
-	static Player P => GameClient.player;
+	static Player Player => GameClient.player;
 	static TasksManager Tasks => GameClient.player.tasksManager;
 
-	static int Amount(int itemID) => P.Inventory.GetTotalAmount(itemID);
+	static int Amount(int itemID) => Player.Inventory.GetTotalAmount(itemID);
 	static int[] QuestIDs() => Tasks.QuestTasks.Select(q => q.ID).OrderBy(id => id).ToArray();
 	static bool Shows(string text) => Game.Screen().Contains(text);
 
@@ -37,7 +37,7 @@ public class ProgressTests
 	{
 		Item item = ShopsManager.S.GetAnyShopItem(itemID).Clone();
 		item.Amount = amount;
-		P.Inventory.AddItem(item);
+		Player.Inventory.AddItem(item);
 		FPSPlayer.Instance.OnItemPickup(item, amount);
 	}
 
@@ -60,7 +60,7 @@ public class ProgressTests
 		PickUp(21);
 		Assert.Contains("Quest completed: Firewood", Game.Screen());
 		Press("OK");
-		Assert.Equal(50, P.Account.Experience);
+		Assert.Equal(50, Player.Account.Experience);
 		Assert.Contains(1, GlobalPlayerData.S.CompletedStoryQuestIDs);
 		Assert.Equal(1, GlobalPlayerData.S.Story1ModeCheckpointActiveTaskID);
 
@@ -74,7 +74,7 @@ public class ProgressTests
 		Tasks.OnMobKilled(1, MobFamilyTypes.ZOMBIE); // what a zombie's death reports (CharacterDamage.Die)
 		Game.WaitUntil(() => Shows("Quest completed: The walking dead"));
 		Press("OK");
-		Assert.True(P.PlayerData.IsQuestLineCompleted());
+		Assert.True(Player.PlayerData.IsQuestLineCompleted());
 		Assert.Contains("The story is over. Thank you for playing! Keep playing?", Game.Screen());
 		Press("No");
 		Game.WaitUntil(() => Application.loadedLevelName == "start" && UIGameMenu.Instance != null);
@@ -103,14 +103,14 @@ public class ProgressTests
 		Game.Do("key E");
 		Press("Build");
 		Game.WaitUntil(() => TrapTrigger.AllTraps.size == 1 && TrapTrigger.AllTraps[0].TrapInstance.ItemsCount == 1, 2000);
-		long gold = P.Account.Gold;
-		int points = P.PlayerData.PooledSkillPoints;
+		long gold = Player.Account.Gold;
+		int points = Player.PlayerData.PooledSkillPoints;
 		Game.Do("press W");
 		Game.WaitUntil(() => !Tasks.IsQuestProcessed(3), 300);
 		Game.Do("release W");
-		Assert.True(P.PlayerData.IsQuestTaskCompleted(3));
+		Assert.True(Player.PlayerData.IsQuestTaskCompleted(3));
 		// the quest's 40 gold and skill point, and level 2's 50 gold and 2 points that its experience brings
-		Assert.Equal((gold + 90, points + 3, 0), (P.Account.Gold, P.PlayerData.PooledSkillPoints, Amount(14)));
+		Assert.Equal((gold + 90, points + 3, 0), (Player.Account.Gold, Player.PlayerData.PooledSkillPoints, Amount(14)));
 		Assert.Null(QuestGiver.GetAvailableQuestDescriptor(1, false)); // done once, the fisherman has nothing more
 	}
 
@@ -140,14 +140,14 @@ public class ProgressTests
 		Game.NewGame();
 		Assert.Empty(Tasks.ChallengeTasks);
 		Game.WaitUntil(() => Tasks.ChallengeTasks.Count == 1, 400);
-		int points = P.PlayerData.PooledSkillPoints;
+		int points = Player.PlayerData.PooledSkillPoints;
 		int cooked = Amount(15);
 
 		Give(14, 3);
 		Game.Do("wait 5");
 		Assert.Empty(Tasks.ChallengeTasks);
-		Assert.True(P.PlayerData.IsChallengeTaskCompleted(1));
-		Assert.Equal((points + 2, cooked + 1), (P.PlayerData.PooledSkillPoints, Amount(15)));
+		Assert.True(Player.PlayerData.IsChallengeTaskCompleted(1));
+		Assert.Equal((points + 2, cooked + 1), (Player.PlayerData.PooledSkillPoints, Amount(15)));
 	}
 
 	// One that can't end early ends as the tasks refresh and pays the same; the fish counts with no HUD message showing
@@ -157,11 +157,11 @@ public class ProgressTests
 		Game.NewGame();
 		Game.WaitUntil(() => Tasks.ChallengeTasks.Count == 1 && !HUD.Instance.MessageLabel.Visible, 400);
 		Tasks.ChallengeTasks[0].CanBeCompletedPrematurely = false;
-		int points = P.PlayerData.PooledSkillPoints;
+		int points = Player.PlayerData.PooledSkillPoints;
 		Give(14, 3);
 		Game.Do("wait 5");
 		Assert.Empty(Tasks.ChallengeTasks);
-		Assert.Equal(points + 2, P.PlayerData.PooledSkillPoints);
+		Assert.Equal(points + 2, Player.PlayerData.PooledSkillPoints);
 	}
 
 	[Fact]
@@ -190,14 +190,14 @@ public class ProgressTests
 	public void Experience_raises_the_level_gives_its_rewards_and_shows_the_new_level()
 	{
 		Game.NewGame();
-		long gold = P.Account.Gold;
-		int points = P.PlayerData.PooledSkillPoints;
-		P.PlayerData.AddExperience(99); // what quests, contracts and plasma hand on
-		Assert.Equal(1, P.PlayerData.Level);
+		long gold = Player.Account.Gold;
+		int points = Player.PlayerData.PooledSkillPoints;
+		Player.PlayerData.AddExperience(99); // what quests, contracts and plasma hand on
+		Assert.Equal(1, Player.PlayerData.Level);
 
-		P.PlayerData.AddExperience(1);
+		Player.PlayerData.AddExperience(1);
 		Game.WaitUntil(() => Shows("LevelUpWindow(Clone)/LevelLabel | Level [FFEB04]2[-]"));
-		Assert.Equal((gold + 50, points + 2), (P.Account.Gold, P.PlayerData.PooledSkillPoints));
+		Assert.Equal((gold + 50, points + 2), (Player.Account.Gold, Player.PlayerData.PooledSkillPoints));
 		Press("OK");
 	}
 
@@ -205,17 +205,17 @@ public class ProgressTests
 	public void A_level_s_item_rewards_go_to_the_inventory_as_its_window_closes()
 	{
 		Game.NewGame();
-		P.PlayerData.AddExperience(100);
+		Player.PlayerData.AddExperience(100);
 		Game.WaitUntil(() => Shows("LevelUpWindow(Clone)/LevelLabel | Level [FFEB04]2[-]"));
 		Press("OK");
-		P.PlayerData.AddExperience(200); // level 3, whose rewards are a drop list's items
+		Player.PlayerData.AddExperience(200); // level 3, whose rewards are a drop list's items
 		Game.WaitUntil(() => Shows("LevelUpWindow(Clone)/LevelLabel | Level [FFEB04]3[-]"));
-		int items = P.Inventory.GetItemsListAccess().Sum(i => i.Amount);
+		int items = Player.Inventory.GetItemsListAccess().Sum(i => i.Amount);
 		Press("OK");
-		Assert.True(P.Inventory.GetItemsListAccess().Sum(i => i.Amount) > items);
+		Assert.True(Player.Inventory.GetItemsListAccess().Sum(i => i.Amount) > items);
 	}
 
-	// Job 57: a helper hint shows on the HUD once its conditions hold (once a profile: helperState.bin keeps it)
+	// A helper hint shows on the HUD once its conditions hold (once a profile: helperState.bin keeps it)
 	[Fact]
 	public void A_helper_hint_shows_when_the_player_is_badly_hurt()
 	{
@@ -246,7 +246,7 @@ public class ProgressTests
 		Game.Do(Learn, "wait 60");
 		Assert.True(GlobalPlayerData.S.IsSkillLearned(3));
 		Assert.Equal(points - 5, GlobalPlayerData.S.SkillPoints);
-		Assert.Equal(1.1f, P.PlayerData.Boosts.UnarmedDamageFactor, 3);
+		Assert.Equal(1.1f, Player.PlayerData.Boosts.UnarmedDamageFactor, 3);
 		Assert.Contains("No weapon skills left", Game.Screen());
 		Press("OK");
 	}
@@ -268,7 +268,7 @@ public class ProgressTests
 	{
 		Game.NewGame();
 		Game.WaitUntil(() => !FPSPlayer.Instance.IsInvulnerable);
-		WeaponItem spare = P.Inventory.GetItemsListAccess().OfType<WeaponItem>().First(w => w.SlotID == 0); // not in hand
+		WeaponItem spare = Player.Inventory.GetItemsListAccess().OfType<WeaponItem>().First(w => w.SlotID == 0); // not in hand
 		float durability = spare.Durability;
 
 		Game.WalkTo(new Vector3(48f, 0f, -30f));
@@ -278,7 +278,7 @@ public class ProgressTests
 		Game.WaitUntil(() => FPSPlayer.Instance.hitPoints > 0);
 		Assert.True(Vector3.Distance(FPSPlayer.Instance.CachedTransform.position, new Vector3(15f, 1f, -2f)) < 0.5f);
 		Assert.NotNull(Game.Label("PlayerHealthLabel")); // the HUD back
-		Assert.Equal((50f, 50f, 50f), (FPSPlayer.Instance.hitPoints, P.PlayerData.Morale, P.PlayerData.Satiation));
+		Assert.Equal((50f, 50f, 50f), (FPSPlayer.Instance.hitPoints, Player.PlayerData.Morale, Player.PlayerData.Satiation));
 		Assert.True(FPSPlayer.Instance.IsInvulnerable);
 		Assert.Equal(1, GlobalPlayerData.S.Story1ModeCurrentDeathsCount);
 		Assert.Equal(durability - 0.1f, spare.Durability, 3);
@@ -293,7 +293,7 @@ public class ProgressTests
 		float bare = 100 - FPSPlayer.Instance.hitPoints;
 
 		Game.LootSupplyCrate(); // its jacket, worn as it comes
-		ArmorItem jacket = (ArmorItem)P.InventorySlots.GetItemForSlot(InventorySlots.BodyArmorSlotID);
+		ArmorItem jacket = (ArmorItem)Player.InventorySlots.GetItemForSlot(InventorySlots.BodyArmorSlotID);
 		Assert.Equal(30, jacket.ID);
 		float hp = FPSPlayer.Instance.hitPoints;
 		FPSPlayer.Instance.ApplyDamage(null, 20, Debuffs.DamageType.PHYSICAL, DeathReason.MONSTER);
@@ -322,13 +322,13 @@ public class ProgressTests
 		Assert.Equal((0, 0), (Amount(21), Tasks.QuestTasks.Single().CurrentAmount));
 
 		Press("OK"); // the quest, told again
-		P.PlayerData.Day = 2;
+		Player.PlayerData.Day = 2;
 		Game.Do("key Escape", "wait 60");
 		Press("Settings");
 		Press("Restart");
 		Press("Yes");
 		Press("From scratch");
 		Game.WaitUntil(() => FPSPlayer.Instance != null && FPSPlayer.Instance.IsInitialized);
-		Assert.Equal(1, P.PlayerData.Day);
+		Assert.Equal(1, Player.PlayerData.Day);
 	}
 }

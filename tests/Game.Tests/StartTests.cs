@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// The start (issue "The start"): from the main menu into a running game, and a saved game continued.
+// The start: from the main menu into a running game, and a saved game continued.
 public class StartTests
 {
 	static string Label(string screen, string name) =>

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
 
-// Survival stats and status effects (jobs 10 to 16): decay, eating, quick-use, overweight, debuffs, radiation, sleep.
+// Survival stats and status effects: decay, eating, quick-use, overweight, debuffs, radiation, sleep.
 public class StatsTests
 {
 	static PlayerData Data => GameClient.player.PlayerData;
@@ -51,8 +51,6 @@ public class StatsTests
 		Game.WaitUntil(() => UIWindowsManager.IsStackEmpty && !UIWindowsManager.IsAnimating);
 	}
 
-	// Game.NewGame on the second map: once the tutorial is skipped, the menu's story list opens with that map selected,
-	// and a second click would unselect it.
 	[Fact]
 	public void Satiation_falls_with_time_morale_from_the_second_day_and_the_HUD_follows()
 	{

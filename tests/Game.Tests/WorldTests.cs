@@ -4,11 +4,11 @@ using UnityEngine.Hosting;
 using Xunit;
 using static Game;
 
-// The world, combat and environment (JOBS.md, group E): moving and fighting, monsters, resources, anomalies, surges,
+// The world, combat and environment: moving and fighting, monsters, resources, anomalies, surges,
 // day and weather, the world's population, travel, evacuation and scripted events.
 public class WorldTests
 {
-	static Transform Player => FPSPlayer.Instance.CachedTransform;
+	static Transform PlayerTransform => FPSPlayer.Instance.CachedTransform;
 
 	static WeaponItem WeaponInHand
 	{
@@ -23,7 +23,7 @@ public class WorldTests
 	static void StandAt(Vector3 point, Vector3 direction)
 	{
 		WalkTo(point);
-		TurnTo(Player.position + direction);
+		TurnTo(PlayerTransform.position + direction);
 		Game.Do("wait 5");
 	}
 
@@ -53,12 +53,12 @@ public class WorldTests
 	public void The_player_walks_switches_weapons_and_strikes_a_monster()
 	{
 		Game.NewGame();
-		Vector3 start = Player.position;
+		Vector3 start = PlayerTransform.position;
 		Hold("W", 50);
-		Assert.InRange(Vector3.Distance(start, Player.position), 3f, 5f);
-		Vector3 forward = Player.forward;
+		Assert.InRange(Vector3.Distance(start, PlayerTransform.position), 3f, 5f);
+		Vector3 forward = PlayerTransform.forward;
 		Game.Do("mouse 45 0", "wait 2"); // 180 degrees at the first settings' sensitivity, 4
-		Assert.True(Vector3.Dot(forward, Player.forward) < -0.99f);
+		Assert.True(Vector3.Dot(forward, PlayerTransform.forward) < -0.99f);
 
 		Game.Do("key Alpha3", "wait 30");
 		Assert.Equal(WeaponItem.Types.AXE, WeaponInHand.WeaponType);
@@ -74,7 +74,7 @@ public class WorldTests
 		Assert.True(knife.Durability < durability);
 	}
 
-	// Job 37: within its hearing, a monster hears a shot and comes where it heard it; finding the player there, it
+	// Within its hearing, a monster hears a shot and comes where it heard it; finding the player there, it
 	// attacks, and each blow of its attack lowers the player's health
 	[Fact]
 	public void A_monster_hears_a_shot_comes_for_the_player_and_its_blows_hurt()
@@ -86,7 +86,7 @@ public class WorldTests
 		float agression = zombie.Agression;
 		Tap("Mouse0", 5);
 		Assert.True(zombie.Agression > agression);
-		Assert.True(Vector3.Distance(zombie.AgressionProperties.GetTargetPosition().Value, Player.position) < 1f);
+		Assert.True(Vector3.Distance(zombie.AgressionProperties.GetTargetPosition().Value, PlayerTransform.position) < 1f);
 		Lure(2f, zombie); // enough shots make it come looking where it heard them
 		for (int blow = 0; blow < 2; blow++)
 		{
@@ -131,8 +131,8 @@ public class WorldTests
 		RunUntil(() => zombie.characterDamage.hitPoints < hp, 150);
 	}
 
-	// Job 36: the supply crate's demolition charge is set from the construction yard and goes off after its countdown,
-	// far enough from the player who walked away; its mine, set from the belt, blows up before him and hurts him
+	// The supply crate's demolition charge is set from the construction yard and goes off after its countdown, also in a
+	// game continued from a save taken while it counted down, far enough from the player who walked away; its mine, set from the belt, blows up before him and hurts him
 	[Fact]
 	public void A_found_demolition_charge_counts_down_and_goes_off_and_a_set_mine_blows_up()
 	{
@@ -151,9 +151,9 @@ public class WorldTests
 		Game.WaitUntil(() => (charge = Object.FindObjectOfType<DemolitionCharge>()) != null, 300);
 		Assert.Equal(0, GameClient.player.Inventory.GetTotalAmount(82));
 
-		Vector3 away = Player.position - charge.CachedTransform.position;
+		Vector3 away = PlayerTransform.position - charge.CachedTransform.position;
 		away.y = 0f;
-		WalkTo(Player.position + away.normalized * 12f);
+		WalkTo(PlayerTransform.position + away.normalized * 12f);
 		Assert.Contains(Game.Screen().Split('\n'), l => l.Contains("/ThreeDimensionalLabel(Clone)") && l.TrimEnd().EndsWith("| 10")); // its countdown
 
 		// saved while it counts down, it counts on in the continued game
@@ -179,7 +179,7 @@ public class WorldTests
 		Assert.InRange(FPSPlayer.Instance.hitPoints, 1f, 99f);
 	}
 
-	// Job 35: the supply crate's flashlight, equipped in the knife's place and taken out, lights and spends its battery
+	// The supply crate's flashlight, equipped in the knife's place and taken out, lights and spends its battery
 	// (its durability) while in hand, and no more once put away
 	[Fact]
 	public void A_found_flashlight_taken_out_spends_its_battery_until_put_away()
@@ -202,7 +202,7 @@ public class WorldTests
 		Assert.Equal(battery, flashlight.Durability);
 	}
 
-	// Job 48: the supply crate's treasure detector, in hand, shows the HUD's treasure indicator near a treasure; walking
+	// The supply crate's treasure detector, in hand, shows the HUD's treasure indicator near a treasure; walking
 	// onto the treasure finds it: a stash comes out there, opened with E
 	[Fact]
 	public void A_treasure_detector_in_hand_finds_a_treasure()
@@ -371,7 +371,7 @@ public class WorldTests
 		// the cave's entrance takes the player to its far exit
 		int teleports = GameClient.player.PlayerStatistics.TotalTeleportationsCount;
 		WalkTo(new Vector3(25f, 0f, -10f), () => GameClient.player.PlayerStatistics.TotalTeleportationsCount > teleports);
-		Assert.True(Vector3.Distance(Player.position, new Vector3(-60f, 1f, -60f)) < 2f);
+		Assert.True(Vector3.Distance(PlayerTransform.position, new Vector3(-60f, 1f, -60f)) < 2f);
 		Assert.Equal(teleports + 1, GameClient.player.PlayerStatistics.TotalTeleportationsCount);
 
 		// the farmstead's mark is discovered walking by it; the map loader south of it loads the forest anew
@@ -405,7 +405,7 @@ public class WorldTests
 		Game.NewGame();
 		BetterAI[] zombies = Object.FindObjectsOfType<BetterAI>();
 		Assert.NotEmpty(zombies);
-		Vector3 home = Player.position;
+		Vector3 home = PlayerTransform.position;
 		StandAt(new Vector3(-200f, 0f, -200f), Vector3.forward);
 		Game.Do("wait 20");
 		Assert.All(zombies, z => Assert.False(z.CachedGameObject.activeSelf));
@@ -469,7 +469,7 @@ public class WorldTests
 		Assert.Equal(hp, FPSPlayer.Instance.hitPoints);
 	}
 
-	// Job 41: the Burner leaves a flame stone; walking over it picks it up, the HUD's message (U) installs it in the
+	// The Burner leaves a flame stone; walking over it picks it up, the HUD's message (U) installs it in the
 	// artifact slot, where it halves the heat's harm and its indicator shows the Burner near; the detector from the
 	// cache beeps there
 	[Fact]
@@ -492,7 +492,7 @@ public class WorldTests
 		Assert.Contains(Object.FindObjectsOfType<UIArtifactIndicatorButton>(), b => b.Visible && b.Artifact?.ID == 70);
 	}
 
-	// Job 34: bolts from the cache, thrown into the Forge, turn its craft circle to its mark, and the Forge leaves its
+	// Bolts from the cache, thrown into the Forge, turn its craft circle to its mark, and the Forge leaves its
 	// bonus, its stone (throwing is open on the second story's map)
 	[Fact]
 	public void Bolts_thrown_into_the_Forge_complete_its_circle_and_it_leaves_its_stone()
