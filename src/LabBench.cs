@@ -53,7 +53,7 @@ public class LabBench : Construction
 			float sqrDist = (playerPos - labBench.CachedTransform.position).sqrMagnitude;
 			if (sqrDist >= minSquareDistance && sqrDist <= maxSquareDistance)
 			{
-				objectsList.Add(new ConstructionData(labBench.CachedTransform, sqrDist, ConstructionData.ConstructionTypes.POT_STILL, true));
+				objectsList.Add(new ConstructionData(labBench.CachedTransform, sqrDist, ConstructionData.ConstructionTypes.LAB_BENCH, true));
 			}
 		}
 	}

@@ -19,7 +19,8 @@ public class ConstructionData
 		TURRET,
 		WAREHOUSE,
 		WORKBENCH,
-		METAL_WORKBENCH
+		METAL_WORKBENCH,
+		LAB_BENCH
 	}
 
 	public Transform Trans;
